@@ -23,6 +23,17 @@ public enum PluginMethod
 	EnterCenter,
 	ShowFloatButton,
 	ExitSDK,
+	Init,
+	Logout,
+	GetRegionList,
+	GetUserInfo,
+	UpdateRoleInfo,
+	DoKLContactUs,
+	GameMail,
+	Pay,
+	PaySuccessCallBack,
+	BindKLUserAccount,
+	KLUserSnsShare,
 	TOTAL
 }
 
@@ -112,6 +123,7 @@ public class SeltenorSdk
 					case PluginMethod.ShowFloatButton:
 						activity.Call(m.ToString(), new object[] { bool.Parse(p[0]) });
 						break;
+					case PluginMethod.Logout:
 					case PluginMethod.EnterCenter:
 						activity.Call(m.ToString(), new object[0]);
 						break;

@@ -433,13 +433,13 @@ public class AdventurePane : UIPane
 			buyMsgbox.SetTitle(Localization.instance.Get("m_BuyEnergy"));
 			switch (func[0].pay_type)
 			{
-			case PayFunPayType.CRYSTAL:
+			case (int)PriceType.Crystal:
 				buyMsgbox.SetMessage(string.Format(Localization.instance.Get("_AddEnergy_Crystal"), func[0].price));
 				break;
-			case PayFunPayType.GOLD:
+			case (int)PriceType.Gold:
 				buyMsgbox.SetMessage(string.Format(Localization.instance.Get("_AddEnergy_Gold"), func[0].price));
 				break;
-			case PayFunPayType.REPUTATION:
+			case (int)PriceType.Reputation:
 				buyMsgbox.SetMessage(string.Format(Localization.instance.Get("_AddEnergy_Reputation"), func[0].price));
 				break;
 			}	

@@ -707,9 +707,9 @@ public class BattleController
     /// </summary>
     private void HalfTurnStart(bool isPlayerTurn)
     {
-        CombatLogManager.Instance().BeginLogPhase(isPlayerTurn ? LogPhaseName.HalfTurnStartA : LogPhaseName.HalfTurnStartE);
-        NewLogManager.Instance.BeginLogPhase(isPlayerTurn ? NewLog.LogPhaseName.HalfTurnStartA : NewLog.LogPhaseName.HalfTurnStartE);
-        CombatVerify.LogManager.Instance.LogPhase(isPlayerTurn ? CombatVerify.PhaseName.HalfRoundPlayer : CombatVerify.PhaseName.HalfRoundEnemy);
+        CombatLogManager.Instance().BeginLogPhase(isPlayerTurn ? LogPhaseName.PlayerTurnStart : LogPhaseName.EnemyTurnStart);
+        NewLogManager.Instance.BeginLogPhase(isPlayerTurn ? NewLog.LogPhaseName.PlayerTurnStart : NewLog.LogPhaseName.EnemyTurnStart);
+        CombatVerify.LogManager.Instance.LogPhase(isPlayerTurn ? CombatVerify.PhaseName.PlayerTurnStart : CombatVerify.PhaseName.EnemyTurnStart);
         NewLogManager.Instance.CreateNewLog(NewLog.LogActionType.BaseInfo);
         List<NewLog.BaseInfoLog.BaseInfo> list = new List<NewLog.BaseInfoLog.BaseInfo>();
         CombatVerify.LogManager.Instance.CreateNewLog(CombatVerify.LogType.UnitValLog);
@@ -895,8 +895,8 @@ public class BattleController
     /// </summary>
     private void CastMoraleSkills(bool isPlayer)
     {
-        CombatLogManager.Instance().BeginLogPhase(isPlayer ? LogPhaseName.MoraleSkillA : LogPhaseName.MoraleSkillE);
-        NewLogManager.Instance.BeginLogPhase(isPlayer ? NewLog.LogPhaseName.MoraleSkillA : NewLog.LogPhaseName.MoraleSkillE);
+        CombatLogManager.Instance().BeginLogPhase(isPlayer ? LogPhaseName.PlayerMorale : LogPhaseName.EnemyMorale);
+        NewLogManager.Instance.BeginLogPhase(isPlayer ? NewLog.LogPhaseName.PlayerMorale : NewLog.LogPhaseName.EnemyMorale);
         UnitModel[,] units = isPlayer ? mPlayerUnits : mEnemyUnits;
         // Skills with target 0 are held back and cast after all area skills, so they pick targets
         // on the board left by the area skills.
@@ -938,8 +938,8 @@ public class BattleController
     /// </summary>
     private void CastDefaultSkills(bool isPlayer)
     {
-        CombatLogManager.Instance().BeginLogPhase(isPlayer ? LogPhaseName.DefaultSkillA : LogPhaseName.DefaultSkillE);
-        NewLogManager.Instance.BeginLogPhase(isPlayer ? NewLog.LogPhaseName.DefaultSkillA : NewLog.LogPhaseName.DefaultSkillE);
+        CombatLogManager.Instance().BeginLogPhase(isPlayer ? LogPhaseName.PlayerDefault : LogPhaseName.EnemyDefault);
+        NewLogManager.Instance.BeginLogPhase(isPlayer ? NewLog.LogPhaseName.PlayerDefault : NewLog.LogPhaseName.EnemyDefault);
         UnitModel[,] units = isPlayer ? mPlayerUnits : mEnemyUnits;
         List<UnitModel> singleTargetQueue = new List<UnitModel>(units.Length);
         for (int jj = 0; jj < 2; ++jj)

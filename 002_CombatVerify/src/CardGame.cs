@@ -165,7 +165,7 @@ public class CardGame:MonoBehaviour
 
 	#region GameState
 
-	GSBase[] mStates = new GSBase[(int)GameState.GS_COUNT];
+	GSBase[] mStates = new GSBase[(int)GameState.GS_TOTAL];
 
 	void InitApp ()
 	{
@@ -176,7 +176,7 @@ public class CardGame:MonoBehaviour
 		SoundManager.Instance ().LoadSoundGroup (SoundManager.SoundGroup.Menu);
 		SoundManager.Instance ().LoadSoundGroup (SoundManager.SoundGroup.Common);
 
-		SoundManager.Instance ().PlayBGM ("MenuBGM", loop: true, fade: true);
+		SoundManager.Instance ().PlayBGM ("MenuBGM", loop: true, fadein: true);
 
 		GSBase gsLogin;
 		if (PlayerController.SDK_LOGIN) {

@@ -24,7 +24,7 @@ public class CardGameSimulator : MonoBehaviour
 	public static CardGameSimulator Instance(){return instance;}
 	#endregion
 
-	GSBase[] mStates = new GSBase[(int)GameState.GS_COUNT];
+	GSBase[] mStates = new GSBase[(int)GameState.GS_TOTAL];
 
 	void Start ()
 	{

@@ -51,7 +51,7 @@ class ChangeUserPortraitPane : UIPane
         foreach (int id in CardsInfo.HavedCard)
         {
             CardType cardtype = IDUtil.GetCardType(id);
-            if (cardtype == CardType.HEADICON)
+            if (cardtype == CardType.UNIT)
             {
                 GameObject tempGo = UIPrototypeManager.Instance().GetGameObject(E_PrototypeType.HavedPortrait);
                 CardIcon cardIconCom = tempGo.GetComponent<CardIcon>();

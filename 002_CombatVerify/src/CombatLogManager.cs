@@ -475,7 +475,7 @@ public class CombatLogManager
     /// <summary>
     /// Logs a finished cast in one call without touching the state of the cast in progress.
     /// </summary>
-    public void CreateSkillLog( int skillId, bool casterIsPlayer, Position caster, SkillTargetInfo[] targetInfo )
+    public void CreateSkillLog( int skillId, bool casterIsPlayer, Position caster, params SkillTargetInfo[] targetInfo )
     {
         if( targetInfo == null )
         {

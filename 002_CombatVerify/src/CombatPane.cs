@@ -271,10 +271,10 @@ public class CombatPane : UIPane {
 		{
 			if(i < 5)
 			{
-				mPlayerCards[i].state = inBonus ? CombatCardControl.State.CanPlay : CombatCardControl.State.Noraml;
+				mPlayerCards[i].state = inBonus ? CombatCardControl.State.HighLight : CombatCardControl.State.Noraml;
 			}else
 			{
-				mEnemyCards[i - 5].state = inBonus ? CombatCardControl.State.CanPlay : CombatCardControl.State.Noraml;
+				mEnemyCards[i - 5].state = inBonus ? CombatCardControl.State.HighLight : CombatCardControl.State.Noraml;
 			}
 			i++;
 		}

@@ -4,10 +4,7 @@ using System.Text;
 using CombatVerify;
 using System.Linq;
 using UnityEngine;
-using MiniJSON;
-using NLib.JSON;
 using System.Collections;
-using CombatVerify.Skill;
 
 public class CombatState : GSBase, ICombatStateNetListener
 {
@@ -328,7 +325,7 @@ public class CombatState : GSBase, ICombatStateNetListener
             }
             var units = mBatEnyInfoList[u.battleId - 1].BatUnits;
             // Positions are 1 based as well; a non-zero isBoss marks the unit as Elite.
-            units[u.position - 1] = new BatUserInfo.UnitInfo(u.base_card_id, u.level, u.hp, u.hpCorrect, u.power, u.powerCorrect, u.isBoss != 0 ? UnitType.Elite : UnitType.Normal);
+            units[u.position - 1] = new BatUserInfo.UnitInfo(u.base_card_id, u.level, u.hp, u.hpCorrect, u.power, u.powerCorrect, u.isBoss != 0 ? UnitType.Boss : UnitType.Normal);
         }
     }
 
@@ -351,7 +348,7 @@ public class CombatState : GSBase, ICombatStateNetListener
                 mBatEnyInfoList[u.battleId - 1] = new BatUserInfo();
             }
             var units = mBatEnyInfoList[u.battleId - 1].BatUnits;
-            units[u.position - 1] = new BatUserInfo.UnitInfo(u.base_card_id, u.level, u.hp, u.hpCorrect, u.power, u.powerCorrect, u.isBoss != 0 ? UnitType.Elite : UnitType.Normal);
+            units[u.position - 1] = new BatUserInfo.UnitInfo(u.base_card_id, u.level, u.hp, u.hpCorrect, u.power, u.powerCorrect, u.isBoss != 0 ? UnitType.Boss : UnitType.Normal);
         }
     }
 
@@ -1079,7 +1076,7 @@ public class CombatState : GSBase, ICombatStateNetListener
             if (caster != null && !caster.IsDead() && sdata != null)
             {
                 Vector3 targetPos = Vector3.zero;
-                if (caster.MoveAnim != MoveAnim.None && moveAvatar && log.TargetInfos != null)
+                if (caster.MoveAnim != AvatarMoveAnim.None && moveAvatar && log.TargetInfos != null)
                 {
                     foreach (SkillTargetInfo ts in log.TargetInfos)
                     {
@@ -1154,7 +1151,7 @@ public class CombatState : GSBase, ICombatStateNetListener
                 AvatarController.DemoBattleLogs(caster, sdata != null ? sdata.type == 4 : false, log.TargetInfos);
             }
             //move back
-            if (caster != null && caster.MoveAnim != MoveAnim.None && moveAvatar)
+            if (caster != null && caster.MoveAnim != AvatarMoveAnim.None && moveAvatar)
             {
                 while (caster.IsMoving)
                 {
@@ -1310,7 +1307,7 @@ public class CombatState : GSBase, ICombatStateNetListener
         AvatarController origin = GetAvatarCtrl(isPlayer, index);
         if (origin != null)
         {
-            CardGame.RunCoroutine(ResourceManager.Instance.CreateAvatar(baseCardId, origin.IsBossAvatar ? UnitType.Elite : UnitType.Normal, UnloadPolicy.NoUnload,
+            CardGame.RunCoroutine(ResourceManager.Instance.CreateAvatar(baseCardId, origin.IsBossAvatar ? UnitType.Boss : UnitType.Normal, UnloadPolicy.NoUnload,
                 (baseId, ac) =>
                 {
                     ac.Init(origin);
@@ -1352,7 +1349,7 @@ public class CombatState : GSBase, ICombatStateNetListener
                 {
                     switch(i.ItemType)
                     {
-                        case DropType.Gold:
+                        case DropType.GOLD:
                             // Gold goes into the statistics and is not shown as an item.
                             CombatStatistics.AdvGoldGain += i.Num;
                             break;
@@ -1387,7 +1384,7 @@ public class CombatState : GSBase, ICombatStateNetListener
 
                 foreach (DropItem item in mDropItemEachBattle[i])
                 {
-                    if (item.ItemType == DropType.Gold)
+                    if (item.ItemType == DropType.GOLD)
                     {
                         CombatStatistics.AdvGoldGain += item.Num;
                     }
@@ -1768,7 +1765,7 @@ public class CombatState : GSBase, ICombatStateNetListener
                 }
                 else
                 {
-                    CombatStatistics.BatResult = winBat ? CombatStatistics.ResultType.Win : CombatStatistics.ResultType.Lose;
+                    CombatStatistics.BatResult = winBat ? CombatStatistics.ResultType.Win : CombatStatistics.ResultType.Fail;
                     mReadyForNextBattle = false;
                     ReqPvpResult();
                     SoundManager.Instance().PlayBGM(winBat ? "BatWin" : "BatLose", false, false);

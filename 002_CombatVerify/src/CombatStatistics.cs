@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using EnumRes;
 
 public static class CombatStatistics
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using HutongGames.PlayMaker;
 
 /// <summary>
 /// Shows the three formations as swipeable pages. Formation index is 1-based (1 to 3), while page

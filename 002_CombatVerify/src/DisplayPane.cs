@@ -1,5 +1,4 @@
 using System;
-using CardGame;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Escort.Battle.Effect;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

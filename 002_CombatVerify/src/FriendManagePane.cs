@@ -222,7 +222,7 @@ internal class FriendManagePane : UIPane
         // Stored because the plugin callback returns only the text, not the recipient.
         MailToId = id;
         string FName = PlayerController.Instance.GetFriendInfo(id).fname;
-        SeltenorSdk.CallPluginMethod(PluginMethod.GAME_MAIL, new string[] { FName });
+        SeltenorSdk.CallPluginMethod(PluginMethod.WriteGameMail, new string[] { FName });
 		isGMailSending = true;
     }
 

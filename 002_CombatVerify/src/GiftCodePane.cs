@@ -1,4 +1,3 @@
-using CardGame;
 using System.Text.RegularExpressions;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnicornFramework;
 using LitJson;
 /// <summary>
 /// A single persistent object that picks the tutorial guider for a stage and saves its progress.

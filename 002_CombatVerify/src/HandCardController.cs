@@ -788,6 +788,8 @@ public class HandCardController : SubjectBase
 	};
 	public const int CARD_NUM_EACH_PLAYER = 5;
 	public const int CARD_NUM_TO_HANDOUT = 5;
+	public static class E_UserData_Handout { public const int IsPlayer = 0, Index = 1; }
+	public static class E_UserData_Replenish { public const int LeftCards = 0, NewLeftCards = 1, RightCards = 2, NewRightCards = 3, IsLeftOverLimit = 4; }
 	private static HandCardController sInstance;
 	private HandCardController.HandCardData mPlayerData = new HandCardController.HandCardData();
 	private HandCardController.HandCardData mEnemyData = new HandCardController.HandCardData();

@@ -36,7 +36,7 @@ public class InvitationPane : UIPane
         if (data != null)
         {
             string str = string.Format(data.content, new object[] { PlayerController.Instance.UserLevel, PlayerController.Instance.InviteFriendCode });
-            SeltenorSdk.CallPluginMethod(PluginMethod.MAIL, new string[] { str});
+            SeltenorSdk.CallPluginMethod(PluginMethod.WriteEmail, new string[] { str});
         }
     }
 
@@ -49,7 +49,7 @@ public class InvitationPane : UIPane
         if (data != null)
         {
             string str = string.Format(data.content, new object[] { userLevel, inviteCode });
-            SeltenorSdk.CallPluginMethod(PluginMethod.MESSAGE, new string[] { str });
+            SeltenorSdk.CallPluginMethod(PluginMethod.SendSmsMessage, new string[] { str });
         }
 
     }

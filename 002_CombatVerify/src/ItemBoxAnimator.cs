@@ -1,5 +1,4 @@
 using UnityEngine;
-using Fabric;
 using System.Collections;
 using Prime31.GoKitLite;
 using System.Collections.Generic;

@@ -105,7 +105,7 @@ public class JsonClassMaker : MonoBehaviour
 				mClassCodeMap.Clear();
 				// FakeArgs supplies sample arguments per request. Unlisted ids, or ones
 				// deliberately left empty, send an empty argument list.
-				StartCoroutine(HandleRequest(NetworkManager.MakeWWW(mCurReqId, FakeArgs(mCurReqId))));
+				StartCoroutine(HandleRequest(NetworkManager.MakeWWW(mCurReqId, FakeArgs(mCurReqId), 0)));
 			}
 		}
 		else
@@ -149,7 +149,7 @@ public class JsonClassMaker : MonoBehaviour
 				args.Add(mUsrName);
 				args.Add(CardGame.ComputeMD5(mUsrPwd));
 				mCurReqId = NetRequestID.Index_loginForTest;
-				StartCoroutine(HandleRequest(NetworkManager.MakeWWW(NetRequestID.Index_loginForTest, args)));
+				StartCoroutine(HandleRequest(NetworkManager.MakeWWW(NetRequestID.Index_loginForTest, args, 0)));
 			}
 
 			if (GUILayout.Button("Login-Rel"))
@@ -160,7 +160,7 @@ public class JsonClassMaker : MonoBehaviour
 				args.Add(mUsrName);
 				args.Add(CardGame.ComputeMD5(mUsrPwd));
 				mCurReqId = NetRequestID.Index_loginForTest;
-				StartCoroutine(HandleRequest(NetworkManager.MakeWWW(NetRequestID.Index_loginForTest, args)));
+				StartCoroutine(HandleRequest(NetworkManager.MakeWWW(NetRequestID.Index_loginForTest, args, 0)));
 			}
 			GUILayout.EndVertical();
 		}
@@ -250,7 +250,7 @@ public class JsonClassMaker : MonoBehaviour
 	IEnumerator SerializeDB()
 	{
 		mEnableInput = false;
-		WWW www = NetworkManager.MakeWWW(NetRequestID.BackYard_fetchMysqlData, null);
+		WWW www = NetworkManager.MakeWWW(NetRequestID.BackYard_fetchMysqlData, null, 0);
 		mURL = www.url;
 		yield return www;
 		
@@ -308,7 +308,7 @@ public class JsonClassMaker : MonoBehaviour
 		// NetworkManager.ConvertString first, so this depends on the numeric order of
 		// NetRequestID. Inserting or reordering enum members before the third changes which
 		// answers are converted.
-		this.mJsonTxt = (int)mCurReqId >= 3 ? NetworkManager.ConvertString(www.text) : www.text;
+		this.mJsonTxt = (int)mCurReqId >= 3 ? NetworkManager.ConvertString(www.text, false) : www.text;
 		if (mCurReqId == NetRequestID.Index_loginForTest)
 		{
 			JsonData jd = JsonMapper.ToObject(mJsonTxt);

@@ -31,7 +31,7 @@ class Mail : MonoBehaviour
         mailInfo = info;
         // Each mail type sets its own part of the layout; the name, read state and icon set after
         // the branches apply to every type.
-        if (mailInfo.Type == (int)MailType.Friend_Invite)//好友邀请
+        if (mailInfo.Type == (int)MailType.USER_INVITE_MAIL)//好友邀请
         {
             // Only one of the two avatars is shown; the other is shrunk close to zero instead of
             // being deactivated.
@@ -53,7 +53,7 @@ class Mail : MonoBehaviour
             UIEventListener.Get(button1Tf.gameObject).onClick = RefuseInvitationCallback;
             UIEventListener.Get(button2Tf.gameObject).onClick = AcceptInvitationCallback;
         }
-        else if (mailInfo.Type == (int)MailType.Text)//系统文本
+        else if (mailInfo.Type == (int)MailType.USER_MAIL)//系统文本
         {
             levelLabel.text = string.Format("Lv.{0}", info.Level);
             contentSysFontControl.text = mailInfo.Content;//内容
@@ -79,7 +79,7 @@ class Mail : MonoBehaviour
             UIEventListener.Get(button1Tf.gameObject).onClick = ReplyCallback;
             NGUIToolsExt.AddWidgetCollider(gameObject);
         }
-        else if (mailInfo.Type == (int)MailType.Attachment)//附件
+        else if (mailInfo.Type == (int)MailType.SYSTEM_MAIL)//附件
         {
             timeLabel.text = UIUtil.CalTimePast(mailInfo.SendTime);//时间
             UIEventListener.Get(button1Tf.gameObject).onClick = ReceiveRewardCallback;
@@ -94,22 +94,22 @@ class Mail : MonoBehaviour
             //钻石
             if (attachment.giftCash != 0)
             {
-                items.Add(new DropItem(DropType.CRYSTAL, attachment.giftCash));
+                items.Add(new DropItem(DropType.CRYSTAL, attachment.giftCash, 0));
             }
             //活力
             if (attachment.energy != 0)
             {
-                items.Add(new DropItem(DropType.ENERGY, attachment.energy));
+                items.Add(new DropItem(DropType.ENERGY, attachment.energy, 0));
             }
             //黄金
             if (attachment.gold != 0)
             {
-                items.Add(new DropItem(DropType.GOLD, attachment.gold));
+                items.Add(new DropItem(DropType.GOLD, attachment.gold, 0));
             }
             //声望
             if (attachment.reputation != 0)
             {
-                items.Add(new DropItem(DropType.REPUTATION, attachment.reputation));
+                items.Add(new DropItem(DropType.REPUTATION, attachment.reputation, 0));
             }
             //卡片
             if (attachment.cards.Length != 0)
@@ -174,7 +174,7 @@ class Mail : MonoBehaviour
         isNew = info.IsNew;//是否已读
         nameSysFontControl.text = mailInfo.SenderName;//发送者名字
         //头像
-        if (mailInfo.Type != (int)MailType.Attachment)//附件
+        if (mailInfo.Type != (int)MailType.SYSTEM_MAIL)//附件
         {
             // Attachment mails skip the icon lookup because their layout has no sender icon.
             Transform t = transform.FindChild("Icon").FindChild("Sprite1");

@@ -624,7 +624,7 @@ class MailPane2 : UIPane
 
         // Opens the platform mail editor addressed to the sender; the text comes back through
         // OnReplyMail.
-        SeltenorSdk.CallPluginMethod(PluginMethod.GMAIL, new string[] {name});
+        SeltenorSdk.CallPluginMethod(PluginMethod.WriteGameMail, new string[] {name});
 
         isGMailSending = true;
     }

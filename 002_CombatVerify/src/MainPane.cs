@@ -309,7 +309,7 @@ public class MainPane : UIPane {
 			Show();
 
 			//load
-			PlayerController.Instance.ReqUserInfoUpdate();
+			PlayerController.Instance.ReqUserInfoUpdate(null);
 		});//set callback
 
 		UserInfoPane.Instance().SetConfigCallback((GameObject go) => {
@@ -491,12 +491,12 @@ public class MainPane : UIPane {
 	public override void Hide() {
 		// Tells the platform SDK plugin that its feature is not allowed while the main pane is
 		// hidden; PreShow turns it back on.
-		SeltenorSdk.CallPluginMethod(PluginMethod.MethodSetAllow, new string[1] { false.ToString() });
+		SeltenorSdk.CallPluginMethod(PluginMethod.ShowFloatButton, new string[1] { false.ToString() });
 		base.Hide ();
 	}
 
 	protected override void PreShow() {
-		SeltenorSdk.CallPluginMethod(PluginMethod.MethodSetAllow, new string[1] { true.ToString() });
+		SeltenorSdk.CallPluginMethod(PluginMethod.ShowFloatButton, new string[1] { true.ToString() });
 		base.PreShow();
 	}
 

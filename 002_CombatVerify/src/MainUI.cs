@@ -84,7 +84,7 @@ public class MainUI {
 	}
 	
 	public void OnQuit(GameObject go) {
-		SeltenorSdk.CallPluginMethod(PluginMethod.MethodExit);
+		SeltenorSdk.CallPluginMethod(PluginMethod.ExitSDK);
 		Application.Quit();
 	}
 }

@@ -6,7 +6,7 @@ public static class NGUIToolsExt
 	/// Function will compute a bounding volume for the target transform,
 	/// and will set that as the volume of the collider.
 	/// </summary>
-	public static BoxCollider AddWidgetCollider (GameObject go, int depth)
+	public static BoxCollider AddWidgetCollider (GameObject go, int depth = 0)
 	{
 		if (go != null) {
 			Collider co = go.GetComponent<Collider>();
@@ -119,7 +119,7 @@ public static class NGUIToolsExt
 	/// Function will return the size of the target relative to the given transform.
 	/// </summary>
 	/// NGUIMath.CalculateAbsoluteWidgetBounds doesn't account of pivot.
-	public static Vector2 GetRelativeSize(Transform target, Transform transform)
+	public static Vector2 GetRelativeSize(this Transform target, Transform transform)
 	{
 		Bounds bounds = NGUIMath.CalculateAbsoluteWidgetBounds(target);
 		Vector3 ltPt = new Vector3 (bounds.center.x - bounds.size.x / 2f, bounds.center.y + bounds.size.y / 2f);
@@ -147,5 +147,16 @@ public static class NGUIToolsExt
 		// this gives 36. Fractions are rounded to the nearest integer.
 		float ratioOfScreen = (float)pixelDimension / camera.pixelHeight;
 		return Mathf.RoundToInt(ratioOfScreen * GetRelativeScreenRange(camera, transform).w);
+	}
+
+	// Lays the children out at once, so callers can read their positions right after.
+	public static void ForceReposition(this UIGrid grid)
+	{
+		grid.Reposition();
+	}
+
+	public static void ForceReposition(this UITable table)
+	{
+		table.Reposition();
 	}
 }

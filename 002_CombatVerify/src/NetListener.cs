@@ -1,4 +1,3 @@
-using CSProtocol;
 
 /// <summary>
 /// 网络请求的通用回调

@@ -733,7 +733,7 @@ public class NetworkManager : MonoBehaviour
 		case NetRequestID.Index_getKey:
 			Debug.Log(jr.ToString());
 			PlayerController.Instance.GenLoginData((int)args[1], MapJson<string>(parseEnabled, jr));
-			SeltenorSdk.CallPluginMethod(PluginMethod.GetUserInfo, new string[] { regionId });
+			SeltenorSdk.CallPluginMethod(PluginMethod.InitServer, new string[] { regionId });
 			break;
 
 		case NetRequestID.Index_tryGame:
@@ -1041,11 +1041,11 @@ public class NetworkManager : MonoBehaviour
                 {
                     mKlsso = obj.data[4];
                     mUid = int.Parse(obj.data[0]);
-					SeltenorSdk.CallPluginMethod(PluginMethod.GetRegionList, null);
+					SeltenorSdk.CallPluginMethod(PluginMethod.GetServerList, null);
                 }
                 else
                 {
-					SeltenorSdk.CallPluginMethod(PluginMethod.DoKLUserLogin, new string[] { string.Empty, string.Empty });
+					SeltenorSdk.CallPluginMethod(PluginMethod.Login, new string[] { string.Empty, string.Empty });
                 }
                 break;
 

@@ -1,4 +1,3 @@
-using CardGame;
 using UnityEngine;
 
 // 公告Pane

@@ -2127,13 +2127,13 @@ public class PlayerController : SubjectBase, IPlayerDataNetListener
 			Mall_PropItemInfo buyInfo;
 			if (DBManager.Instance().FindPropItemInfo(ret.id, out buyInfo)) {
 				switch (buyInfo.PayType) {
-				case Mall_PropItemInfo.PriceType.Crystal:
+				case PriceType.Crystal:
 					Crystal -= buyInfo.Price * ret.number;
 					break;
-				case Mall_PropItemInfo.PriceType.Gold:
+				case PriceType.Gold:
 					Gold -= buyInfo.Price * ret.number;
 					break;
-				case Mall_PropItemInfo.PriceType.Reputation:
+				case PriceType.Reputation:
 					Reputation -= buyInfo.Price * ret.number;
 					break;
 				}

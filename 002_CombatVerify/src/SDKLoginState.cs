@@ -47,7 +47,7 @@ public class SDKLoginState : GSBase, ILoginStateNetListener
                     }
                     else
                     {
-                        SeltenorSdk.CallPluginMethod(PluginMethod.Login_Show, new string[] {string.Empty, string.Empty});
+                        SeltenorSdk.CallPluginMethod(PluginMethod.Login, new string[] {string.Empty, string.Empty});
                     }                    
                 };
             }
@@ -60,7 +60,7 @@ public class SDKLoginState : GSBase, ILoginStateNetListener
     {
         // Login info is reloaded before SDK init so the SDK starts from the stored state.
         PlayerController.ReloadLoginInfo();
-        SeltenorSdk.CallPluginMethod(PluginMethod.InitSDK, 
+        SeltenorSdk.CallPluginMethod(PluginMethod.InitKLSDK, 
                                new string[]{
                                             SeltenorSdk.location,
                                             SeltenorSdk.productId, 
@@ -75,7 +75,7 @@ public class SDKLoginState : GSBase, ILoginStateNetListener
         // Cleared on entry so the state does not switch out before login completes.
         ReadyToSwitchState = false;
         GUIDebug.Log("SDK_LOGIN");
-        SeltenorSdk.CallPluginMethod(PluginMethod.Login_Show, new string[] { string.Empty, string.Empty });
+        SeltenorSdk.CallPluginMethod(PluginMethod.Login, new string[] { string.Empty, string.Empty });
         NGUITools.SetActive(loginMask, true);
         BackgroundControl.Instance().Show();
         GUIDebug.ShowLoginUtil = true;

@@ -54,7 +54,7 @@ class SelectServerPane : UIPane {
 
         UIEventListener.Get(mEnterCenterBtnTf.gameObject).onClick = delegate(GameObject go) {
 #if (UNITY_IPHONE || UNITY_ANDROID) && (!UNITY_EDITOR)
-            SeltenorSdk.CallPluginMethod(PluginMethod.CallUserCenter, null);
+            SeltenorSdk.CallPluginMethod(PluginMethod.EnterCenter, null);
 #endif
         };
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CsCommon;
 
 /// <summary>
 /// Pane for selling surplus cards: cards appear in groups by level, the selected ones add up to the

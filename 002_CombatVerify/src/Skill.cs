@@ -133,3 +133,15 @@ public enum SKILL_RESULT_TYPE
     EFFECT_ADD_PAS_INGN = 65,
     EFFECT_ADD_ALL_INGN = 66,
 }
+
+public class Skill
+{
+    // Kinds of default skill, compared with DB_Skill.type.
+    public enum TYPE
+    {
+        ATK = 0,
+        DEF = 1,
+        DEBUFF = 2,
+        BUFF = 3,
+    }
+}

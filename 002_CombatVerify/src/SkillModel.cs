@@ -1104,7 +1104,7 @@ public class SkillModel
         if(skillType == 4)//treasure
         {
             attackPower = exParam;
-            attackPower = attackPower*mSkillData.effect_param_ratio/100.0f;
+            attackPower = attackPower*(float)mSkillData.effect_param_ratio/100.0f;
         }else{
             attackPower = CalEffectSource(owner, target, mSkillData.effect_param_x, (float) mSkillData.effect_param_ratio);
             

@@ -12,7 +12,8 @@ public class UILoopPagePanel : MonoBehaviour
     public enum DragType
     {
         Horizontal,
-        Vertical
+        Vertical,
+        Page
     }
     Plane mPlane;
     Vector3 mLastPos;

@@ -756,7 +756,7 @@ public class UnitBuff
         if (csvBuff.effect_power_x > 0)
         {
             power += (int)SkillModel.CalEffectSource(appender, this.Owner, csvBuff.effect_power_x,
-                csvBuff.effect_power_ratio);
+                (float)csvBuff.effect_power_ratio);
         }
 
         power += csvBuff.power_add_point;
@@ -1075,7 +1075,7 @@ public class UnitBuff
         if (csvBuff.effect_hp_x > 0)
         {
             hpChangedVal[0] += (int)SkillModel.CalEffectSource(appender, this.Owner, csvBuff.effect_hp_x,
-                csvBuff.effect_hp_ratio);
+                (float)csvBuff.effect_hp_ratio);
         }
 
         // HP comes from three sources: an effect formula, a flat point value, and a percent of

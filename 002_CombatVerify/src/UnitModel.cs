@@ -529,35 +529,35 @@ public class UnitModel : UsrCardBase
 
         if (extData.morale_each_round != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_MORALE_EACH_ROUND, extData.morale_each_round);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.moraleEachRound, extData.morale_each_round);
         }
         if (extData.morale_from_hurt != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_MORALE_FROM_HURT, extData.morale_from_hurt);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.moraleFromHurt, extData.morale_from_hurt);
         }
         if (extData.phy_resist != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_PHY_RESIST, extData.phy_resist);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.phyResist, extData.phy_resist);
         }
         if (extData.spell_resist != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_SPELL_RESIST, extData.spell_resist);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.spellResist, extData.spell_resist);
         }
         if (extData.crit != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_CRIT, extData.crit);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.crit, extData.crit);
         }
         if (extData.avoidIgnore != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_AVOID_IGNORE, extData.avoidIgnore);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.avoidIngnore, extData.avoidIgnore);
         }
         if (extData.avoid != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_AVOID, extData.avoid);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.avoid, extData.avoid);
         }
         if (extData.critIgnore != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_CRIT_IGNORE, extData.critIgnore);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.critIngnore, extData.critIgnore);
         }
         if (extData.resist_99 != 0)
         {
@@ -581,35 +581,35 @@ public class UnitModel : UsrCardBase
         //取消阵营时，还是有可能出现：调用该函数后属性数值小于0, 需要addval时移除对应的val buff 
         if (extData.morale_each_round != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_MORALE_EACH_ROUND, -extData.morale_each_round);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.moraleEachRound, -extData.morale_each_round);
         }
         if (extData.morale_from_hurt != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_MORALE_FROM_HURT, -extData.morale_from_hurt);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.moraleFromHurt, -extData.morale_from_hurt);
         }
         if (extData.phy_resist != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_PHY_RESIST, -extData.phy_resist);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.phyResist, -extData.phy_resist);
         }
         if (extData.spell_resist != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_SPELL_RESIST, -extData.spell_resist);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.spellResist, -extData.spell_resist);
         }
         if (extData.crit != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_CRIT, -extData.crit);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.crit, -extData.crit);
         }
         if (extData.avoidIgnore != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_AVOID_IGNORE, -extData.avoidIgnore);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.avoidIngnore, -extData.avoidIgnore);
         }
         if (extData.avoid != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_AVOID, -extData.avoid);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.avoid, -extData.avoid);
         }
         if (extData.critIgnore != 0)
         {
-            GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_CRIT_IGNORE, -extData.critIgnore);
+            GetUnitBuff().AddValBuff(BUFF_MEMBERS.critIngnore, -extData.critIgnore);
         }
         if (extData.resist_99 != 0)
         {
@@ -650,35 +650,35 @@ public class UnitModel : UsrCardBase
             }
             if (name.Equals("crit"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_CRIT, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.crit, value);
             }
             if (name.Equals("avoid"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_AVOID, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.avoid, value);
             }
             if (name.Equals("defence"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_DEF_BONUS, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.defence, value);
             }
             if (name.Equals("suck_blood"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_SUCK_BLOOD, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.suckBlood, value);
             }
             if (name.Equals("avoid_die"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_AVOID_DIE, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.avoidDie, value);
             }
             if (name.Equals("alter_award"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_ALTER_AWARD, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.alterAward, value);
             }
             if (name.Equals("morale_from_hurt"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_MORALE_FROM_HURT, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.moraleFromHurt, value);
             }
             if (name.Equals("morale_point_from_hurt"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_MORALE_POINT_FROM_HURT, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.moralePointFromHurt, value);
             }
             if (name.Equals("morale") && mActiveSkill != null)
             {
@@ -704,11 +704,11 @@ public class UnitModel : UsrCardBase
             }
             if (name.Equals("critIgnore"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_CRIT_IGNORE, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.critIngnore, value);
             }
             if (name.Equals("avoidIgnore"))
             {
-                GetUnitBuff().AddValBuff((int)BuffMemberTypeValue.VAL_AVOID_IGNORE, value);
+                GetUnitBuff().AddValBuff(BUFF_MEMBERS.avoidIngnore, value);
             }
         }
     }
@@ -1045,11 +1045,11 @@ public class UnitModel : UsrCardBase
 
         // If a temporary buff offers a larger revive value than the unit's own revive value, the
         // larger one is kept so it is still there after every buff is removed below.
-        int preBuffRevivePoint = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_REVIVE);
-        int maxBuffPoint = UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_REVIVE]);
+        int preBuffRevivePoint = GetUnitBuff().GetValBuff(BUFF_MEMBERS.reviveOneself);
+        int maxBuffPoint = UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.reviveOneself]);
         if (preBuffRevivePoint < maxBuffPoint)
         {
-            GetUnitBuff().SetValBuff((int)BuffMemberTypeValue.VAL_REVIVE, maxBuffPoint);
+            GetUnitBuff().SetValBuff(BUFF_MEMBERS.reviveOneself, maxBuffPoint);
         }
 
         List<NewLog.RemoveBuffLog> cleanLog;
@@ -1088,8 +1088,8 @@ public class UnitModel : UsrCardBase
 
         if (unitBuff.checkIsBeMarked())
         {
-            unitBuff.SetBoolBuff((int)BuffMemberTypeBool.BOOL_MARKED, false);
-            unitBuff.TempBuffProp.boolBuffMembL[(int)BuffMemberTypeBool.BOOL_MARKED] = 0;
+            unitBuff.SetBoolBuff(BOOL_BUFF_MEM.mark, false);
+            unitBuff.TempBuffProp.boolBuffMembL[BOOL_BUFF_MEM.mark] = 0;
             foreach (BuffModel buffunit in unitBuff.Buffs[(int)BuffGroup.ON_BE_SIGNAL])
             {
                 List<NewLog.AttributeChanged> recoveryLog;
@@ -1149,7 +1149,7 @@ public class UnitModel : UsrCardBase
         CombatLogManager.Instance().NewSkillLog(0);
 
         if (Hp == 0 && CheckCanRevive() &&
-            GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_REVIVE) > 0)
+            GetUnitBuff().GetValBuff(BUFF_MEMBERS.reviveOneself) > 0)
         {
             int reviveBuffId = 20185;
             NewLog.NewLogManager.Instance.CreateNewLog(NewLog.LogActionType.SpBuffAffect, NewLog.NewLogManager.Pos2Idx(position, isPlayer), BaseCardId, reviveBuffId);
@@ -1157,7 +1157,7 @@ public class UnitModel : UsrCardBase
                 SKILL_RESULT_TYPE.REVIVE, (int)BattleReportType.CATION_PASSSKILL));
 
             int hpResume;
-            CombatLogManager.Instance().AddSkillTargetInfoes(revive(GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_REVIVE), out hpResume));
+            CombatLogManager.Instance().AddSkillTargetInfoes(revive(GetUnitBuff().GetValBuff(BUFF_MEMBERS.reviveOneself), out hpResume));
             NewLog.NewLogManager.Instance.CurSpecialBuffLog.AttriChanged = new NewLog.AttributeChanged[] { new NewLog.AttributeChanged(0, hpResume) };
 
             CombatVerify.LogManager.Instance.CreateNewLog(CombatVerify.LogType.ReviveLog);
@@ -1187,7 +1187,7 @@ public class UnitModel : UsrCardBase
         Hp = (int)(maxHp * newHpRatio / 100f);
         skillTargetInfos.Add(new SkillTargetInfo(IsPlayer, Position, SKILL_RESULT_TYPE.HP, Hp));
         hpResume = Hp;
-        GetUnitBuff().SetValBuff((int)BuffMemberTypeValue.VAL_REVIVE, 0);
+        GetUnitBuff().SetValBuff(BUFF_MEMBERS.reviveOneself, 0);
         Dead = false;
         return skillTargetInfos;
     }
@@ -1239,9 +1239,9 @@ public class UnitModel : UsrCardBase
         logInfo = new LogInfo();
 
         List<SkillTargetInfo> skillTargetInfos = new List<SkillTargetInfo>();
-        // While BOOL_ACCEPT_DAMAGE is set the unit takes no damage at all: nothing is logged, no
+        // While invincible is set the unit takes no damage at all: nothing is logged, no
         // shield is spent and hpLossInfo reports zero for both sides.
-        if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_ACCEPT_DAMAGE))
+        if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.invincible))
         {
             hpLossInfo = new HPLossInfo(0, 0);
             return skillTargetInfos;
@@ -1258,59 +1258,59 @@ public class UnitModel : UsrCardBase
         int lossBaseBounce = 0;
         if (withBounce)
         {
-            lossBaseBounce = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_DAMAGE_BOUNCE) +
-                                UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_DAMAGE_BOUNCE]);
-            lossBaseBounce = AttributeDef.checkLimit((int)BuffMemberTypeValue.VAL_DAMAGE_BOUNCE, lossBaseBounce);
+            lossBaseBounce = GetUnitBuff().GetValBuff(BUFF_MEMBERS.bounceVal) +
+                                UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.bounceVal]);
+            lossBaseBounce = AttributeDef.checkLimit(BUFF_MEMBERS.bounceVal, lossBaseBounce);
         }
 
-        // The CHAR_MAGIC_HP value buff acts as a shield and soaks damage before defence and resist
+        // Value buff 15 acts as a shield and soaks damage before defence and resist
         // apply. With shield 30 and a physical hit of 50, the shield drops to 0 and 20 goes on to
         // the next steps.
-        int shield = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.CHAR_MAGIC_HP);
+        int shield = GetUnitBuff().GetValBuff(BUFF_MEMBERS.shield);
         int shieldLost = 0;
         if (shield > 0)
         {
             switch (skillAttackType)
             {
-                case Global.PHISICS_ATTACK:
-                    // With BOOL_SHIELD_NO_DEFENSE set, physical damage is cancelled entirely, so
+                case SkillModel.ATTACK_TYPE_PHYSICAL:
+                    // With noPhyhurt set, physical damage is cancelled entirely, so
                     // the shield is not spent.
-                    if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_DEFENSE))
+                    if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noPhyhurt))
                     {
                         attackVal = shieldLost = 0;
                     }
                     else if (attackVal >= shield)
                     {
                         attackVal -= shield;
-                        GetUnitBuff().SetValBuff((int)AttributeEnum.CHAR_MAGIC_HP, 0);
+                        GetUnitBuff().SetValBuff(BUFF_MEMBERS.shield, 0);
                         shieldLost = shield;
                     }
                     else
                     {
-                        GetUnitBuff().AddValBuff((int)AttributeEnum.CHAR_MAGIC_HP, -(int)attackVal);
+                        GetUnitBuff().AddValBuff(BUFF_MEMBERS.shield, -(int)attackVal);
                         shieldLost = (int)attackVal;
                         attackVal = 0;
                     }
                     break;
-                case Global.SPELL_ATTACK:
-                    if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_SPELL))
+                case SkillModel.ATTACK_TYPE_MAGIC:
+                    if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noSpellHurt))
                     {
                         attackVal = shieldLost = 0;
                     }
                     else if (attackVal >= shield)
                     {
                         attackVal -= shield;
-                        GetUnitBuff().SetValBuff((int)AttributeEnum.CHAR_MAGIC_HP, 0);
+                        GetUnitBuff().SetValBuff(BUFF_MEMBERS.shield, 0);
                         shieldLost = shield;
                     }
                     else
                     {
-                        GetUnitBuff().AddValBuff((int)AttributeEnum.CHAR_MAGIC_HP, -(int)attackVal);
+                        GetUnitBuff().AddValBuff(BUFF_MEMBERS.shield, -(int)attackVal);
                         shieldLost = (int)attackVal;
                         attackVal = 0;
                     }
                     break;
-                case Global.MIX_ATTACK:
+                case SkillModel.ATTACK_TYPE_MIX:
                     {
                         int attackPhy = 0;
                         int attackSpell = 0;
@@ -1318,20 +1318,20 @@ public class UnitModel : UsrCardBase
                         // loses one point. For example, 51 becomes 25 physical plus 25 spell. Each
                         // half is then checked against the shield on its own.
                         attackPhy = attackSpell = (int)(attackVal / 2);
-                        if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_DEFENSE))
+                        if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noPhyhurt))
                         {
                             attackPhy = 0;
                         }
                         else if (attackPhy >= shield)
                         {
                             attackPhy -= shield;
-                            GetUnitBuff().SetValBuff((int)AttributeEnum.CHAR_MAGIC_HP, 0);
+                            GetUnitBuff().SetValBuff(BUFF_MEMBERS.shield, 0);
                             shieldLost += shield;
                             shield = 0;
                         }
                         else
                         {
-                            GetUnitBuff().AddValBuff((int)AttributeEnum.CHAR_MAGIC_HP, -attackPhy);
+                            GetUnitBuff().AddValBuff(BUFF_MEMBERS.shield, -attackPhy);
                             shieldLost += attackPhy;
                             attackPhy = 0;
                             // attackPhy has already been set to zero at this point, so shield
@@ -1339,20 +1339,20 @@ public class UnitModel : UsrCardBase
                             shield -= attackPhy;
                         }
 
-                        if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_SPELL))
+                        if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noSpellHurt))
                         {
                             attackSpell = 0;
                         }
                         else if (attackSpell >= shield)
                         {
                             attackSpell -= shield;
-                            GetUnitBuff().SetValBuff((int)AttributeEnum.CHAR_MAGIC_HP, 0);
+                            GetUnitBuff().SetValBuff(BUFF_MEMBERS.shield, 0);
                             shieldLost += shield;
                             shield = 0;
                         }
                         else
                         {
-                            GetUnitBuff().AddValBuff((int)AttributeEnum.CHAR_MAGIC_HP, -attackSpell);
+                            GetUnitBuff().AddValBuff(BUFF_MEMBERS.shield, -attackSpell);
                             shieldLost += attackSpell;
                             attackSpell = 0;
                             // For the same reason, shield is not reduced here; attackSpell was
@@ -1376,8 +1376,8 @@ public class UnitModel : UsrCardBase
         // below, and anything not above zero skips the remaining steps.
         if (attackVal > 0)
         {
-            attribute = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_DEF_BONUS) +
-                               UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_DEF_BONUS]);
+            attribute = GetUnitBuff().GetValBuff(BUFF_MEMBERS.defence) +
+                               UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.defence]);
             attackVal -= attribute;
         }
 
@@ -1385,65 +1385,65 @@ public class UnitModel : UsrCardBase
         {
             switch (skillAttackType)
             {
-                case Global.PHISICS_ATTACK:
-                    if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_DEFENSE))
+                case SkillModel.ATTACK_TYPE_PHYSICAL:
+                    if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noPhyhurt))
                     {
                         attackVal = 0;
                     }
                     else
                     {
-                        attribute = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_PHY_RESIST) +
-                                       UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_PHY_RESIST]) - defenceIngnore.phyResist;
-                        attribute = AttributeDef.checkLimit((int)BuffMemberTypeValue.VAL_PHY_RESIST, attribute);
+                        attribute = GetUnitBuff().GetValBuff(BUFF_MEMBERS.phyResist) +
+                                       UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.phyResist]) - defenceIngnore.phyResist;
+                        attribute = AttributeDef.checkLimit(BUFF_MEMBERS.phyResist, attribute);
                         // A resist value is a percentage. With resist 25 and 80 damage, 0.75 * 80
                         // gives 60, truncated toward zero.
                         attackVal = (int)((1 - attribute / 100f) * attackVal);
                     }
                     logInfo.damagePhysics = (int)attackVal;
                     break;
-                case Global.SPELL_ATTACK:
-                    if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_SPELL))
+                case SkillModel.ATTACK_TYPE_MAGIC:
+                    if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noSpellHurt))
                     {
                         attackVal = 0;
                     }
                     else
                     {
-                        attribute = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_SPELL_RESIST) +
-                                UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_SPELL_RESIST]) - defenceIngnore.spellResist;
-                        attribute = AttributeDef.checkLimit((int)BuffMemberTypeValue.VAL_SPELL_RESIST, attribute);
+                        attribute = GetUnitBuff().GetValBuff(BUFF_MEMBERS.spellResist) +
+                                UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.spellResist]) - defenceIngnore.spellResist;
+                        attribute = AttributeDef.checkLimit(BUFF_MEMBERS.spellResist, attribute);
                         attackVal = (int)((1 - attribute / 100f) * attackVal);
                     }
                     logInfo.DamageMagic = (int)attackVal;
                     break;
-                case Global.MIX_ATTACK:
+                case SkillModel.ATTACK_TYPE_MIX:
                     {
                         int attackPhy = 0;
                         int attackSpell = 0;
 
-                        if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_DEFENSE))
+                        if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noPhyhurt))
                         {
                             attackPhy = 0;
                         }
                         else
                         {
-                            attribute = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_PHY_RESIST) +
-                                     UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_PHY_RESIST]) - defenceIngnore.phyResist;
-                            attribute = AttributeDef.checkLimit((int)BuffMemberTypeValue.VAL_PHY_RESIST, attribute);
+                            attribute = GetUnitBuff().GetValBuff(BUFF_MEMBERS.phyResist) +
+                                     UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.phyResist]) - defenceIngnore.phyResist;
+                            attribute = AttributeDef.checkLimit(BUFF_MEMBERS.phyResist, attribute);
                             // Unlike the shield step, halving happens after the resist is applied
                             // here. Each half is reduced only by its own resist, and the value is
                             // truncated.
                             attackPhy = (int)((1 - attribute / 100f) * attackVal / 2);
                         }
                         logInfo.damagePhysics = attackPhy;
-                        if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_SPELL))
+                        if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noSpellHurt))
                         {
                             attackSpell = 0;
                         }
                         else
                         {
-                            attribute = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_SPELL_RESIST) +
-                                    UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_SPELL_RESIST]) - defenceIngnore.spellResist;
-                            attribute = AttributeDef.checkLimit((int)BuffMemberTypeValue.VAL_SPELL_RESIST, attribute);
+                            attribute = GetUnitBuff().GetValBuff(BUFF_MEMBERS.spellResist) +
+                                    UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.spellResist]) - defenceIngnore.spellResist;
+                            attribute = AttributeDef.checkLimit(BUFF_MEMBERS.spellResist, attribute);
                             attackSpell = (int)((1 - attribute / 100f) * attackVal / 2);
                         }
                         logInfo.DamageMagic = attackSpell;
@@ -1482,7 +1482,7 @@ public class UnitModel : UsrCardBase
         }
 
         List<SkillTargetInfo> skillTargetInfos = new List<SkillTargetInfo>();
-        if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_ACCEPT_DAMAGE))
+        if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.invincible))
         {
             hpLossInfo = new HPLossInfo(0, 0);
             return skillTargetInfos;
@@ -1496,8 +1496,8 @@ public class UnitModel : UsrCardBase
             // to match.
             if (hpLost >= nowHp)
             {
-                int avoidDieChance = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_AVOID_DIE) +
-                                            UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_AVOID_DIE]);
+                int avoidDieChance = GetUnitBuff().GetValBuff(BUFF_MEMBERS.avoidDie) +
+                                            UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.avoidDie]);
                 if (avoidDieChance > 0 && avoidDieChance > RandomMaker.SkillRand.Next(100))
                 {
                     hpLost = nowHp - 1;
@@ -1543,11 +1543,11 @@ public class UnitModel : UsrCardBase
     public List<SkillTargetInfo> LossLifeWithoutDefence(float attackVal, out HPLossInfo hpLossInfo)
     {
         List<SkillTargetInfo> skillTargetInfos = new List<SkillTargetInfo>();
-        if (!GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_SHIELD_NO_SPELL))
+        if (!GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noSpellHurt))
         {
-            int attribute = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_SPELL_RESIST) +
-                                       UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_SPELL_RESIST]);
-            attribute = AttributeDef.checkLimit((int)BuffMemberTypeValue.VAL_SPELL_RESIST, attribute);
+            int attribute = GetUnitBuff().GetValBuff(BUFF_MEMBERS.spellResist) +
+                                       UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.spellResist]);
+            attribute = AttributeDef.checkLimit(BUFF_MEMBERS.spellResist, attribute);
             attackVal = (1 - attribute / 100f) * attackVal;
         }
 
@@ -1581,10 +1581,10 @@ public class UnitModel : UsrCardBase
     {
         // Passive skills skip every status check, so control effects, death or leaving never block
         // them.
-        if ((int)SkillTypeEnum.PassiveSkillType == skillType) return true;
+        if ((int)SKILL_TYPE.PASSIVE == skillType) return true;
 
         //防卡牌不能施放任何类型技能
-        if (dead || Leave || unitBuff.CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_CANT_CAST_SKILL) ||
+        if (dead || Leave || unitBuff.CheckBoolBuffMem(BOOL_BUFF_MEM.blind) ||
             Confused || unitBuff.CheckBoolBuffMem((int)AdditionalTypeEnum.IS_SPORE))
         {
             return false;
@@ -1703,7 +1703,7 @@ public class UnitModel : UsrCardBase
 
                 // A card-type active skill is not cast here. It resets its cooldown, raises
                 // MaxMorale, and returns 1, so the caller handles the morale skill.
-                if (mActiveSkill.SkillType == (int)SkillTypeEnum.CardSkillType)
+                if (mActiveSkill.SkillType == (int)SKILL_TYPE.CARD)
                 {
                     mActiveSkill.ResetCD();
                     // The morale increase falls back to 50 when there is no extra-attribute row,
@@ -1790,8 +1790,8 @@ public class UnitModel : UsrCardBase
         int addMorale;
         foreach (KeyValuePair<int, SkillModel> skillMap in skills[(int)SKILL_TYPE.ACTIVE])
         {
-            addMorale = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_MORALE_EACH_ROUND) +
-                UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_MORALE_EACH_ROUND]);
+            addMorale = GetUnitBuff().GetValBuff(BUFF_MEMBERS.moraleEachRound) +
+                UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.moraleEachRound]);
             skillMap.Value.addMorale(addMorale, 1);
             NewLog.NewLogManager.Instance.addMoraleLog(NewLog.NewLogManager.Pos2Idx(this.position, this.isPlayer), this.BaseCardId, addMorale);
         }
@@ -1799,8 +1799,8 @@ public class UnitModel : UsrCardBase
         //卡牌士气技能
         foreach (KeyValuePair<int, SkillModel> skillMap in skills[(int)SKILL_TYPE.CARD])
         {
-            addMorale = GetUnitBuff().GetValBuff((int)BuffMemberTypeValue.VAL_MORALE_EACH_ROUND) +
-                UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[(int)BuffMemberTypeValue.VAL_MORALE_EACH_ROUND]);
+            addMorale = GetUnitBuff().GetValBuff(BUFF_MEMBERS.moraleEachRound) +
+                UnitBuff.getMaxPropAddByBuff(GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.moraleEachRound]);
             skillMap.Value.addMorale(addMorale, 1);
             NewLog.NewLogManager.Instance.addMoraleLog(NewLog.NewLogManager.Pos2Idx(this.position, this.isPlayer), this.BaseCardId, addMorale);
         }
@@ -1813,7 +1813,7 @@ public class UnitModel : UsrCardBase
             return;
         }
 
-        if (GetUnitBuff().CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_CHARS_CANT_TRIGGER_PAS_SKILL))
+        if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.leave))
         {
             return;
         }
@@ -1856,7 +1856,7 @@ public class UnitModel : UsrCardBase
     #region check status
     public bool checkCharCanBeAttack()
     {
-        if (!Dead && !Leave && !unitBuff.CheckBoolBuffMem((int)BuffMemberTypeBool.BOOL_IS_INVINCIBLE) && Hp > 0)
+        if (!Dead && !Leave && !unitBuff.CheckBoolBuffMem(BOOL_BUFF_MEM.invincible) && Hp > 0)
         {
             return true;
         }
@@ -2002,16 +2002,16 @@ public class UnitModel : UsrCardBase
         if (!Dead)//!IsDead current combat log should end only if target be killed
         {
             //被主动技攻击
-            if ((int)SkillTypeEnum.ActiveSkillType == attackSkillType)
+            if ((int)SKILL_TYPE.ACTIVE == attackSkillType)
             {
                 shouldUsePasSkill("ATTACK_BY_ACTIVE_SKILL", attackSkillType);
             }
-            else if ((int)SkillTypeEnum.DefaultSkilType == attackSkillType)
+            else if ((int)SKILL_TYPE.DEFAULT == attackSkillType)
             {
                 shouldUsePasSkill("ATTACK_BY_DEF_SKILL", attackSkillType);
             }
 
-            if ((int)SkillTypeEnum.PassiveSkillType != attackSkillType)
+            if ((int)SKILL_TYPE.PASSIVE != attackSkillType)
             {
                 switch (attackerCardType)
                 {

@@ -133,7 +133,7 @@ namespace NewLog
             if(Application.platform == RuntimePlatform.WindowsEditor 
                 || Application.platform == RuntimePlatform.WindowsPlayer)
             {
-                if(phase == LogPhaseName.UnitsInit)
+                if(phase == LogPhaseName.PreBattle)
                 {
                     StreamWriter log = new StreamWriter(LogFileName, false, Encoding.UTF8);
                     log.Write(string.Empty);

@@ -1,0 +1,222 @@
+// Stand-in for NGUI 2's input side (UICamera, UIEventListener, buttons, UICheckbox, UIInput, UISlider, UIScrollBar); the host's touches come in through UICamera.Simulate*.
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+	public enum ClickNotification { None, Always, BasedOnDelta }
+
+	public class MouseOrTouch
+	{
+		public Vector2 pos;
+		public Vector2 delta;
+		public Vector2 totalDelta;
+		public GameObject current;
+		public GameObject pressed;
+		public ClickNotification clickNotification = ClickNotification.Always;
+	}
+
+	public static UICamera current;
+	public static Camera currentCamera;
+	public static MouseOrTouch currentTouch;
+	public static int currentTouchID = -1;
+	public static RaycastHit lastHit;
+	public static Vector2 lastTouchPosition;
+	public static GameObject fallThrough;
+	public static GameObject hoveredObject;
+	public static GameObject selectedObject;
+
+	void Awake()
+	{
+		if (current == null) current = this;
+	}
+
+	static void Touch(GameObject go)
+	{
+		if (current != null) currentCamera = current.GetComponent<Camera>();
+		currentTouchID = -1;
+		currentTouch = new MouseOrTouch();
+		currentTouch.current = go;
+		if (currentCamera != null) currentTouch.pos = currentCamera.WorldToScreenPoint(go.transform.position);
+		lastTouchPosition = currentTouch.pos;
+		lastHit.point = go.transform.position;
+		hoveredObject = go;
+	}
+
+	static void Notify(GameObject go, string msg, object arg)
+	{
+		if (go == null) go = fallThrough;
+		if (go != null) go.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+	}
+
+	// Release on the pressed object clicks it unless the handlers asked otherwise, as NGUI does.
+	public static void SimulatePress(GameObject go, bool pressed)
+	{
+		if (pressed || currentTouch == null || currentTouch.current != go) Touch(go);
+		if (pressed)
+		{
+			currentTouch.pressed = go;
+			selectedObject = go;
+		}
+		Notify(go, "OnPress", pressed);
+		if (pressed || currentTouch.pressed != go) return;
+		currentTouch.pressed = null;
+		ClickNotification n = currentTouch.clickNotification;
+		if (n == ClickNotification.Always || (n == ClickNotification.BasedOnDelta && currentTouch.totalDelta.magnitude < 40f)) Notify(go, "OnClick", null);
+	}
+
+	public static void SimulateClick(GameObject go)
+	{
+		SimulatePress(go, true);
+		SimulatePress(go, false);
+	}
+
+	public static void SimulateDrag(GameObject go, Vector2 delta)
+	{
+		if (currentTouch == null || currentTouch.current != go) Touch(go);
+		currentTouch.delta = delta;
+		currentTouch.totalDelta += delta;
+		currentTouch.pos += delta;
+		lastTouchPosition = currentTouch.pos;
+		Notify(go, "OnDrag", delta);
+	}
+}
+
+public class UIEventListener : MonoBehaviour
+{
+	public delegate void VoidDelegate(GameObject go);
+	public delegate void BoolDelegate(GameObject go, bool state);
+	public delegate void VectorDelegate(GameObject go, Vector2 delta);
+
+	public object parameter;
+	public VoidDelegate onClick;
+	public BoolDelegate onPress;
+	public VectorDelegate onDrag;
+
+	void OnClick() { if (onClick != null) onClick(gameObject); }
+	void OnPress(bool isPressed) { if (onPress != null) onPress(gameObject, isPressed); }
+	void OnDrag(Vector2 delta) { if (onDrag != null) onDrag(gameObject, delta); }
+
+	public static UIEventListener Get(GameObject go)
+	{
+		UIEventListener listener = go.GetComponent<UIEventListener>();
+		if (listener == null) listener = go.AddComponent<UIEventListener>();
+		return listener;
+	}
+}
+
+public class UIButtonColor : MonoBehaviour
+{
+	public GameObject tweenTarget;
+	public Color hover = new Color(0.6f, 1f, 0.2f, 1f);
+	public Color pressed = Color.grey;
+	public float duration = 0.2f;
+}
+
+public class UIButton : UIButtonColor
+{
+	public Color disabledColor = Color.grey;
+}
+
+public class UIButtonScale : MonoBehaviour
+{
+	public Transform tweenTarget;
+	public Vector3 hover = new Vector3(1.1f, 1.1f, 1.1f);
+	public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
+	public float duration = 0.2f;
+}
+
+public class UIButtonOffset : MonoBehaviour
+{
+	public Transform tweenTarget;
+	public Vector3 hover = Vector3.zero;
+	public Vector3 pressed = new Vector3(2f, -2f);
+	public float duration = 0.2f;
+}
+
+public class UICheckbox : MonoBehaviour
+{
+	public delegate void OnStateChange(bool state);
+
+	public UISprite checkSprite;
+	public bool startsChecked = true;
+	public Transform radioButtonRoot;
+	public bool optionCanBeNone;
+	public OnStateChange onStateChange;
+	bool mChecked = true;
+	bool mStarted;
+
+	public bool isChecked
+	{
+		get { return mStarted ? mChecked : startsChecked; }
+		set { if (mStarted) Set(value); else startsChecked = value; }
+	}
+
+	void Start()
+	{
+		mStarted = true;
+		mChecked = !startsChecked;
+		Set(startsChecked);
+	}
+
+	void OnClick()
+	{
+		if (enabled) isChecked = !isChecked;
+	}
+
+	void Set(bool state)
+	{
+		if (!state && radioButtonRoot != null && !optionCanBeNone) return;
+		if (mChecked == state) return;
+		if (state && radioButtonRoot != null)
+		{
+			foreach (UICheckbox cb in radioButtonRoot.GetComponentsInChildren<UICheckbox>())
+			{
+				if (cb != this && cb.radioButtonRoot == radioButtonRoot) cb.Set(false);
+			}
+		}
+		mChecked = state;
+		if (checkSprite != null) checkSprite.alpha = state ? 1f : 0f;
+		if (onStateChange != null) onStateChange(state);
+	}
+}
+
+public class UIInput : MonoBehaviour
+{
+	public UILabel label;
+
+	public string text
+	{
+		get { return label != null ? label.text : ""; }
+		set { if (label != null) label.text = value; }
+	}
+}
+
+public class UISlider : IgnoreTimeScale
+{
+	public delegate void OnValueChange(float val);
+
+	public Transform foreground;
+	public Transform thumb;
+	public OnValueChange onValueChange;
+	float mValue = 1f;
+
+	public float sliderValue
+	{
+		get { return mValue; }
+		set
+		{
+			float v = Mathf.Clamp01(value);
+			if (v == mValue) return;
+			mValue = v;
+			if (onValueChange != null) onValueChange(v);
+		}
+	}
+
+	public void ForceUpdate() { }
+}
+
+public class UIScrollBar : MonoBehaviour
+{
+	public float scrollValue;
+	public float barSize = 1f;
+}

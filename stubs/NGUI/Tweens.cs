@@ -1,0 +1,374 @@
+// Stand-in for NGUI 2's tweens (IgnoreTimeScale, UITweener, TweenPosition/Scale/Alpha/Rotation/Color, SpringPosition, SpringPanel), run by Update in game time.
+using UnityEngine;
+
+public class IgnoreTimeScale : MonoBehaviour
+{
+	float mLast;
+
+	protected virtual void OnEnable()
+	{
+		mLast = Time.realtimeSinceStartup;
+	}
+
+	protected float UpdateRealTimeDelta()
+	{
+		float now = Time.realtimeSinceStartup;
+		float d = Mathf.Max(0f, now - mLast);
+		mLast = now;
+		return d;
+	}
+}
+
+public abstract class UITweener : IgnoreTimeScale
+{
+	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
+	public enum Style { Once, Loop, PingPong }
+	public delegate void OnFinished(UITweener tween);
+
+	public Method method = Method.Linear;
+	public Style style = Style.Once;
+	public bool ignoreTimeScale = true;
+	public float delay;
+	public float duration = 1f;
+	public bool steeperCurves;
+	public int tweenGroup;
+	public OnFinished onFinished;
+
+	bool mStarted;
+	float mWait;
+	float mFactor;
+	float mDir = 1f;
+
+	public float tweenFactor { get { return mFactor; } }
+
+	void Update()
+	{
+		float d = ignoreTimeScale ? UpdateRealTimeDelta() : Time.deltaTime;
+		if (!mStarted)
+		{
+			mStarted = true;
+			mWait = delay;
+		}
+		if (mWait > 0f)
+		{
+			mWait -= d;
+			return;
+		}
+		mFactor += (duration > 0f ? d / duration : 1f) * mDir;
+		if (style == Style.Loop)
+		{
+			mFactor -= Mathf.Floor(mFactor);
+		}
+		else if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
+		{
+			mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
+			mDir = -mDir;
+		}
+		if (style == Style.Once && (mDir > 0f ? mFactor >= 1f : mFactor <= 0f))
+		{
+			mFactor = Mathf.Clamp01(mFactor);
+			Sample(mFactor, true);
+			enabled = false;
+			if (onFinished != null) onFinished(this);
+		}
+		else
+		{
+			Sample(mFactor, false);
+		}
+	}
+
+	static float BounceOut(float v)
+	{
+		if (v < 1f / 2.75f) return 7.5625f * v * v;
+		if (v < 2f / 2.75f) { v -= 1.5f / 2.75f; return 7.5625f * v * v + 0.75f; }
+		if (v < 2.5f / 2.75f) { v -= 2.25f / 2.75f; return 7.5625f * v * v + 0.9375f; }
+		v -= 2.625f / 2.75f;
+		return 7.5625f * v * v + 0.984375f;
+	}
+
+	public void Sample(float factor, bool isFinished)
+	{
+		float v = Mathf.Clamp01(factor);
+		switch (method)
+		{
+			case Method.EaseIn:
+				v = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - v));
+				if (steeperCurves) v *= v;
+				break;
+			case Method.EaseOut:
+				v = Mathf.Sin(0.5f * Mathf.PI * v);
+				if (steeperCurves) v = 1f - (1f - v) * (1f - v);
+				break;
+			case Method.EaseInOut:
+				v = v - Mathf.Sin(2f * Mathf.PI * v) / (2f * Mathf.PI);
+				break;
+			case Method.BounceIn:
+				v = 1f - BounceOut(1f - v);
+				break;
+			case Method.BounceOut:
+				v = BounceOut(v);
+				break;
+		}
+		OnUpdate(v, isFinished);
+	}
+
+	protected abstract void OnUpdate(float factor, bool isFinished);
+
+	public void Play(bool forward)
+	{
+		mDir = forward ? 1f : -1f;
+		enabled = true;
+	}
+
+	public void Toggle()
+	{
+		Play(mFactor <= 0f);
+	}
+
+	public void Reset()
+	{
+		mStarted = false;
+		mFactor = mDir < 0f ? 1f : 0f;
+		Sample(mFactor, false);
+	}
+
+	static public T Begin<T>(GameObject go, float duration) where T : UITweener
+	{
+		T comp = go.GetComponent<T>();
+		if (comp == null) comp = go.AddComponent<T>();
+		comp.mStarted = false;
+		comp.mFactor = 0f;
+		comp.mDir = 1f;
+		comp.duration = duration;
+		comp.style = Style.Once;
+		comp.onFinished = null;
+		comp.enabled = true;
+		return comp;
+	}
+}
+
+public class TweenPosition : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+	Transform mTrans;
+
+	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
+	public Vector3 position { get { return cachedTransform.localPosition; } set { cachedTransform.localPosition = value; } }
+
+	protected override void OnUpdate(float factor, bool isFinished) { position = from * (1f - factor) + to * factor; }
+
+	static public TweenPosition Begin(GameObject go, float duration, Vector3 pos)
+	{
+		TweenPosition comp = UITweener.Begin<TweenPosition>(go, duration);
+		comp.from = comp.position;
+		comp.to = pos;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}
+
+public class TweenScale : UITweener
+{
+	public Vector3 from = Vector3.one;
+	public Vector3 to = Vector3.one;
+
+	public Vector3 scale { get { return transform.localScale; } set { transform.localScale = value; } }
+
+	protected override void OnUpdate(float factor, bool isFinished) { scale = from * (1f - factor) + to * factor; }
+
+	static public TweenScale Begin(GameObject go, float duration, Vector3 scale)
+	{
+		TweenScale comp = UITweener.Begin<TweenScale>(go, duration);
+		comp.from = comp.scale;
+		comp.to = scale;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}
+
+public class TweenRotation : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+
+	public Quaternion rotation { get { return transform.localRotation; } set { transform.localRotation = value; } }
+
+	protected override void OnUpdate(float factor, bool isFinished) { rotation = Quaternion.Slerp(Quaternion.Euler(from), Quaternion.Euler(to), factor); }
+
+	static public TweenRotation Begin(GameObject go, float duration, Quaternion rot)
+	{
+		TweenRotation comp = UITweener.Begin<TweenRotation>(go, duration);
+		comp.from = comp.rotation.eulerAngles;
+		comp.to = rot.eulerAngles;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}
+
+public class TweenAlpha : UITweener
+{
+	public float from = 1f;
+	public float to = 1f;
+
+	public float alpha
+	{
+		get
+		{
+			UIWidget w = GetComponent<UIWidget>();
+			if (w != null) return w.alpha;
+			UIPanel p = GetComponent<UIPanel>();
+			return p != null ? p.alpha : 1f;
+		}
+		set
+		{
+			UIWidget w = GetComponent<UIWidget>();
+			if (w != null) w.alpha = value;
+			else
+			{
+				UIPanel p = GetComponent<UIPanel>();
+				if (p != null) p.alpha = value;
+			}
+		}
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished) { alpha = Mathf.Lerp(from, to, factor); }
+
+	static public TweenAlpha Begin(GameObject go, float duration, float alpha)
+	{
+		TweenAlpha comp = UITweener.Begin<TweenAlpha>(go, duration);
+		comp.from = comp.alpha;
+		comp.to = alpha;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}
+
+public class TweenColor : UITweener
+{
+	public Color from = Color.white;
+	public Color to = Color.white;
+
+	public Color color
+	{
+		get { UIWidget w = GetComponent<UIWidget>(); return w != null ? w.color : Color.white; }
+		set { UIWidget w = GetComponent<UIWidget>(); if (w != null) w.color = value; }
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished) { color = Color.Lerp(from, to, factor); }
+
+	static public TweenColor Begin(GameObject go, float duration, Color color)
+	{
+		TweenColor comp = UITweener.Begin<TweenColor>(go, duration);
+		comp.from = comp.color;
+		comp.to = color;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}
+
+public class SpringPosition : IgnoreTimeScale
+{
+	public delegate void OnFinished();
+
+	public Vector3 target = Vector3.zero;
+	public float strength = 10f;
+	public bool ignoreTimeScale;
+	public OnFinished onFinished;
+	float mThreshold;
+
+	void Update()
+	{
+		float d = ignoreTimeScale ? UpdateRealTimeDelta() : Time.deltaTime;
+		Transform t = transform;
+		Vector3 pos = t.localPosition;
+		if (mThreshold == 0f) mThreshold = Mathf.Max((target - pos).magnitude * 0.001f, 0.0001f);
+		pos = Vector3.Lerp(pos, target, 1f - Mathf.Exp(-strength * d));
+		if ((target - pos).magnitude <= mThreshold)
+		{
+			pos = target;
+			enabled = false;
+		}
+		t.localPosition = pos;
+		if (!enabled && onFinished != null) onFinished();
+	}
+
+	static public SpringPosition Begin(GameObject go, Vector3 pos, float strength)
+	{
+		SpringPosition sp = go.GetComponent<SpringPosition>();
+		if (sp == null) sp = go.AddComponent<SpringPosition>();
+		sp.target = pos;
+		sp.strength = strength;
+		sp.onFinished = null;
+		sp.mThreshold = 0f;
+		sp.enabled = true;
+		return sp;
+	}
+}
+
+// Moves a panel like SpringPosition and shifts its clip range back so the visible window stays put.
+public class SpringPanel : IgnoreTimeScale
+{
+	public delegate void OnFinished();
+
+	public Vector3 target = Vector3.zero;
+	public float strength = 10f;
+	public OnFinished onFinished;
+	float mThreshold;
+
+	void Update()
+	{
+		float d = UpdateRealTimeDelta();
+		Transform t = transform;
+		Vector3 before = t.localPosition;
+		if (mThreshold == 0f) mThreshold = Mathf.Max((target - before).magnitude * 0.001f, 0.0001f);
+		Vector3 after = Vector3.Lerp(before, target, 1f - Mathf.Exp(-strength * d));
+		if ((target - after).magnitude <= mThreshold)
+		{
+			after = target;
+			enabled = false;
+		}
+		t.localPosition = after;
+		UIPanel panel = GetComponent<UIPanel>();
+		if (panel != null)
+		{
+			Vector4 cr = panel.clipRange;
+			cr.x -= after.x - before.x;
+			cr.y -= after.y - before.y;
+			panel.clipRange = cr;
+		}
+		if (!enabled && onFinished != null) onFinished();
+	}
+
+	static public SpringPanel Begin(GameObject go, Vector3 pos, float strength)
+	{
+		SpringPanel sp = go.GetComponent<SpringPanel>();
+		if (sp == null) sp = go.AddComponent<SpringPanel>();
+		sp.target = pos;
+		sp.strength = strength;
+		sp.onFinished = null;
+		sp.mThreshold = 0f;
+		sp.enabled = true;
+		return sp;
+	}
+}

@@ -1,0 +1,165 @@
+// Stand-in for the Unity player (the host program): builds a scene's root objects from a layout, starts the
+// game server stand-in, runs frames, and takes typed commands as the player's touches and eyes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using UnityEngine;
+
+public class PlayerHost
+{
+	public static readonly string[] Scenes = { "game", "simulator", "tools" };
+
+	public GameServer Server;
+	public string ServerUrl;
+	public readonly StringBuilder Output = new StringBuilder();
+
+	// scene: game, simulator or tools; serverUrl: another server than the stand-in; persistentPath: PlayerPrefs, bat.sv, logs
+	public PlayerHost(string scene, string persistentPath, string serverUrl = null)
+	{
+		string root = FindRoot();
+		Directory.CreateDirectory(persistentPath);
+		EngineHost.Init(Path.Combine(root, "Assets"), persistentPath);
+		if (scene == "tools")
+			EngineHost.Platform = RuntimePlatform.WindowsEditor;
+		if (serverUrl == null) {
+			Server = new GameServer(Path.Combine(root, "stubs", "GameServer", "data"));
+			Server.Start();
+			serverUrl = Server.Url;
+		}
+		ServerUrl = serverUrl.TrimEnd('/');
+		EngineHost.HostMap["*.example"] = new Uri(ServerUrl).Authority;
+		com.unity3d.player.UnityPlayer.ServerUrl = ServerUrl;
+		LoadScene("Scenes/" + char.ToUpper(scene[0]) + scene.Substring(1));
+	}
+
+	static string FindRoot()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln")))
+			dir = Path.GetDirectoryName(dir);
+		return dir ?? Directory.GetCurrentDirectory();
+	}
+
+	// The scene layout's root holds the scene's root objects: instantiated together (all Awake before any Start),
+	// then lifted to the top of the scene.
+	static void LoadScene(string path)
+	{
+		GameObject scene = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path));
+		List<Transform> roots = new List<Transform>();
+		foreach (Transform t in scene.transform)
+			roots.Add(t);
+		foreach (Transform t in roots)
+			t.parent = null;
+		UnityEngine.Object.DestroyImmediate(scene);
+	}
+
+	public void Stop()
+	{
+		if (Server != null)
+			Server.Stop();
+	}
+
+	void Print(string line)
+	{
+		Output.AppendLine(line);
+		Console.WriteLine(line);
+	}
+
+	// One typed command; returns false on quit.
+	public bool Command(string line)
+	{
+		line = line.Trim();
+		if (line.Length == 0 || line.StartsWith("#"))
+			return true;
+		int sp = line.IndexOf(' ');
+		string cmd = sp < 0 ? line : line.Substring(0, sp);
+		string arg = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+		switch (cmd) {
+		case "click":
+			GameObject go = Find(arg);
+			if (go != null) {
+				UICamera.SimulateClick(go);
+				EngineHost.RunSeconds(0.2f);
+			}
+			break;
+		case "type":
+			int eq = arg.LastIndexOf(" = ");
+			GameObject input = Find(eq < 0 ? arg : arg.Substring(0, eq));
+			if (input != null)
+				input.GetComponent<UIInput>().text = eq < 0 ? "" : arg.Substring(eq + 3);
+			break;
+		case "press":
+			EngineHost.PressGuiButton(arg);
+			EngineHost.RunSeconds(0.2f);
+			break;
+		case "key":
+			EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+			EngineHost.RunSeconds(0.2f);
+			break;
+		case "wait":
+			EngineHost.RunSeconds(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+			break;
+		case "screen":
+			PrintScreen();
+			break;
+		case "quit":
+			return false;
+		default:
+			Print("? unknown command: " + cmd + " (click PATH, type PATH = TEXT, press TEXT, key NAME, wait SECONDS, screen, quit)");
+			break;
+		}
+		return !EngineHost.QuitRequested;
+	}
+
+	GameObject Find(string path)
+	{
+		GameObject go = GameObject.Find(path);
+		if (go == null)
+			Print("! not found or not active: " + path);
+		return go;
+	}
+
+	public static string PathOf(Transform t)
+	{
+		string path = t.name;
+		for (Transform p = t.parent; p != null; p = p.parent)
+			path = p.name + "/" + path;
+		return path;
+	}
+
+	// Each active label's path and text, then the IMGUI texts of the last frame.
+	public void PrintScreen()
+	{
+		foreach (GameObject root in EngineHost.SceneRoots())
+			foreach (UILabel label in root.GetComponentsInChildren<UILabel>())
+				if (label.enabled && label.gameObject.activeInHierarchy)
+					Print("label " + PathOf(label.transform) + " = " + label.text);
+		foreach (string text in EngineHost.GuiTexts)
+			Print("gui " + text);
+	}
+
+	public static int Main(string[] args)
+	{
+		string scene = "game", server = null, data = Path.Combine(Directory.GetCurrentDirectory(), "persistent");
+		for (int i = 0; i < args.Length; i++) {
+			if (args[i] == "--server" && i + 1 < args.Length)
+				server = args[++i];
+			else if (args[i] == "--data" && i + 1 < args.Length)
+				data = args[++i];
+			else if (Array.IndexOf(Scenes, args[i]) >= 0)
+				scene = args[i];
+			else {
+				Console.Error.WriteLine("usage: Player [game|simulator|tools] [--server URL] [--data DIR]");
+				return 2;
+			}
+		}
+		PlayerHost host = new PlayerHost(scene, data, server);
+		EngineHost.RunSeconds(1f);
+		string line;
+		while ((line = Console.ReadLine()) != null && host.Command(line)) {
+		}
+		host.Stop();
+		return 0;
+	}
+}
