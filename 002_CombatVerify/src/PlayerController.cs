@@ -308,11 +308,9 @@ public class PlayerController : SubjectBase, IPlayerDataNetListener
 						if (ele == null || ele.Length < 1)
 							continue;
 						int slot = ele[0] - '0';
-						// timeId is reused here for the equipment, so in the duplicate check
-						// further down it holds the last parsed equipment ID, not the card's own
-						// ID.
-						if (int.TryParse(ele.Substring(ele.LastIndexOf('_') + 1), out timeId)) {
-							EquipCard equipCard = this.GetEquipCard(timeId);
+						int eqId;
+						if (int.TryParse(ele.Substring(ele.LastIndexOf('_') + 1), out eqId)) {
+							EquipCard equipCard = this.GetEquipCard(eqId);
 							newCard.EquipItem(equipCard, (EquipSlot)slot);
 						}
 					}

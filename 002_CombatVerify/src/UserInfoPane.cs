@@ -33,6 +33,13 @@ public class UserInfoPane : UIPane
 		mGoldLabel = mTopRightTf.FindChild("Gold/Label").GetComponent<UILabel>();
 		mCrystalLabel = mTopRightTf.FindChild("Crystal/Label").GetComponent<UILabel>();
 		TopLeftStyle = Style.expSlider;
+		UIEventManager.Instance().OnInitUserInfo = delegate(CSEvent evt) {
+			PlayerController pc = PlayerController.Instance;
+			Level = pc.UserLevel;
+			Gold = pc.Gold;
+			Crystal = pc.Crystal;
+			Reputation = pc.Reputation;
+		};
 	}
 
 	public static UserInfoPane Instance()

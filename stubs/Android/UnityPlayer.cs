@@ -1,4 +1,4 @@
-// Stand-in for the Java side of the platform SDK (com.unity3d.player.UnityPlayer.currentActivity): a sign-in and billing stand-in that answers through UnitySendMessage; data from sdk.json.
+// Stand-in for the Java side of the platform SDK (com.unity3d.player.UnityPlayer.currentActivity): a sign-in and billing stand-in that answers through UnitySendMessage; data from sdk.json (beside the binary, or stubs/Android/ next to Application.dataPath).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,10 +19,9 @@ namespace com.unity3d.player
 
 		static JsonElement LoadSettings()
 		{
-			for (string dir = AppContext.BaseDirectory; dir != null; dir = Path.GetDirectoryName(dir))
-				foreach (string f in new[] { Path.Combine(dir, "sdk.json"), Path.Combine(dir, "stubs", "Android", "sdk.json") })
-					if (File.Exists(f))
-						return JsonDocument.Parse(File.ReadAllText(f), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).RootElement;
+			foreach (string f in new[] { Path.Combine(AppContext.BaseDirectory, "sdk.json"), Path.Combine(Application.dataPath, "..", "stubs", "Android", "sdk.json") })
+				if (File.Exists(f))
+					return JsonDocument.Parse(File.ReadAllText(f), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip }).RootElement;
 			throw new FileNotFoundException("sdk.json");
 		}
 
@@ -41,9 +40,16 @@ namespace com.unity3d.player
 			EngineHost.Post(() => GameObject.Find(objectName).SendMessage(methodName, message));
 		}
 
+		// The SDK answers after its own work (a few frames): the game's request queue pops a reply's request only at the end of a frame.
 		internal static void Answer(string method, int retCode, string retMsg, params string[] data)
 		{
-			UnitySendMessage("NetworkManager", "OnAndroidMsg", JsonSerializer.Serialize(new { method, retCode, retMsg, data }));
+			string json = JsonSerializer.Serialize(new { method, retCode, retMsg, data });
+			Later(3, () => UnitySendMessage("NetworkManager", "OnAndroidMsg", json));
+		}
+
+		static void Later(int frames, Action a)
+		{
+			EngineHost.Post(frames <= 1 ? a : () => Later(frames - 1, a));
 		}
 	}
 

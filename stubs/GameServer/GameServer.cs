@@ -96,8 +96,7 @@ public class GameServer
 		if (act != null) {
 			string form = new StreamReader(ctx.Request.InputStream).ReadToEnd();
 			string p = form.Split('&').Where(f => f.StartsWith("params=")).Select(f => f.Substring(7)).FirstOrDefault() ?? "";
-			lock (Requests)
-				Requests.Add((act + " " + DecodeParams(p)).TrimEnd());
+			Log((act + " " + DecodeParams(p)).TrimEnd());
 			string json;
 			lock (answers)
 				answers.TryGetValue(act, out json);
@@ -109,19 +108,22 @@ public class GameServer
 				json = "{\"ret\":-1,\"msg\":\"unknown act\",\"data\":null}";
 			}
 			body = encrypted.Contains(act) ? Encrypt(json) : Encoding.UTF8.GetBytes(json);
-		} else if (path.EndsWith("/AssetInfoList.txt")) {
-			body = File.ReadAllBytes(Path.Combine(dataDir, "bundle", "AssetInfoList.txt"));
-		} else if (path.EndsWith(".unity3d")) {
+		} else {
+			Log("GET " + path);
 			string name = path.Substring(path.LastIndexOf('/') + 1);
-			string b = Path.Combine(assetsDir, "StreamingAssets", name);
-			if (!Directory.Exists(b) && !File.Exists(b))
-				b = Path.Combine(dataDir, "bundle", name);
-			if (Directory.Exists(b)) {
-				MemoryStream ms = new MemoryStream();
-				ZipFile.CreateFromDirectory(b, ms);
-				body = ms.ToArray();
-			} else if (File.Exists(b))
-				body = File.ReadAllBytes(b);
+			if (name == "AssetInfoList.txt")
+				body = File.ReadAllBytes(Path.Combine(dataDir, "bundle", name));
+			else if (name.EndsWith(".unity3d")) {
+				string b = Path.Combine(assetsDir, "StreamingAssets", name);
+				if (!Directory.Exists(b) && !File.Exists(b))
+					b = Path.Combine(dataDir, "bundle", name);
+				if (Directory.Exists(b)) {
+					MemoryStream ms = new MemoryStream();
+					ZipFile.CreateFromDirectory(b, ms);
+					body = ms.ToArray();
+				} else if (File.Exists(b))
+					body = File.ReadAllBytes(b);
+			}
 		}
 		if (body == null) {
 			Console.Error.WriteLine("GameServer: not found " + ctx.Request.Url);
@@ -130,6 +132,13 @@ public class GameServer
 		}
 		ctx.Response.ContentLength64 = body.Length;
 		ctx.Response.OutputStream.Write(body, 0, body.Length);
+	}
+
+	string Log(string line)
+	{
+		lock (Requests)
+			Requests.Add(line);
+		return line;
 	}
 
 	static string Rot47(string s)

@@ -20,10 +20,7 @@ public class UICamera : MonoBehaviour
 	public static MouseOrTouch currentTouch;
 	public static int currentTouchID = -1;
 	public static RaycastHit lastHit;
-	public static Vector2 lastTouchPosition;
 	public static GameObject fallThrough;
-	public static GameObject hoveredObject;
-	public static GameObject selectedObject;
 
 	void Awake()
 	{
@@ -37,26 +34,19 @@ public class UICamera : MonoBehaviour
 		currentTouch = new MouseOrTouch();
 		currentTouch.current = go;
 		if (currentCamera != null) currentTouch.pos = currentCamera.WorldToScreenPoint(go.transform.position);
-		lastTouchPosition = currentTouch.pos;
 		lastHit.point = go.transform.position;
-		hoveredObject = go;
 	}
 
 	static void Notify(GameObject go, string msg, object arg)
 	{
-		if (go == null) go = fallThrough;
-		if (go != null) go.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage(msg, arg, SendMessageOptions.DontRequireReceiver);
 	}
 
 	// Release on the pressed object clicks it unless the handlers asked otherwise, as NGUI does.
 	public static void SimulatePress(GameObject go, bool pressed)
 	{
 		if (pressed || currentTouch == null || currentTouch.current != go) Touch(go);
-		if (pressed)
-		{
-			currentTouch.pressed = go;
-			selectedObject = go;
-		}
+		if (pressed) currentTouch.pressed = go;
 		Notify(go, "OnPress", pressed);
 		if (pressed || currentTouch.pressed != go) return;
 		currentTouch.pressed = null;
@@ -76,7 +66,6 @@ public class UICamera : MonoBehaviour
 		currentTouch.delta = delta;
 		currentTouch.totalDelta += delta;
 		currentTouch.pos += delta;
-		lastTouchPosition = currentTouch.pos;
 		Notify(go, "OnDrag", delta);
 	}
 }
@@ -87,7 +76,6 @@ public class UIEventListener : MonoBehaviour
 	public delegate void BoolDelegate(GameObject go, bool state);
 	public delegate void VectorDelegate(GameObject go, Vector2 delta);
 
-	public object parameter;
 	public VoidDelegate onClick;
 	public BoolDelegate onPress;
 	public VectorDelegate onDrag;
@@ -107,37 +95,26 @@ public class UIEventListener : MonoBehaviour
 public class UIButtonColor : MonoBehaviour
 {
 	public GameObject tweenTarget;
-	public Color hover = new Color(0.6f, 1f, 0.2f, 1f);
-	public Color pressed = Color.grey;
-	public float duration = 0.2f;
 }
 
 public class UIButton : UIButtonColor
 {
-	public Color disabledColor = Color.grey;
 }
 
 public class UIButtonScale : MonoBehaviour
 {
 	public Transform tweenTarget;
-	public Vector3 hover = new Vector3(1.1f, 1.1f, 1.1f);
-	public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
-	public float duration = 0.2f;
 }
 
 public class UIButtonOffset : MonoBehaviour
 {
 	public Transform tweenTarget;
-	public Vector3 hover = Vector3.zero;
-	public Vector3 pressed = new Vector3(2f, -2f);
-	public float duration = 0.2f;
 }
 
 public class UICheckbox : MonoBehaviour
 {
 	public delegate void OnStateChange(bool state);
 
-	public UISprite checkSprite;
 	public bool startsChecked = true;
 	public Transform radioButtonRoot;
 	public bool optionCanBeNone;
@@ -148,7 +125,7 @@ public class UICheckbox : MonoBehaviour
 	public bool isChecked
 	{
 		get { return mStarted ? mChecked : startsChecked; }
-		set { if (mStarted) Set(value); else startsChecked = value; }
+		set { if (!mStarted) startsChecked = value; else if (value || radioButtonRoot == null || optionCanBeNone) Set(value); }
 	}
 
 	void Start()
@@ -165,7 +142,6 @@ public class UICheckbox : MonoBehaviour
 
 	void Set(bool state)
 	{
-		if (!state && radioButtonRoot != null && !optionCanBeNone) return;
 		if (mChecked == state) return;
 		if (state && radioButtonRoot != null)
 		{
@@ -175,7 +151,6 @@ public class UICheckbox : MonoBehaviour
 			}
 		}
 		mChecked = state;
-		if (checkSprite != null) checkSprite.alpha = state ? 1f : 0f;
 		if (onStateChange != null) onStateChange(state);
 	}
 }
@@ -195,10 +170,8 @@ public class UISlider : IgnoreTimeScale
 {
 	public delegate void OnValueChange(float val);
 
-	public Transform foreground;
-	public Transform thumb;
 	public OnValueChange onValueChange;
-	float mValue = 1f;
+	[SerializeField] float mValue = 1f;
 
 	public float sliderValue
 	{

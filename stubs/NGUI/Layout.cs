@@ -173,16 +173,11 @@ public class UIAnchor : MonoBehaviour
 
 	public Camera uiCamera;
 	public Side side = Side.Center;
-	public Vector2 relativeOffset = Vector2.zero;
 }
 
 public class UIStretch : MonoBehaviour
 {
-	public enum Style { None, Horizontal, Vertical, Both, BasedOnHeight }
-
 	public Camera uiCamera;
-	public Style style = Style.None;
-	public Vector2 relativeSize = Vector2.one;
 }
 
 public class UIRoot : MonoBehaviour

@@ -39,8 +39,6 @@ public abstract class UITweener : IgnoreTimeScale
 	float mFactor;
 	float mDir = 1f;
 
-	public float tweenFactor { get { return mFactor; } }
-
 	void Update()
 	{
 		float d = ignoreTimeScale ? UpdateRealTimeDelta() : Time.deltaTime;

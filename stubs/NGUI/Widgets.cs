@@ -7,10 +7,10 @@ public abstract class UIWidget : MonoBehaviour
 {
 	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
 
-	Color mColor = Color.white;
-	Pivot mPivot = Pivot.Center;
-	int mDepth;
-	Material mMat;
+	[SerializeField] Color mColor = Color.white;
+	[SerializeField] Pivot mPivot = Pivot.Center;
+	[SerializeField] int mDepth;
+	[SerializeField] Material mMat;
 	Transform mTrans;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
@@ -37,8 +37,7 @@ public abstract class UIWidget : MonoBehaviour
 public class UILabel : UIWidget
 {
 	static Regex mCodes = new Regex(@"\[[0-9a-fA-F]{6}\]|\[-\]");
-	string mText = "";
-	public int lineWidth;
+	[SerializeField] string mText = "";
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
 
@@ -64,9 +63,9 @@ public class UISprite : UIWidget
 {
 	public enum Type { Simple, Sliced, Tiled, Filled }
 
-	UIAtlas mAtlas;
-	string mSpriteName;
-	Type mType = Type.Simple;
+	[SerializeField] UIAtlas mAtlas;
+	[SerializeField] string mSpriteName;
+	[SerializeField] Type mType = Type.Simple;
 
 	public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; } }
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
@@ -75,11 +74,6 @@ public class UISprite : UIWidget
 
 public class UISlicedSprite : UISprite
 {
-}
-
-public class UIFilledSprite : UISprite
-{
-	public float fillAmount = 1f;
 }
 
 public class UIAtlas : MonoBehaviour
@@ -110,10 +104,9 @@ public class UIDrawCall : MonoBehaviour
 public class UIPanel : MonoBehaviour
 {
 	public bool depthPass;
-	public Vector2 clipSoftness = new Vector2(40f, 40f);
-	UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
-	Vector4 mClipRange = Vector4.zero;
-	float mAlpha = 1f;
+	[SerializeField] UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
+	[SerializeField] Vector4 mClipRange = Vector4.zero;
+	[SerializeField] float mAlpha = 1f;
 	List<UIWidget> mWidgets = new List<UIWidget>();
 
 	public UIDrawCall.Clipping clipping { get { return mClipping; } set { mClipping = value; } }

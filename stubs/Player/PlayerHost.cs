@@ -20,8 +20,10 @@ public class PlayerHost
 		string root = FindRoot();
 		Directory.CreateDirectory(persistentPath);
 		EngineHost.Init(Path.Combine(root, "Assets"), persistentPath);
-		if (scene == "tools")
+		if (scene == "tools") {
 			EngineHost.Platform = RuntimePlatform.WindowsEditor;
+			Directory.CreateDirectory(Path.Combine(root, "Assets", "ExtAsset", "DB"));
+		}
 		if (serverUrl == null) {
 			Server = new GameServer(Path.Combine(root, "stubs", "GameServer", "data"));
 			Server.Start();
@@ -35,10 +37,11 @@ public class PlayerHost
 
 	static string FindRoot()
 	{
-		string dir = AppContext.BaseDirectory;
-		while (dir != null && !File.Exists(Path.Combine(dir, "Game.sln")))
-			dir = Path.GetDirectoryName(dir);
-		return dir ?? Directory.GetCurrentDirectory();
+		foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+			for (string dir = start; dir != null; dir = Path.GetDirectoryName(dir))
+				if (File.Exists(Path.Combine(dir, "Game.sln")))
+					return dir;
+		throw new DirectoryNotFoundException("Game.sln not found above " + AppContext.BaseDirectory);
 	}
 
 	// The scene layout's root holds the scene's root objects: instantiated together (all Awake before any Start),

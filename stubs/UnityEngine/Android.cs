@@ -10,11 +10,6 @@ namespace UnityEngine
 		internal object m_obj;
 
 		internal AndroidJavaObject(Type type, object obj) { m_type = type; m_obj = obj; }
-		public AndroidJavaObject(string className, params object[] args)
-		{
-			m_type = FindClass(className);
-			m_obj = Activator.CreateInstance(m_type, Unwrap(args));
-		}
 
 		internal static Type FindClass(string name)
 		{
@@ -61,7 +56,6 @@ namespace UnityEngine
 
 		public void Call(string methodName, params object[] args) { Invoke(m_obj, false, methodName, args); }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return Wrap<ReturnType>(Invoke(m_obj, false, methodName, args)); }
-		public void CallStatic(string methodName, params object[] args) { Invoke(null, true, methodName, args); }
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return Wrap<ReturnType>(Invoke(null, true, methodName, args)); }
 
 		object Member(object target, bool isStatic, string name)
@@ -73,9 +67,7 @@ namespace UnityEngine
 			if (pi != null) return pi.GetValue(target, null);
 			throw new Exception("java.lang.NoSuchFieldError: no field with name='" + name + "' in class " + m_type.FullName);
 		}
-		public FieldType Get<FieldType>(string fieldName) { return Wrap<FieldType>(Member(m_obj, false, fieldName)); }
 		public FieldType GetStatic<FieldType>(string fieldName) { return Wrap<FieldType>(Member(null, true, fieldName)); }
-		public IntPtr GetRawObject() { return IntPtr.Zero; }
 		public void Dispose() { }
 	}
 

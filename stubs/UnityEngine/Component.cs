@@ -13,43 +13,17 @@ namespace UnityEngine
 		internal override void SetName(string n) { if (m_go != null) m_go.m_name = n; else m_name = n; }
 		public GameObject gameObject { get { return m_go; } }
 		public Transform transform { get { return m_go.m_transform; } }
-		public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
-		public bool CompareTag(string t) { return m_go.CompareTag(t); }
-		public bool active { get { return m_go.active; } set { m_go.active = value; } }
+		public bool active { get { return m_go.active; } }
 
-		public Renderer renderer { get { return m_go.renderer; } }
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return m_go.collider; } }
-		public Camera camera { get { return m_go.camera; } }
-		public AudioSource audio { get { return m_go.audio; } }
-		public Animation animation { get { return m_go.animation; } }
-		public Light light { get { return m_go.light; } }
-		public ParticleSystem particleSystem { get { return m_go.particleSystem; } }
-		public Rigidbody rigidbody { get { return m_go.rigidbody; } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
 
-		public Component GetComponent(Type type) { return m_go.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return m_go.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_go.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return m_go.GetComponents(type); }
-		public T[] GetComponents<T>() where T : Component { return m_go.GetComponents<T>(); }
-		public Component GetComponentInChildren(Type type) { return m_go.GetComponentInChildren(type); }
-		public T GetComponentInChildren<T>() where T : Component { return m_go.GetComponentInChildren<T>(); }
-		public Component[] GetComponentsInChildren(Type type) { return m_go.GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return m_go.GetComponentsInChildren(type, includeInactive); }
+			public T[] GetComponents<T>() where T : Component { return m_go.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_go.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return m_go.GetComponentsInChildren<T>(includeInactive); }
-
-		public void SendMessage(string methodName) { m_go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, SendMessageOptions options) { m_go.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { m_go.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { m_go.BroadcastMessage(methodName, parameter); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { m_go.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { m_go.BroadcastMessage(methodName, parameter, options); }
-		public void SendMessageUpwards(string methodName) { m_go.SendMessageUpwards(methodName); }
-		public void SendMessageUpwards(string methodName, object value) { m_go.SendMessageUpwards(methodName, value); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { m_go.SendMessageUpwards(methodName, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { m_go.SendMessageUpwards(methodName, value, options); }
 
 		internal virtual void Refresh() { }
 		internal virtual void BeforeDestroy() { }
@@ -94,8 +68,7 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_parent != null ? Vector3.Scale(m_parent.lossyScale, m_localScale) : m_localScale; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.LookRotation(Vector3.Cross(value, Vector3.up), Vector3.up); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.LookRotation(Vector3.Cross(Vector3.right, value), value); } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Matrix4x4 localToWorldMatrix
 		{
 			get
@@ -107,8 +80,7 @@ namespace UnityEngine
 		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays)
+		void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == null) p = null;
 			if (p == m_parent) return;
@@ -128,10 +100,8 @@ namespace UnityEngine
 			}
 			m_go.RefreshTree();
 		}
-		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index) { return m_children[index]; }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 		public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.parent = null; }
 		public Transform FindChild(string name) { return Find(name); }
 		public Transform Find(string name)
@@ -153,7 +123,6 @@ namespace UnityEngine
 			Vector3 v = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
 			return m_parent != null ? m_parent.TransformPoint(v) : v;
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 q = m_parent != null ? m_parent.InverseTransformPoint(p) : p;
@@ -161,32 +130,18 @@ namespace UnityEngine
 			Vector3 s = m_localScale;
 			return new Vector3(s.x != 0f ? q.x / s.x : 0f, s.y != 0f ? q.y / s.y : 0f, s.z != 0f ? q.z / s.z : 0f);
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-		public void Translate(Vector3 t) { Translate(t, Space.Self); }
-		public void Translate(Vector3 t, Space relativeTo) { position = relativeTo == Space.World ? position + t : position + TransformDirection(t); }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Translate(float x, float y, float z, Space relativeTo) { Translate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 e) { Rotate(e, Space.Self); }
-		public void Rotate(Vector3 e, Space relativeTo)
-		{
-			Quaternion q = Quaternion.Euler(e);
-			if (relativeTo == Space.Self) m_localRotation = m_localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-		public void Rotate(Vector3 axis, float angle) { m_localRotation = m_localRotation * Quaternion.AngleAxis(angle, axis); }
+		public void Translate(float x, float y, float z) { Translate(x, y, z, Space.Self); }
+		public void Translate(float x, float y, float z, Space relativeTo) { Vector3 t = new Vector3(x, y, z); position += relativeTo == Space.World ? t : TransformDirection(t); }
+		public void Rotate(float x, float y, float z) { m_localRotation = m_localRotation * Quaternion.Euler(x, y, z); }
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			position = point + q * (position - point);
 			rotation = q * rotation;
 		}
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { Vector3 d = worldPosition - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp); }
-		public void LookAt(Transform target) { if (target != null) LookAt(target.position); }
+		public void LookAt(Vector3 worldPosition) { Vector3 d = worldPosition - position; if (d != Vector3.zero) rotation = Quaternion.LookRotation(d); }
 	}
 }

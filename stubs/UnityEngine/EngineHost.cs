@@ -23,8 +23,6 @@ namespace UnityEngine
 		public static Dictionary<string, string> HostMap = new Dictionary<string, string>();
 		public static List<string> GuiTexts = new List<string>();
 		public static bool QuitRequested;
-		public static List<string> OpenedURLs = new List<string>();
-		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
 
 		public static void Init(string dataPath, string persistentDataPath)
@@ -41,8 +39,9 @@ namespace UnityEngine
 			s_pendingKeys.Clear();
 			GuiTexts = new List<string>();
 			QuitRequested = false;
-			OpenedURLs.Clear();
 			Time.Reset();
+			Application.s_logCallback = null;
+			Input.mousePosition = Vector3.zero;
 			Random.seed = 0;
 			Application.platform = RuntimePlatform.Android;
 			PlayerPrefs.Load();
@@ -118,14 +117,12 @@ namespace UnityEngine
 			Messages.Send(b, name, null);
 		}
 
+		// Unity resumes waiting coroutines in the order they yielded.
 		static void RunCoroutines(bool endOfFrame)
 		{
-			int n = s_coroutines.Count;
-			for (int i = 0; i < n && i < s_coroutines.Count; i++)
-			{
-				Coroutine c = s_coroutines[i];
-				if (!c.m_done && c.Ready(endOfFrame)) c.Step();
-			}
+			List<Coroutine> list = s_coroutines.FindAll(c => !c.m_done);
+			list.Sort((x, y) => x.m_seq.CompareTo(y.m_seq));
+			foreach (Coroutine c in list) if (!c.m_done && c.Ready(endOfFrame)) c.Step();
 			s_coroutines.RemoveAll(c => c.m_done);
 		}
 
@@ -153,12 +150,13 @@ namespace UnityEngine
 			return AppDomain.CurrentDomain.GetAssemblies();
 		}
 
-		public static Type FindType(string name)
+		internal static Type FindType(string name)
 		{
 			Type t;
 			if (s_types.TryGetValue(name, out t) && t != null) return t;
 			foreach (Assembly a in Assemblies())
 			{
+				if (a != typeof(Object).Assembly && Array.FindIndex(a.GetReferencedAssemblies(), n => n.Name == "UnityEngine") < 0) continue;
 				Type[] ts;
 				try { ts = a.GetTypes(); } catch (ReflectionTypeLoadException e) { ts = e.Types; }
 				foreach (Type x in ts)

@@ -31,8 +31,6 @@ namespace UnityEngine
 		public Transform transform { get { return m_transform; } }
 		public int layer { get { return m_layer; } set { m_layer = value; } }
 		public string tag { get { return m_tag; } set { m_tag = value; } }
-		public bool CompareTag(string t) { return m_tag == t; }
-		public bool isStatic { get; set; }
 
 		public bool activeSelf { get { return m_activeSelf; } }
 		public bool activeInHierarchy
@@ -79,7 +77,7 @@ namespace UnityEngine
 		internal Component AddInternal(Type t)
 		{
 			foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type r in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				foreach (Type r in new Type[] { rc.m_Type0, rc.m_Type1 })
 					if (r != null && GetComponent(r) == null) AddInternal(r);
 			return CreateComponent(t);
 		}
@@ -91,8 +89,7 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(EngineHost.FindType(className)); }
-
+	
 		public Component GetComponent(Type type)
 		{
 			if (type == null) return null;
@@ -117,21 +114,7 @@ namespace UnityEngine
 			foreach (Component c in m_components) if (!c.m_destroyed && c is T) r.Add((T)c);
 			return r.ToArray();
 		}
-		public Component GetComponentInChildren(Type type)
-		{
-			if (!activeInHierarchy) return null;
-			Component c = GetComponent(type);
-			if (c != null) return c;
-			foreach (Transform t in m_transform.m_children)
-			{
-				c = t.m_go.GetComponentInChildren(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+			public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> r = new List<Component>();
 			Collect(type, includeInactive, r);
@@ -151,42 +134,14 @@ namespace UnityEngine
 			foreach (Transform t in m_transform.m_children) t.m_go.Collect(type, includeInactive, r);
 		}
 
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Messages.SendAll(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			List<Component> all = new List<Component>();
-			Collect(typeof(MonoBehaviour), false, all);
-			bool got = false;
-			foreach (Component c in all) got |= Messages.Send(c, methodName, parameter);
-			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool got = false;
-			for (Transform t = m_transform; t != null; t = t.m_parent) got |= Messages.SendAll(t.m_go, methodName, value);
-			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		internal override void DestroyNow()
@@ -226,16 +181,6 @@ namespace UnityEngine
 				if (t != null && t.m_go.activeInHierarchy) return t.m_go;
 			}
 			return null;
-		}
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in EngineHost.s_scene) if (!go.m_destroyed && go.m_tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineHost.s_scene.FindAll(go => !go.m_destroyed && go.m_tag == tag && go.activeInHierarchy).ToArray();
 		}
 	}
 }

@@ -10,8 +10,6 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal bool m_awake, m_on, m_started;
 
-		public bool useGUILayout { get; set; }
-
 		internal override void Refresh()
 		{
 			if (m_destroyed || !m_go.m_inScene) return;
@@ -41,14 +39,12 @@ namespace UnityEngine
 			EngineHost.s_behaviours.Remove(this);
 		}
 
-		public static void print(object message) { Debug.Log(message); }
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (m_destroyed || !m_go.m_inScene || !m_go.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
 				return null;
 			}
 			Coroutine c = new Coroutine(this, routine);
@@ -56,7 +52,6 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName)
 		{
 			string key = "<" + methodName + ">";
@@ -72,7 +67,6 @@ namespace UnityEngine
 		public void CancelInvoke() { foreach (Invocation i in EngineHost.s_invokes) if (i.owner == this) i.cancelled = true; }
 		public void CancelInvoke(string methodName) { foreach (Invocation i in EngineHost.s_invokes) if (i.owner == this && i.name == methodName) i.cancelled = true; }
 		public bool IsInvoking() { return EngineHost.s_invokes.Exists(i => i.owner == this && !i.cancelled); }
-		public bool IsInvoking(string methodName) { return EngineHost.s_invokes.Exists(i => i.owner == this && !i.cancelled && i.name == methodName); }
 	}
 
 	internal class Invocation
@@ -90,14 +84,10 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_done = true;
 		public bool isDone { get { return m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; }
 	}
 
 	public sealed class Coroutine : YieldInstruction
@@ -110,6 +100,8 @@ namespace UnityEngine
 		internal int m_waitFrame;
 		internal float m_until;
 		internal Coroutine m_waiter;
+		internal long m_seq;
+		static long s_seq;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
@@ -127,6 +119,7 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogException(e); more = false; }
 			if (!more || m_done) { Finish(); return; }
 			object y = m_routine.Current;
+			m_seq = ++s_seq;
 			m_wait = y;
 			m_waitFrame = Time.frameCount;
 			if (y is WaitForSeconds) m_until = Time.time + ((WaitForSeconds)y).m_seconds;
@@ -195,12 +188,16 @@ namespace UnityEngine
 			if (ms.Length == 0) return false;
 			MethodInfo pick = null;
 			object[] args = null;
-			foreach (MethodInfo m in ms)
+			if (ms.Length == 1 && arg == null && ms[0].GetParameters().Length == 0) pick = ms[0];
+			else
 			{
-				ParameterInfo[] p = m.GetParameters();
-				if (p.Length == 1 && (arg == null ? !p[0].ParameterType.IsValueType : p[0].ParameterType.IsInstanceOfType(arg))) { pick = m; args = new object[] { arg }; break; }
+				foreach (MethodInfo m in ms)
+				{
+					ParameterInfo[] p = m.GetParameters();
+					if (p.Length == 1 && (arg == null ? !p[0].ParameterType.IsValueType : p[0].ParameterType.IsInstanceOfType(arg))) { pick = m; args = new object[] { arg }; break; }
+				}
+				if (pick == null) foreach (MethodInfo m in ms) if (m.GetParameters().Length == 0) { pick = m; break; }
 			}
-			if (pick == null) foreach (MethodInfo m in ms) if (m.GetParameters().Length == 0) { pick = m; break; }
 			if (pick == null) { Debug.LogError("Failed to call function " + name + " of class " + c.GetType().Name); return true; }
 			try { pick.Invoke(c, args); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }

@@ -16,8 +16,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return m_name; }
 		internal virtual void SetName(string n) { m_name = n; }
 		public string name { get { return GetName(); } set { SetName(value); } }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_id; }
 		public override int GetHashCode() { return m_id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
@@ -36,10 +34,17 @@ namespace UnityEngine
 		{
 			if (IsNull(obj)) return;
 			if (obj is Transform) { Debug.LogError("Can't destroy Transform component of '" + obj.name + "'."); return; }
+			if (IsAsset(obj)) return;
 			EngineHost.s_pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { if (!IsNull(obj) && !(obj is Transform)) obj.DestroyNow(); }
+		public static void DestroyImmediate(Object obj) { if (!IsNull(obj) && !(obj is Transform) && !IsAsset(obj)) obj.DestroyNow(); }
+		static bool IsAsset(Object obj)
+		{
+			GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).m_go : null);
+			if (go == null || go.m_inScene) return false;
+			Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+			return true;
+		}
 		public static void DontDestroyOnLoad(Object target) { }
 
 		internal virtual void DestroyNow() { m_destroyed = true; }
@@ -57,19 +62,12 @@ namespace UnityEngine
 			return r.ToArray();
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			Object o = Clone(original, true, position, rotation);
-			return o;
-		}
-		public static Object Instantiate(Object original)
-		{
-			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			return Clone(original, false, Vector3.zero, Quaternion.identity);
-		}
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
+		public static Object Instantiate(Object original) { return Clone(original, false, Vector3.zero, Quaternion.identity); }
 
 		static Object Clone(Object original, bool place, Vector3 position, Quaternion rotation)
 		{
+			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject srcGo = original as GameObject ?? (original is Component ? ((Component)original).gameObject : null);
 			if (srcGo == null)
 			{

@@ -20,11 +20,7 @@ namespace UnityEngine
 			s_real += EngineHost.FixedStep;
 		}
 		public static float deltaTime { get { return s_delta; } }
-		public static float smoothDeltaTime { get { return s_delta; } }
-		public static float unscaledDeltaTime { get { return EngineHost.FixedStep; } }
-		public static float fixedDeltaTime { get { return EngineHost.FixedStep; } set { } }
 		public static float time { get { return s_time; } }
-		public static float timeSinceLevelLoad { get { return s_time; } }
 		public static float realtimeSinceStartup { get { return s_real; } }
 		public static float timeScale { get { return s_scale; } set { s_scale = value; } }
 		public static int frameCount { get { return s_frame; } }
@@ -38,9 +34,6 @@ namespace UnityEngine
 		public static float value { get { return s_rng.Next(0x1000001) / (float)0x1000000; } }
 		public static float Range(float min, float max) { return min + value * (max - min); }
 		public static int Range(int min, int max) { return max > min ? min + s_rng.Next(max - min) : min; }
-		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f); return v; } }
-		public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1f); return v; } }
-		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -59,82 +52,42 @@ namespace UnityEngine
 		}
 		static string Str(object m) { return m == null ? "Null" : m.ToString(); }
 		public static void Log(object message) { Write(LogType.Log, Str(message), null); }
-		public static void Log(object message, Object context) { Write(LogType.Log, Str(message), null); }
 		public static void LogWarning(object message) { Write(LogType.Warning, Str(message), null); }
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, Str(message), null); }
 		public static void LogError(object message) { Write(LogType.Error, Str(message), null); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, Str(message), null); }
 		public static void LogException(Exception e) { Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace); Console.Error.WriteLine(e.StackTrace); }
-		public static void LogException(Exception e, Object context) { LogException(e); }
-		public static void DrawLine(Vector3 a, Vector3 b) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c, float d) { }
-		public static void DrawRay(Vector3 a, Vector3 d) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
-		public static void Break() { }
-		public static bool isDebugBuild { get { return true; } }
 	}
 
-	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, Menu = 319, Mouse0 = 323, Mouse1, Mouse2 }
+	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
 	public struct Touch
 	{
-		internal int m_FingerId;
-		internal Vector2 m_Position, m_PositionDelta;
-		internal TouchPhase m_Phase;
-		internal int m_TapCount;
-		public int fingerId { get { return m_FingerId; } }
-		public Vector2 position { get { return m_Position; } }
-		public Vector2 deltaPosition { get { return m_PositionDelta; } }
-		public float deltaTime { get { return Time.deltaTime; } }
-		public int tapCount { get { return m_TapCount; } }
-		public TouchPhase phase { get { return m_Phase; } }
+		public Vector2 position { get; }
+		public Vector2 deltaPosition { get; }
+		public TouchPhase phase { get; }
 	}
 
 	public sealed class Input
 	{
 		public static bool GetKey(KeyCode key) { return EngineHost.s_keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return EngineHost.s_keys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return EngineHost.s_keys.Contains(key); }
-		public static bool GetMouseButton(int b) { return false; }
-		public static bool GetMouseButtonDown(int b) { return false; }
-		public static bool GetMouseButtonUp(int b) { return false; }
-		public static float GetAxis(string n) { return 0f; }
-		public static Vector3 mousePosition { get; set; }
+		public static Vector3 mousePosition { get; internal set; }
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { return new Touch(); }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static bool multiTouchEnabled { get; set; }
-		public static bool anyKey { get { return EngineHost.s_keys.Count > 0; } }
-		public static bool anyKeyDown { get { return EngineHost.s_keys.Count > 0; } }
-		public static string inputString { get { return ""; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static IMECompositionMode imeCompositionMode { get; set; }
-		public static Vector2 compositionCursorPos { get; set; }
-		public static string compositionString { get { return ""; } }
 	}
-	public enum IMECompositionMode { Auto, On, Off }
 
 	public sealed class Screen
 	{
 		public static int width { get { return 960; } }
 		public static int height { get { return 640; } }
-		public static float dpi { get { return 160f; } }
 		public static int sleepTimeout { get; set; }
-		public static bool showCursor { get; set; }
-		public static ScreenOrientation orientation { get; set; }
-		public static bool fullScreen { get; set; }
-		public static void SetResolution(int w, int h, bool full) { }
 	}
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 	public sealed class SleepTimeout
 	{
 		public const int NeverSleep = -1;
 		public const int SystemSetting = -2;
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, Android = 11 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public sealed class Application
@@ -142,40 +95,22 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		internal static LogCallback s_logCallback;
 		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.Android;
-		public static NetworkReachability internetReachability { get { return EngineHost.Reachability; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string dataPath { get { return EngineHost.s_dataPath; } }
 		public static string streamingAssetsPath { get { return EngineHost.s_dataPath + "/StreamingAssets"; } }
 		public static string persistentDataPath { get { return EngineHost.s_persistentDataPath; } }
-		public static string temporaryCachePath { get { return EngineHost.s_persistentDataPath; } }
 		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
-		public static string loadedLevelName { get; private set; } = "";
-		public static int loadedLevel { get { return 0; } }
-		public static bool isLoadingLevel { get { return false; } }
-		public static string unityVersion { get { return "4.3.4f1"; } }
 		public static void Quit() { EngineHost.QuitRequested = true; }
 		public static void CaptureScreenshot(string filename) { }
-		public static void OpenURL(string url) { EngineHost.OpenedURLs.Add(url); }
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
-		public static void RegisterLogCallbackThreaded(LogCallback handler) { s_logCallback = handler; }
-		public static void LoadLevel(string name) { loadedLevelName = name; }
-		public static void LoadLevel(int index) { }
-		public static void LoadLevelAdditive(string name) { }
-		public static AsyncOperation LoadLevelAsync(string name) { loadedLevelName = name; return new AsyncOperation(); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return new AsyncOperation(); }
 	}
 
 	public sealed class SystemInfo
 	{
 		public static string deviceModel { get { return "Headless"; } }
-		public static string deviceName { get { return "Headless"; } }
-		public static string deviceUniqueIdentifier { get { return "headless-0001"; } }
 		public static string operatingSystem { get { return "Android OS 4.4 / API-19"; } }
-		public static int systemMemorySize { get { return 2048; } }
-		public static string graphicsDeviceName { get { return "Headless"; } }
 	}
 
 	public sealed class PlayerPrefs
@@ -232,35 +167,22 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { object v; return s_prefs.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 		public static bool HasKey(string key) { return s_prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (s_prefs.Remove(key)) Save(); }
-		public static void DeleteAll() { s_prefs.Clear(); Save(); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 	public enum QueueMode { CompleteOthers, PlayNow = 4 }
-	public enum PlayMode { StopSameLayer, StopAll = 4 }
+	public enum TextureFormat { RGB24 = 3 }
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-	public enum TextureFormat { Alpha8 = 1, ARGB4444, RGB24, RGBA32, ARGB32 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		internal Type m_Type0, m_Type1;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 	public sealed class ExecuteInEditMode : Attribute { }
 	public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
-	public sealed class HideInInspector : Attribute { }
-	public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
-	public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
-	public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 }
