@@ -34,7 +34,7 @@ public static class Play
 	{
 		ProcessStartInfo info = new ProcessStartInfo("dotnet") {
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-			WorkingDirectory = dataDir,
+			WorkingDirectory = Root,
 		};
 		info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
 		foreach (string a in new[] { scene, "--server", server.Url, "--data", dataDir })
