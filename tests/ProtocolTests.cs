@@ -6,6 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // The request encryption and the save helpers, through the game's own code.
+[Collection("Engine")]
 public class ProtocolTests
 {
 	static readonly object once = new object();

@@ -32,6 +32,7 @@ public class GartaFen {
 	
 	private static void _KLSnsBindNewUsr ()
 	{
+		SeltenorSdk.CallPluginMethod(PluginMethod.BindKLUserAccount);
 	}
 	
 	private static void _KLSnsBindOldUsr (string token, string secret)
@@ -44,6 +45,7 @@ public class GartaFen {
 	
 	private static void _KLSnsSendContent (string content)
 	{
+		SeltenorSdk.CallPluginMethod(PluginMethod.KLUserSnsShare, content);
 	}
 	
 	private static void _KLSnsSendMsgWithPic (string content, string picPath)

@@ -104,6 +104,8 @@ public class SeltenorSdk
 					case PluginMethod.WriteGameMail:
 					case PluginMethod.SendSmsMessage:
 					case PluginMethod.WriteEmail:
+					case PluginMethod.BindKLUserAccount:
+					case PluginMethod.KLUserSnsShare:
 						// The whole of p becomes the argument list, so the count must match the
 						// Java signature.
 						activity.Call(m.ToString(), p);

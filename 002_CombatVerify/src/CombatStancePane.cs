@@ -56,7 +56,7 @@ public class CombatStancePane : UIPane
         UILabel title = leftTweenTf.FindChild("Title/Name").GetComponent<UILabel>();
         UILabel numLabel = leftTweenTf.FindChild("Title/Label").GetComponent<UILabel>();
         UILabel sdLabel = leftTweenTf.FindChild("Title/ShadowLabel").GetComponent<UILabel>(); 
-        if (CombatState.CombatType == BatType.PVE_PLAYER)
+        if (CombatState.CombatType == BatType.PVE_ADVENTURE)
         {
             DB_SectionInfo info;
             if (DBManager.Instance().FindSectionData(CombatState.Instance.CurSecID, out info))

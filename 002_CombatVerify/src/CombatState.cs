@@ -410,9 +410,8 @@ public class CombatState : GSBase, ICombatStateNetListener
                 break;
             case BatSvPoint.FmtEdit:
             case BatSvPoint.BatStart:
-                // Resuming inside a battle; the loading phase is only closed here when the player
-                // still has to edit the formation.
-                yield return CardGame.RunCoroutine(LoadScene(mCurPhase == BatSvPoint.FmtEdit));
+                // Resuming inside a battle, or starting one after the start request.
+                yield return CardGame.RunCoroutine(LoadScene(true));
                 mReadyForNextBattle = true;
                 CardGame.RunCoroutine(BattleLoop());
                 break;
@@ -1408,8 +1407,8 @@ public class CombatState : GSBase, ICombatStateNetListener
                 }
                 else
                 {
-                    CombatVerify.LogManager.Instance.LogPhase(CombatVerify.PhaseName.SectionEnd);
                     mPlayerController.ReqBattleDrops();
+                    CombatVerify.LogManager.Instance.LogPhase(CombatVerify.PhaseName.SectionEnd);
                     mCombatUI.ShowAdventureSummaryPane(items.ToArray());
                 }
                 break;

@@ -181,7 +181,7 @@ public class LottoPane : UIPane
         {
             CombatState.Instance.BackToMenuPane(BackToUIPanel.ActivityPane);
         }
-        else if(CombatState.CombatType == BatType.PVE_CHAPTER)
+        else if(CombatState.CombatType == BatType.PVE_ADVENTURE)
         ///章节界面
         {
             CombatState.Instance.BackToMenuPane(BackToUIPanel.ChapterPane);

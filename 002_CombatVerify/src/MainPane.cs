@@ -96,6 +96,7 @@ public class MainPane : UIPane {
 		page4Trans.FindChild("Button42").GetComponent<StepOpenControl>().clickAction = ShowChildPane;
 		page4Trans.FindChild("Button43").GetComponent<StepOpenControl>().clickAction = ShowChildPane;
 		page4Trans.FindChild("Button44").GetComponent<StepOpenControl>().clickAction = ShowChildPane;
+		page4Trans.FindChild("Button45").GetComponent<StepOpenControl>().clickAction = ShowChildPane;
 		#endregion
 
 		#region 子标签角标和开启按钮点击事件

@@ -47,6 +47,7 @@ class PersonalInfoPane : UIPane
 
         iconGo = centerTweenTf.FindChild("Button1/Button").gameObject;
         UIEventListener.Get(iconGo).onClick = ShowChangeUserPortraitPane;
+        UIEventListener.Get(centerTweenTf.FindChild("Button3").gameObject).onClick = (go) => LogoutCallback(go);
     }
 
     void UpdateDownloadAssetBtn()

@@ -334,6 +334,9 @@ public class PlayerController : SubjectBase, IPlayerDataNetListener
 		
 		// init battle formation units by conf string
 		InitBattleFmt(mPlayerModel.DefFmtStr);
+		for (int i = 1; i <= 3; i++)
+			RoleStanceInfo.Instance().InitPortraits(i, GetUnitsByFmtIndex(i));
+		CardsInfo.Init();
 		
 		// Dispatch Event OnInitUserInfo
 		CSEvent initEvt = new CSEvent(CSEventID.InitUserInfo);
@@ -2069,12 +2072,14 @@ public class PlayerController : SubjectBase, IPlayerDataNetListener
 				break;
 			}
 			ret.PushUserData<Mall_DrawCard.nest_data[]>(cards);
-			
+		}
+		// The drawn cards are added after the event: the reward cards tell a new card by the cards owned before
+		DispatchEvent(ret);
+		if (retCode == (int)RetCode.SUCCESS) {
 			foreach (Mall_DrawCard.nest_data card in cards) {
 				this.ObtainCardItem(card.id, card.level);
 			}
 		}
-		DispatchEvent(ret);
 	}
 
 #endregion Mall

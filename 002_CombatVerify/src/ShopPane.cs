@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// 商城: the props on sale as Item_Shop rows; a row's buy button buys one.
+// 商城: the card packages and the props on sale as Item_Shop rows; a row's buy button buys one.
 public class ShopPane : UIPane
 {
 	private const string path = "GUI2.0/Prefabs/ShoppingSystem/ShopPane";
@@ -10,6 +10,8 @@ public class ShopPane : UIPane
 	public ShopPane() : base(path)
 	{
 		mCenterPanelTf = centerTweenTf.FindChild("Panel1");
+		UIEventManager.Instance().Ret_UserMallInfoGet = Ret_UserMallInfoGet;
+		UIEventManager.Instance().Ret_UserPayPackage = Ret_BuyPropertyItem;
 		UIEventManager.Instance().Ret_PropertyItemList = Ret_PropertyItemList;
 		UIEventManager.Instance().Ret_BuyPropertyItem = Ret_BuyPropertyItem;
 	}
@@ -17,7 +19,33 @@ public class ShopPane : UIPane
 	public override void Show()
 	{
 		Loading.Instance().Show();
+		ClearItems();
 		PlayerController.Instance.ReqPropertyItemList();
+	}
+
+	void Ret_UserMallInfoGet(CSEvent evt)
+	{
+		if (evt.GetUserData<int>(0) == 0)
+		{
+			foreach (Mall_InfoGet.nest_data.nest_cardPackage package in evt.GetUserData<Mall_InfoGet.nest_data.nest_cardPackage[]>(1))
+			{
+				Item_Shop item = AddItem();
+				item.Init(package);
+				item.callback = (go) => {
+					Loading.Instance().Show();
+					PlayerController.Instance.ReqMallPayPackage(NGUITools.FindInParents<Item_Shop>(go).payFunctionId);
+				};
+			}
+			mCenterPanelTf.GetComponent<UIGrid>().ForceReposition();
+		}
+	}
+
+	Item_Shop AddItem()
+	{
+		GameObject go = UIPrototypeManager.Instance().GetGameObject(E_PrototypeType.Item_Shop);
+		go.transform.parent = mCenterPanelTf;
+		go.transform.localScale = Vector3.one;
+		return go.GetComponent<Item_Shop>();
 	}
 
 	void Ret_PropertyItemList(CSEvent evt)
@@ -26,15 +54,11 @@ public class ShopPane : UIPane
 		int errId = evt.GetUserData<int>(0);
 		if (errId == 0)
 		{
-			ClearItems();
 			foreach (Mall_PropItemInfo info in DBManager.Instance().GetMallPropList())
 			{
 				if (info.ShowInMall)
 				{
-					GameObject go = UIPrototypeManager.Instance().GetGameObject(E_PrototypeType.Item_Shop);
-					go.transform.parent = mCenterPanelTf;
-					go.transform.localScale = Vector3.one;
-					Item_Shop item = go.GetComponent<Item_Shop>();
+					Item_Shop item = AddItem();
 					item.Init(info);
 					item.callback = Buy;
 				}
@@ -46,6 +70,7 @@ public class ShopPane : UIPane
 		}
 		base.Show();
 		mCenterPanelTf.GetComponent<UIGrid>().ForceReposition();
+		PlayerController.Instance.ReqMallInfoList();
 	}
 
 	void Buy(GameObject go)

@@ -5,14 +5,19 @@ public class TabControl : MonoBehaviour
 {
 	public UIEventListener.VoidDelegate onClick;
 	public GameObject highlight;
+	bool mSetting;
 
 	void OnClick()
 	{
 		Set();
 	}
 
+	// A handler that sets its own tab again (ComposePane2's state setter) does not re-enter.
 	public void Set()
 	{
+		if (mSetting)
+			return;
+		mSetting = true;
 		Transform parentTf = transform.parent;
 		for (int i = 0; i < parentTf.childCount; i++)
 		{
@@ -26,5 +31,6 @@ public class TabControl : MonoBehaviour
 		{
 			onClick(gameObject);
 		}
+		mSetting = false;
 	}
 }

@@ -83,11 +83,9 @@ public class WeiboPane : UIPane
 			return;
 		}
         isSending = true;
-        if (PlayerController.Instance.SNSPlatformId != 0)
+        if (BindPane.isAnyPlatBinded())
         {
-            // The callback receives a child of the item, so the Item_Weibo component is read from
-            // its parent.
-            Item_Weibo item = go.transform.parent.GetComponent<Item_Weibo>();
+            Item_Weibo item = go.GetComponent<Item_Weibo>();
             Loading.Instance().Show();
             // The message ID is stored here because OnSendSNS and the award reply carry no ID of
             // their own.

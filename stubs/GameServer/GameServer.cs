@@ -96,11 +96,18 @@ public class GameServer
 		if (act != null) {
 			string form = new StreamReader(ctx.Request.InputStream).ReadToEnd();
 			string p = form.Split('&').Where(f => f.StartsWith("params=")).Select(f => f.Substring(7)).FirstOrDefault() ?? "";
-			Log((act + " " + DecodeParams(p)).TrimEnd());
+			string q = DecodeParams(p), user = path.Trim('/');
+			Log((act + " " + q).TrimEnd());
 			string json;
-			lock (answers)
-				answers.TryGetValue(act, out json);
-			string file = Path.Combine(dataDir, "acts", act + ".json");
+			lock (answers) {
+				// a region url's path names a second player: data/<path>/acts over data/acts; the guide step it sets is kept
+				if (act == "User.SetGuideStep")
+					answers[Path.Combine(user, "User.GetGuideStep")] = "{\"ret\":0,\"msg\":\"\",\"data\":" + q.Substring(q.IndexOf("guideStep=") + 10) + "}";
+				answers.TryGetValue(Path.Combine(user, act), out json);
+			}
+			string file = Path.Combine(dataDir, user, "acts", act + ".json");
+			if (!File.Exists(file))
+				file = Path.Combine(dataDir, "acts", act + ".json");
 			if (json == null && File.Exists(file))
 				json = File.ReadAllText(file);
 			if (json == null) {

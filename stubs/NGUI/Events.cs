@@ -119,6 +119,8 @@ public class UICheckbox : MonoBehaviour
 	public Transform radioButtonRoot;
 	public bool optionCanBeNone;
 	public OnStateChange onStateChange;
+	public GameObject eventReceiver;
+	public string functionName = "OnActivate";
 	bool mChecked = true;
 	bool mStarted;
 
@@ -152,6 +154,7 @@ public class UICheckbox : MonoBehaviour
 		}
 		mChecked = state;
 		if (onStateChange != null) onStateChange(state);
+		if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
 	}
 }
 
@@ -172,6 +175,14 @@ public class UISlider : IgnoreTimeScale
 
 	public OnValueChange onValueChange;
 	[SerializeField] float mValue = 1f;
+	public Transform thumb;
+	public Vector2 fullSize = new Vector2(100f, 20f);
+
+	// Dragging the thumb moves the value by the drag's share of the full size, as NGUI's thumb drag does.
+	void Start()
+	{
+		if (thumb != null) UIEventListener.Get(thumb.gameObject).onDrag += (go, delta) => sliderValue += delta.x / fullSize.x;
+	}
 
 	public float sliderValue
 	{

@@ -15,7 +15,8 @@ public class PlayerHost
 	public readonly StringBuilder Output = new StringBuilder();
 
 	// scene: game, simulator or tools; serverUrl: another server than the stand-in; persistentPath: PlayerPrefs, bat.sv, logs
-	public PlayerHost(string scene, string persistentPath, string serverUrl = null)
+	// user: a second player, the server stand-in's data/<user>/acts over data/acts (the region url gets the path /<user>)
+	public PlayerHost(string scene, string persistentPath, string serverUrl = null, string user = null)
 	{
 		string root = FindRoot();
 		Directory.CreateDirectory(persistentPath);
@@ -23,13 +24,14 @@ public class PlayerHost
 		if (scene == "tools") {
 			EngineHost.Platform = RuntimePlatform.WindowsEditor;
 			Directory.CreateDirectory(Path.Combine(root, "Assets", "ExtAsset", "DB"));
+			Directory.CreateDirectory(Path.Combine(root, "Assets", "Code", "Util", "JsonClasses"));
 		}
 		if (serverUrl == null) {
 			Server = new GameServer(Path.Combine(root, "stubs", "GameServer", "data"));
 			Server.Start();
 			serverUrl = Server.Url;
 		}
-		ServerUrl = serverUrl.TrimEnd('/');
+		ServerUrl = serverUrl.TrimEnd('/') + (user == null ? "" : "/" + user);
 		EngineHost.HostMap["*.example"] = new Uri(ServerUrl).Authority;
 		com.unity3d.player.UnityPlayer.ServerUrl = ServerUrl;
 		LoadScene("Scenes/" + char.ToUpper(scene[0]) + scene.Substring(1));
@@ -96,6 +98,22 @@ public class PlayerHost
 			EngineHost.PressGuiButton(arg);
 			EngineHost.RunSeconds(0.2f);
 			break;
+		case "field":
+			eq = arg.LastIndexOf(" = ");
+			EngineHost.TypeGuiField(eq < 0 ? arg : arg.Substring(0, eq), eq < 0 ? "" : arg.Substring(eq + 3));
+			EngineHost.RunSeconds(0.2f);
+			break;
+		case "drag":
+			eq = arg.LastIndexOf(" = ");
+			go = Find(arg.Substring(0, eq));
+			if (go != null) {
+				string[] d = arg.Substring(eq + 3).Split(',');
+				UICamera.SimulatePress(go, true);
+				UICamera.SimulateDrag(go, new Vector2(float.Parse(d[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(d[1], System.Globalization.CultureInfo.InvariantCulture)));
+				UICamera.SimulatePress(go, false);
+				EngineHost.RunSeconds(0.2f);
+			}
+			break;
 		case "key":
 			EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 			EngineHost.RunSeconds(0.2f);
@@ -109,7 +127,7 @@ public class PlayerHost
 		case "quit":
 			return false;
 		default:
-			Print("? unknown command: " + cmd + " (click PATH, type PATH = TEXT, press TEXT, key NAME, wait SECONDS, screen, quit)");
+			Print("? unknown command: " + cmd + " (click PATH, type PATH = TEXT, press TEXT, field LABEL = TEXT, drag PATH = DX,DY, key NAME, wait SECONDS, screen, quit)");
 			break;
 		}
 		return !EngineHost.QuitRequested;
@@ -144,20 +162,22 @@ public class PlayerHost
 
 	public static int Main(string[] args)
 	{
-		string scene = "game", server = null, data = Path.Combine(Directory.GetCurrentDirectory(), "persistent");
+		string scene = "game", server = null, user = null, data = Path.Combine(Directory.GetCurrentDirectory(), "persistent");
 		for (int i = 0; i < args.Length; i++) {
 			if (args[i] == "--server" && i + 1 < args.Length)
 				server = args[++i];
 			else if (args[i] == "--data" && i + 1 < args.Length)
 				data = args[++i];
+			else if (args[i] == "--user" && i + 1 < args.Length)
+				user = args[++i];
 			else if (Array.IndexOf(Scenes, args[i]) >= 0)
 				scene = args[i];
 			else {
-				Console.Error.WriteLine("usage: Player [game|simulator|tools] [--server URL] [--data DIR]");
+				Console.Error.WriteLine("usage: Player [game|simulator|tools] [--server URL] [--data DIR] [--user NAME]");
 				return 2;
 			}
 		}
-		PlayerHost host = new PlayerHost(scene, data, server);
+		PlayerHost host = new PlayerHost(scene, data, server, user);
 		EngineHost.RunSeconds(1f);
 		string line;
 		while ((line = Console.ReadLine()) != null && host.Command(line)) {

@@ -1,11 +1,9 @@
-// Stand-in for UniSysFont's system-font label and input: plain holders.
+// Stand-in for UniSysFont's system-font label and input: plain holders (the label keeps its text as a UILabel, so the host's screen shows it).
 using UnityEngine;
 
-public class UISysFontLabel : UIWidget
+public class UISysFontLabel : UILabel
 {
-	string mText = "";
-
-	public string Text { get { return mText; } set { mText = value; } }
+	public string Text { get { return text; } set { text = value; } }
 }
 
 public class UISysInput : MonoBehaviour

@@ -17,6 +17,7 @@ namespace UnityEngine
 		internal static HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_pendingKeys = new HashSet<KeyCode>();
 		internal static bool s_inEndOfFrame;
 		internal static string s_pressedGui;
+		internal static string[] s_typedGui;
 		internal static string s_dataPath = "Assets", s_persistentDataPath = ".";
 
 		public static float FixedStep = 1f / 30f;
@@ -52,6 +53,8 @@ namespace UnityEngine
 		public static void Post(Action a) { lock (s_posted) s_posted.Add(a); }
 		public static void PressKey(KeyCode k) { s_pendingKeys.Add(k); }
 		public static void PressGuiButton(string text) { s_pressedGui = text; }
+		// The next GUI text field drawn right after the text `after` returns `text` once.
+		public static void TypeGuiField(string after, string text) { s_typedGui = new[] { after, text }; }
 		public static IEnumerable<GameObject> SceneRoots() { return s_scene.FindAll(go => !go.m_destroyed && go.m_transform.m_parent == null); }
 
 		public static void RunSeconds(float s)

@@ -1,4 +1,5 @@
 // Stand-in for Unity's IMGUI (GUI, GUILayout) (headless engine): records drawn texts, answers host button presses.
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -37,7 +38,13 @@ namespace UnityEngine
 		public static void EndScrollView() { }
 		public static void Label(string text, params GUILayoutOption[] options) { EngineHost.GuiTexts.Add(text); }
 		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Draw(text); }
-		public static string TextField(string text, params GUILayoutOption[] options) { EngineHost.GuiTexts.Add(text); return text; }
+		public static string TextField(string text, params GUILayoutOption[] options)
+		{
+			List<string> t = EngineHost.GuiTexts;
+			if (EngineHost.s_typedGui != null && t.Count > 0 && t[t.Count - 1] == EngineHost.s_typedGui[0]) { text = EngineHost.s_typedGui[1]; EngineHost.s_typedGui = null; }
+			t.Add(text);
+			return text;
+		}
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUI.Draw(text) ? !value : value; }
 		public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] options) { return GUI.Pick(selected, texts); }
 		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return GUI.Pick(selected, texts); }

@@ -92,6 +92,7 @@ namespace UnityEngine
 		{
 			get
 			{
+				if (error != null) return null;
 				byte[] b = m_done ? m_bytes : new byte[0];
 				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
 				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
@@ -128,11 +129,13 @@ namespace UnityEngine
 		readonly Dictionary<string, ZipArchiveEntry> m_zip = new Dictionary<string, ZipArchiveEntry>(StringComparer.OrdinalIgnoreCase);
 		readonly Dictionary<string, Object> m_cache = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		readonly List<Object> m_loaded = new List<Object>();
+		internal static List<AssetBundle> s_open = new List<AssetBundle>();
 
 		// A folder, or a zip archive of the folder's files (at its root or under a "<name>.unity3d/" folder).
 		internal AssetBundle(string dir, ZipArchive zip)
 		{
 			m_dir = dir;
+			s_open.Add(this);
 			if (zip != null)
 				foreach (ZipArchiveEntry e in zip.Entries)
 				{
@@ -179,6 +182,7 @@ namespace UnityEngine
 			m_loaded.Clear();
 			m_cache.Clear();
 			m_destroyed = true;
+			s_open.Remove(this);
 		}
 	}
 }

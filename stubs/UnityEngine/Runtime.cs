@@ -33,7 +33,7 @@ namespace UnityEngine
 		public static int seed { get { return s_seed; } set { s_seed = value; s_rng = new System.Random(value); } }
 		public static float value { get { return s_rng.Next(0x1000001) / (float)0x1000000; } }
 		public static float Range(float min, float max) { return min + value * (max - min); }
-		public static int Range(int min, int max) { return max > min ? min + s_rng.Next(max - min) : min; }
+		public static int Range(int min, int max) { return max > min ? (int)(min + (long)(s_rng.NextDouble() * ((long)max - min))) : min; }
 	}
 
 	public enum LogType { Error, Assert, Warning, Log, Exception }
@@ -104,7 +104,20 @@ namespace UnityEngine
 		public static void Quit() { EngineHost.QuitRequested = true; }
 		public static void CaptureScreenshot(string filename) { }
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
-		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return new AsyncOperation(); }
+		// A scene of an open scene bundle: the bundle's layout of that name; its root's children become scene roots.
+		public static AsyncOperation LoadLevelAdditiveAsync(string name)
+		{
+			foreach (AssetBundle b in AssetBundle.s_open.ToArray())
+			{
+				GameObject level = b.Load(name, typeof(GameObject)) as GameObject;
+				if (level == null) continue;
+				Transform root = ((GameObject)Object.Instantiate(level)).transform;
+				while (root.childCount > 0) root.GetChild(0).parent = null;
+				Object.DestroyImmediate(root.gameObject);
+				break;
+			}
+			return new AsyncOperation();
+		}
 	}
 
 	public sealed class SystemInfo

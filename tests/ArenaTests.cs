@@ -1,0 +1,70 @@
+using System.Linq;
+using Xunit;
+
+// Activity events, the arena and the prestige shop (main menu page 2), driven as a player does.
+public class ArenaTests
+{
+	const string D = StartTests.Dyn, Page2 = "click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page2/Button2",
+		Ok = "click UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2\nwait 2\n", Arena = Page2 + "2\nwait 2\n",
+		Shop = Arena + "click " + D + "ArenaPane/BottomRight/TweenTransform/Button1\nwait 2\n",
+		Item = "click " + D + "PrestigeShopPane/Center/TweenTransform/Panel1/Item_PrestigeShop(Clone)0\nwait 0.5\n";
+
+	static string Run(string commands, out string[] requests)
+	{
+		GameServer server = Play.NewServer();
+		string output = Play.Run(server, Play.NewDataDir(), StartTests.Boot + commands);
+		server.Stop();
+		lock (server.Requests)
+			requests = server.Requests.ToArray();
+		return output;
+	}
+
+	// Long Bow (150) bought: reputation 450 -> 300 and the card shown; the same slot again is sold out, checked on the client.
+	[Fact]
+	public void PrestigePurchaseThenSoldOutRefused()
+	{
+		string[] req;
+		string output = Run(Shop + "screen\n" + Item + Ok + "screen\nclick " + D + "DropItem_EquipCard\nwait 2\n" + Item + "screen\n", out req);
+		Assert.Contains("Item_PrestigeShop(Clone)0/Title = Long Bow", output);
+		Assert.Contains("prestige/Label = 300", output);
+		Assert.Contains("DropItem_EquipCard/Card/Name = Long Bow", output);
+		Assert.Contains("BubbleText(Clone)0/Label = Sold out.", output);
+		Assert.Single(req, r => r.StartsWith("Pvp.BuyFromMall") && r.EndsWith("&pos=1&uid=20001"));
+	}
+
+	[Fact]
+	public void PrestigeGoodsRefreshed()
+	{
+		string[] req;
+		string output = Run(Shop + "click " + D + "PrestigeShopPane/BottomRight/TweenTransform/Button1\nwait 0.5\n" + Ok + "screen\n", out req);
+		Assert.Contains(req, r => r.StartsWith("Pvp.PayForRefreshMall"));
+		Assert.Contains("Item_PrestigeShop(Clone)0/Title = Dark Archer", output);
+	}
+
+	// Tokens bought to the maximum (Mall.ConsumeFunction); a second try is refused by the client.
+	[Fact]
+	public void ArenaTokensBoughtThenFull()
+	{
+		string[] req;
+		string output = Run(Arena + "screen\nclick " + D + "ArenaPane/BottomRight/TweenTransform/Button2\nwait 0.5\n" + Ok
+			+ "click " + D + "ArenaPane/BottomRight/TweenTransform/Button2\nwait 0.5\nscreen\n", out req);
+		Assert.Contains("Flag/WinRateLabel = Win rate 60%", output);
+		Assert.Contains("Button3/Label2 = [FFFFFF]30[-]/30", output);
+		Assert.Contains("BubbleText(Clone)0/Label = Tokens are full.", output);
+		Assert.Contains(req, r => r.StartsWith("Mall.ConsumeFunction") && r.EndsWith("&functionId=11&number=1"));
+	}
+
+	// Dragon Nest costs 15 action points, the player has 12: the entry is refused before any battle request.
+	[Fact]
+	public void ActivityEntryRefusedForActionPoints()
+	{
+		string[] req;
+		string output = Run(Page2 + "3\nwait 3\nscreen\nclick " + D + "ActivityCataloguePane/Center/TweenTransform/Book/Left/1\nwait 3\n"
+			+ "click " + D + "ActivityContentPane/Center/TweenTransform/Book/Right/0\nwait 0.5\nscreen\n", out req);
+		Assert.Contains("Book/Left/2/Name = Frost Siege", output);
+		Assert.Contains("Book/Left/2/Desc = Starts in ", output);
+		Assert.Contains("Book/Right/0/Name = Dragon Nest", output);
+		Assert.Contains("Go1/Label2 = Not enough action points. Buy more?", output);
+		Assert.DoesNotContain(req, r => r.StartsWith("Section.MonsterGet"));
+	}
+}

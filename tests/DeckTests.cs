@@ -1,0 +1,93 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// Deck (main menu Button31: formations, equipment) and card storage (Button34: cards, details, lock, extend), driven as a player does.
+public class DeckTests
+{
+	const string D = StartTests.Dyn, Page3 = "click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page3/Button3",
+		Team1 = D + "DeployPane/Center/TweenTransform/Tf/Panel1/Pages/Page1/", Right = "/BottomRight/TweenTransform/Button1\nwait 1\n",
+		FirstUnit = "click " + D + "UnitCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Unit(Clone)0\nwait 1\n";
+
+	static string Run(string commands, out string[] requests, string dataDir = null, string act = null, string answer = null)
+	{
+		GameServer server = Play.NewServer();
+		if (act != null)
+			server.SetAnswer(act, answer);
+		string output = Play.Run(server, dataDir ?? Play.NewDataDir(), StartTests.Boot + commands);
+		server.Stop();
+		lock (server.Requests)
+			requests = server.Requests.ToArray();
+		File.WriteAllText("/tmp/deck/test-" + System.Guid.NewGuid().ToString("N").Substring(0, 4) + ".txt", commands + "\n=====\n" + string.Join("\n", requests) + "\n=====\n" + output);
+		return output;
+	}
+
+	// Slot 3 of the full team 1 is refused; Iron Guard is taken out of slot 1 and Storm Mage put in; the sword list offers
+	// Iron Guard swords only; back sends the three formations and the equipment.
+	[Fact]
+	public void FormationChangeReachesServer()
+	{
+		string[] req;
+		string pick = "click " + D + "CombatSetUnitCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Unit(Clone)0\nwait 1\n";
+		string output = Run(Page3 + "1\nwait 1\nclick " + Team1 + "Items/Slot3\nwait 0.5\nscreen\nclick " + Team1 + "Items2/card.unit\nwait 1\n" + pick
+			+ "click " + D + "UnitDetailPane" + Right + "click " + Team1 + "Items/Slot1\nwait 1\n" + pick + "screen\nclick " + D + "UnitDetailPane" + Right
+			+ "screen\nclick " + D + "CombatSetPane/BottomLeft/TweenTransform/Button1\nwait 2\n", out req);
+		Assert.Contains("Temp/BubbleText(Clone)0/Label = The team is full.", output);
+		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Deploy", output);
+		Assert.Contains("Card/Label1 = Storm Mage", output);
+		Assert.Contains("DeployPane/BottomLeft/TweenTransform/Label1 = Team 5/5", output);
+		Assert.Contains(req, r => r.StartsWith("User.ChangeFormation &formation[0]=10089_1009:1;10005_1005:2;10002_1002:4;10003_1003:5;10004_1004:6&"));
+	}
+	// Setting team 1 as the default asks for auto-equip too; the equipment list shows the server's assignment
+	// (Iron Guard: armor 21002 instead of 21001, sword 20002 instead of 20001).
+	[Fact]
+	public void DefaultTeamAndAutoEquipShown()
+	{
+		string[] req;
+		string list = D + "EquipedUnitListPane/Center/TweenTransform/Panel1/Item_EquipedUnit(Clone)0/";
+		string output = Run(Page3 + "1\nwait 1\nclick " + D + "DeployPane/BottomRight/TweenTransform/Button1\nwait 0.3\nscreen\nclick " + D
+			+ "CombatSetPane/Left/TweenTransform/Panel1/Tab2\nwait 1\nscreen\n", out req);
+		Assert.Contains("Temp/BubbleText(Clone)0/Label = Default team set.", output);
+		Assert.Equal(new[] { "User.FormationSetToDef &formationIdx=1", "User.ChangeFormation", "Cards.ChangeEquip", "Cards.AutoEquip" },
+			req.SkipWhile(r => !r.StartsWith("User.FormationSetToDef")).Take(4).Select(r => r.StartsWith("User.Formation") ? r : r.Split(' ')[0]));
+		Assert.Contains(list + "HpAdd = (+316)", output);
+		Assert.Contains(list + "PowerAdd = (+108)", output);
+	}
+
+	// A card's details come from the tables: the unit's stats and skills, an equipment's attribute and description.
+	[Fact]
+	public void CardDetailsFromTables()
+	{
+		string[] req;
+		string output = Run(Page3 + "4\nwait 1\n" + FirstUnit + "screen\nclick " + D + "UnitDetailPane/BottomLeft/TweenTransform/Button1\nwait 1\nclick " + D
+			+ "CardStorePane2/Left/TweenTransform/Panel1/Tab2\nwait 1\nclick " + D + "EquipCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Equip(Clone)0\nwait 1\nscreen\n", out req);
+		foreach (string s in new[] { "Card/Label1 = Storm Mage", "Label2 = HP  728\nPower  324", "Label1 = Default:Fireball", "Label2 = Magic hit on a row, 70% power.",
+			"Label1 = Passive:Keen Eye", "Tf1/Name = Fire Staff LV.2", "Tf2/Attribute = +132 Power", "Desc = Fire Staff for mages." })
+			Assert.Contains(s, output);
+	}
+
+	// The lock goes to PlayerPrefs (CardsInfo): after a restart the same card offers Unlock.
+	[Fact]
+	public void LockKeptAcrossRestart()
+	{
+		string[] req;
+		string data = Play.NewDataDir(), open = Page3 + "4\nwait 1\n" + FirstUnit + "screen\n";
+		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Lock", Run(open + "click " + D + "UnitDetailPane" + Right, out req, data));
+		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Unlock", Run(open, out req, data));
+	}
+
+	// Over the storage limit (here 30) a section is refused with the code's ExceedMessageBox; its Extend buys 5 slots.
+	[Fact]
+	public void StorageOverLimitOffersExtend()
+	{
+		string[] req;
+		string info = File.ReadAllText(Path.Combine(Play.Root, "stubs/GameServer/data/acts/User.InfoGet.json")).Replace("\"maxCardNum\":60", "\"maxCardNum\":30");
+		string output = Run("click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page2/Button21\nwait 3\nclick " + D + "CataloguePane/Center/TweenTransform/Book/Right/1\nwait 3\nclick "
+			+ D + "SectionPane/Center/TweenTransform/Book/Right/1\nwait 1\nscreen\nclick UI Root (2D)/Panel/Center/Temp/ExceedMessageBox(Clone)/Go1/Button3\nwait 1\nscreen\nclick "
+			+ "UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2\nwait 1\nscreen\n", out req, null, "User.InfoGet", info);
+		Assert.Contains("ExceedMessageBox(Clone)/Go1/Label1 = Cards 37/30", output);
+		Assert.Contains("Label2 = Extend the card storage for 10 crystals?", output);
+		Assert.Contains(req, r => r.StartsWith("Mall.ConsumeFunction") && r.EndsWith("&functionId=2&number=1"));
+		Assert.Contains("Label = Card slots +", output);
+	}
+}
