@@ -7,7 +7,9 @@ public class ArenaTests
 	const string D = StartTests.Dyn, Page2 = "click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page2/Button2",
 		Ok = "click UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2\nwait 2\n", Arena = Page2 + "2\nwait 2\n",
 		Shop = Arena + "click " + D + "ArenaPane/BottomRight/TweenTransform/Button1\nwait 2\n",
-		Item = "click " + D + "PrestigeShopPane/Center/TweenTransform/Panel1/Item_PrestigeShop(Clone)0\nwait 0.5\n";
+		Item = "click " + D + "PrestigeShopPane/Center/TweenTransform/Panel1/Item_PrestigeShop(Clone)0\nwait 0.5\n",
+		Fight = "click " + D + "ArenaStancePane/Bottom/TweenTransform/Button1\nwait 5\npress WinBattle\n",
+		Auto = "click " + D + "CombatStancePane/Bottom/TweenTransform/AutoButton\n", Drop = "click " + D + "DropItem_";
 
 	static string Run(string commands, out string[] requests)
 	{
@@ -66,5 +68,42 @@ public class ArenaTests
 		Assert.Contains("Book/Right/0/Name = Dragon Nest", output);
 		Assert.Contains("Go1/Label2 = Not enough action points. Buy more?", output);
 		Assert.DoesNotContain(req, r => r.StartsWith("Section.MonsterGet"));
+	}
+
+	// Bounty match: three opponents, the first one fought (the overlay's WinBattle ends it), the summary with the server's result.
+	[Fact]
+	public void ArenaGoldMatchToSummary()
+	{
+		string[] req;
+		string output = Run(Arena + "click " + D + "ArenaPane/Center/TweenTransform/Panel1/Item1\nwait 0.5\n" + Ok + "wait 4\nscreen\n" + Fight + "wait 10\nscreen\n", out req);
+		Assert.Contains("Pages/Page3/SysFont/Sys = Dave", output);
+		Assert.Contains("ArenaSummaryPane/Left/TweenTransform/Label5 = Reputation +30", output);
+		Assert.Contains("ArenaSummaryPane/Right/Panel/Label1 = Win rate 62%", output);
+		Assert.Contains(req, r => r.StartsWith("Pvp.GameEnter") && r.EndsWith("&gameType=1"));
+		Assert.Contains(req, r => r.StartsWith("Pvp.GameResult") && r.EndsWith("&gameType=1&oppIds=20003"));
+	}
+
+	// level_race 1 adds the promotion match: all three opponents in a row, then the new rank (level 4 = C).
+	[Fact]
+	public void ArenaPromotionShowsNewRank()
+	{
+		string[] req;
+		string output = Run(Arena + "click " + D + "ArenaPane/Center/TweenTransform/Panel1/_Item\nwait 0.5\n" + Ok + "wait 4\n"
+			+ Fight + "wait 6\n" + Fight + "wait 6\n" + Fight + string.Concat(Enumerable.Repeat("wait 0.5\nscreen\n", 16)), out req);
+		Assert.Contains("BubbleText(Clone)0/Label = Promoted to rank C!", output);
+		Assert.Contains(req, r => r.StartsWith("Pvp.GameResult") && r.EndsWith("&gameType=3&oppIds=20003,20004,20006"));
+	}
+
+	// Gold Mine (chapter Gold Rush) fought on Auto: two battles, their drops, the summary.
+	[Fact]
+	public void ActivityBattleEnteredAndRewarded()
+	{
+		string[] req;
+		string output = Run(Page2 + "3\nwait 3\nclick " + D + "ActivityCataloguePane/Center/TweenTransform/Book/Left/0\nwait 3\n"
+			+ "click " + D + "ActivityContentPane/Center/TweenTransform/Book/Right/0\nwait 5\n" + Auto + "wait 25\n" + Drop + "Simple\nwait 3\n"
+			+ Drop + "MatCard\nwait 5\n" + Auto + "wait 45\n" + Drop + "Simple\nwait 3\n" + Drop + "UnitCard\nwait 3\n" + Drop + "Simple\nwait 5\nscreen\n", out req);
+		Assert.Contains("SummaryPane/Right/TweenTransform/Label1 = Gold +400", output);
+		Assert.Contains(req, r => r.StartsWith("Section.MonsterGet") && r.EndsWith("&sectionId=9001"));
+		Assert.Contains(req, r => r.StartsWith("Section.DropGet") && r.Contains("&sectionId=9001&winBatNum=2"));
 	}
 }

@@ -21,7 +21,6 @@ public class ShopTests
 		server.Stop();
 		lock (server.Requests)
 			requests = server.Requests.ToArray();
-		System.IO.File.WriteAllText("/tmp/shop/t-" + System.Guid.NewGuid().ToString("N").Substring(0, 4) + ".txt", string.Join("\n", requests) + "\n=====\n" + commands + "\n=====\n" + output);
 		return output;
 	}
 

@@ -726,6 +726,7 @@ public class CombatState : GSBase, ICombatStateNetListener
             }
             
             yield return CardGame.RunCoroutine(LoadAvatars());
+            yield return LoadingPanel.Instance().EndPhase();
             CardGame.Instance().MainCamera.CanMove = true;
             // show battle description for guide
             if (CombatType == BatType.GUIDE && CurBatIndex == 0)

@@ -133,9 +133,15 @@ public class PlayerHost
 		return !EngineHost.QuitRequested;
 	}
 
+	// PATH#n: the n-th active child of that name (list items from one pool share a name)
 	GameObject Find(string path)
 	{
-		GameObject go = GameObject.Find(path);
+		int h = path.LastIndexOf('#'), s = path.LastIndexOf('/'), n = h > s ? int.Parse(path.Substring(h + 1)) : 0;
+		GameObject go = n > 0 ? null : GameObject.Find(path), parent = n > 0 ? GameObject.Find(path.Substring(0, s)) : null;
+		if (parent != null)
+			foreach (Transform c in parent.transform)
+				if (c.name == path.Substring(s + 1, h - s - 1) && c.gameObject.activeInHierarchy && n-- == 1)
+					go = c.gameObject;
 		if (go == null)
 			Print("! not found or not active: " + path);
 		return go;
