@@ -8,9 +8,12 @@ public class BattleTests
 	const string D = StartTests.Dyn, Tmp = "UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2";
 	public const string Enter = "click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page2/Button21\nwait 3\nclick " + D + "CataloguePane/Center/TweenTransform/Book/Right/1\nwait 3\nclick " + D + "SectionPane/Center/TweenTransform/Book/Right/1\nwait 6\n";
 	public const string Auto = "click " + D + "CombatStancePane/Bottom/TweenTransform/AutoButton\n";
-	public const string Win1 = Auto + "wait 25\nclick " + D + "DropItem_Simple\nwait 2\nclick " + D + "DropItem_MatCard\nwait 8\n";
+	const string Drops1 = "click " + D + "DropItem_Simple\nwait 2\nclick " + D + "DropItem_MatCard\nwait 8\n";
+	public const string Win1 = Auto + "wait 25\n" + Drops1;
+	const string Card = "click " + D + "CombatPane/BottomLeft/TweenTransform/Table/Combat_Card(Clone)0#";
+	// Picks the hand's five cards and plays them.
+	public const string Turn = Card + "1\n" + Card + "2\n" + Card + "3\n" + Card + "4\n" + Card + "5\nclick " + D + "CombatPane/Bottom/TweenTransform/PlayButton\nwait 10\n";
 	public const string Win2 = Auto + "wait 40\nclick " + D + "DropItem_Simple\nwait 2\nclick " + D + "DropItem_UnitCard\nwait 2\nclick " + D + "DropItem_Simple\nwait 5\n";
-	const string Weak = "10001_1001:1;10005_1005:2;10002_1002:4;10003_1003:5;10004_1004:6";
 
 	static string Run(GameServer server, string dataDir, string commands, out string[] requests, bool boot = true)
 	{
@@ -20,11 +23,12 @@ public class BattleTests
 		return output;
 	}
 
-	static string Run(string commands, out string[] requests, string weakFormation = null)
+	// rookie: the stand-in's second player, whose team is the Light Priest alone
+	static string Run(string commands, out string[] requests, bool rookie = false)
 	{
 		GameServer server = Play.NewServer();
-		if (weakFormation != null)
-			server.SetAnswer("User.InfoGet", File.ReadAllText(Path.Combine(Play.Root, "stubs", "GameServer", "data", "acts", "User.InfoGet.json")).Replace(Weak, weakFormation));
+		if (rookie)
+			server.SetAnswer("User.InfoGet", File.ReadAllText(Path.Combine(Play.Root, "stubs", "GameServer", "data", "rookie", "acts", "User.InfoGet.json")));
 		string output = Run(server, Play.NewDataDir(), commands, out requests);
 		server.Stop();
 		return output;
@@ -50,8 +54,9 @@ public class BattleTests
 	public void SameSeedsPlayTheSameBattleTwice()
 	{
 		string[] a, b;
-		Run(Enter + Win1 + Win2, out a);
-		Run(Enter + Win1 + Win2, out b);
+		string hand = "click " + D + "CombatStancePane/Bottom/TweenTransform/CombatButton\nwait 8\n" + Turn + Turn + Drops1;
+		Run(Enter + hand + Win2, out a);
+		Run(Enter + hand + Win2, out b);
 		Assert.Contains("&winBatNum=2&", a.Single(r => r.StartsWith("Section.DropGet")));
 		Assert.True(DropLog(a).Length > 100);
 		Assert.Equal(DropLog(a), DropLog(b));
@@ -73,7 +78,7 @@ public class BattleTests
 	public void DefeatThenRevive()
 	{
 		string[] req;
-		string output = Run(Enter + Auto + "wait 40\nscreen\nclick " + D + "DefeatPane/Center/TweenTransform/ReviveButton\nwait 1\nclick " + Tmp + "\nwait 3\nscreen\n", out req, "10004_1004:6");
+		string output = Run(Enter + Auto + "wait 40\nscreen\nclick " + D + "DefeatPane/Center/TweenTransform/ReviveButton\nwait 1\nclick " + Tmp + "\nwait 3\nscreen\n", out req, true);
 		Assert.Contains("DefeatPane/Center/TweenTransform/ReviveButton/Label = Revive", output);
 		Assert.Contains(req, r => r.StartsWith("Mall.ConsumeFunction") && r.EndsWith("&functionId=5&number=1"));
 		Assert.Contains("CombatStancePane/Left/TweenTransform/Title/Label = [FFFF3F]1[-]/2", output.Substring(output.IndexOf("ReviveButton/Label")));
@@ -105,7 +110,6 @@ public class BattleTests
 
 	static UnitModel Unit()
 	{
-		Play.InitEngine();
 		DBManager.Instance().Initialize(File.ReadAllBytes(Path.Combine(Play.Root, "Assets", "StreamingAssets", "database.unity3d", "db.bytes")));
 		return new UnitModel(1004, 10004, 10, new Position(0, 0), true);
 	}

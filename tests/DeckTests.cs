@@ -18,7 +18,6 @@ public class DeckTests
 		server.Stop();
 		lock (server.Requests)
 			requests = server.Requests.ToArray();
-		File.WriteAllText("/tmp/deck/test-" + System.Guid.NewGuid().ToString("N").Substring(0, 4) + ".txt", commands + "\n=====\n" + string.Join("\n", requests) + "\n=====\n" + output);
 		return output;
 	}
 
@@ -38,20 +37,23 @@ public class DeckTests
 		Assert.Contains("DeployPane/BottomLeft/TweenTransform/Label1 = Team 5/5", output);
 		Assert.Contains(req, r => r.StartsWith("User.ChangeFormation &formation[0]=10089_1009:1;10005_1005:2;10002_1002:4;10003_1003:5;10004_1004:6&"));
 	}
-	// Setting team 1 as the default asks for auto-equip too; the equipment list shows the server's assignment
-	// (Iron Guard: armor 21002 instead of 21001, sword 20002 instead of 20001).
+	// Iron Guard's weapon slot offers swords only; the other sword is equipped; auto-equip shows the server's assignment
+	// (sword 20002, armor 21002); team 1 is made the default.
 	[Fact]
-	public void DefaultTeamAndAutoEquipShown()
+	public void EquipAutoEquipAndDefaultTeam()
 	{
 		string[] req;
-		string list = D + "EquipedUnitListPane/Center/TweenTransform/Panel1/Item_EquipedUnit(Clone)0/";
-		string output = Run(Page3 + "1\nwait 1\nclick " + D + "DeployPane/BottomRight/TweenTransform/Button1\nwait 0.3\nscreen\nclick " + D
-			+ "CombatSetPane/Left/TweenTransform/Panel1/Tab2\nwait 1\nscreen\n", out req);
+		string row = D + "EquipedUnitListPane/Center/TweenTransform/Panel1/Item_EquipedUnit(Clone)0/", cards = D + "CombatSetEquipCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Equip(Clone)0";
+		string output = Run(Page3 + "1\nwait 1\nclick " + D + "CombatSetPane/Left/TweenTransform/Panel1/Tab2\nwait 1\nclick " + row + "Weapon\nwait 1\nscreen\nclick " + cards
+			+ "#2\nwait 1\nclick " + D + "EquipSelectPane2/BottomRight2/TweenTransform/Button1\nwait 1\nscreen\nclick " + D + "EquipedUnitListPane" + Right.Replace("1\nwait 1", "2\nwait 2")
+			+ "screen\nclick " + D + "CombatSetPane/Left/TweenTransform/Panel1/Tab1\nwait 1\nclick " + D + "DeployPane/BottomRight/TweenTransform/Button1\nwait 0.3\nscreen\n", out req);
+		Assert.Equal(new[] { "Short Sword", "Short Sword" }, output.Split('\n').Where(l => l.StartsWith("label " + cards + "/Name = ")).Select(l => l.Substring(l.IndexOf(" = ") + 3)));
+		Assert.Contains(row + "PowerAdd = (+60)", output);
+		Assert.Contains(req, r => r.StartsWith("Cards.ChangeEquip &equips[]=10001_1001:20001_2009,21001_2011&"));
+		Assert.Contains(row + "HpAdd = (+316)", output);
+		Assert.Contains(row + "PowerAdd = (+108)", output);
 		Assert.Contains("Temp/BubbleText(Clone)0/Label = Default team set.", output);
-		Assert.Equal(new[] { "User.FormationSetToDef &formationIdx=1", "User.ChangeFormation", "Cards.ChangeEquip", "Cards.AutoEquip" },
-			req.SkipWhile(r => !r.StartsWith("User.FormationSetToDef")).Take(4).Select(r => r.StartsWith("User.Formation") ? r : r.Split(' ')[0]));
-		Assert.Contains(list + "HpAdd = (+316)", output);
-		Assert.Contains(list + "PowerAdd = (+108)", output);
+		Assert.Contains("User.FormationSetToDef &formationIdx=1", req);
 	}
 
 	// A card's details come from the tables: the unit's stats and skills, an equipment's attribute and description.

@@ -1404,7 +1404,7 @@ public class CombatState : GSBase, ICombatStateNetListener
                 if (CurBatIndex <= 0)
                 {
                     mPlayerController.ReqChangeFormation(false);
-                    BackToMenuPane(CombatType == BatType.PVE_ADVENTURE ? BackToUIPanel.AdventurePane : BackToUIPanel.ActivityPane);
+                    BackToMenuPane(CombatType == BatType.PVE_ADVENTURE ? BackToUIPanel.ChapterPane : BackToUIPanel.ActivityPane);
                 }
                 else
                 {

@@ -10,6 +10,7 @@ public class PlayerHost
 {
 	public static readonly string[] Scenes = { "game", "simulator", "tools" };
 
+	public const int DefaultPort = 5180;
 	public GameServer Server;
 	public string ServerUrl;
 	public readonly StringBuilder Output = new StringBuilder();
@@ -27,8 +28,15 @@ public class PlayerHost
 			Directory.CreateDirectory(Path.Combine(root, "Assets", "Code", "Util", "JsonClasses"));
 		}
 		if (serverUrl == null) {
-			Server = new GameServer(Path.Combine(root, "stubs", "GameServer", "data"));
-			Server.Start();
+			// one port from run to run when it is free: bat.sv belongs to the server's address
+			foreach (int port in new[] { DefaultPort, 0 }) {
+				Server = new GameServer(Path.Combine(root, "stubs", "GameServer", "data"), port);
+				try {
+					Server.Start();
+					break;
+				} catch (System.Net.HttpListenerException) {
+				}
+			}
 			serverUrl = Server.Url;
 		}
 		ServerUrl = serverUrl.TrimEnd('/') + (user == null ? "" : "/" + user);
