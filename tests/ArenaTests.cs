@@ -8,7 +8,8 @@ public class ArenaTests
 		Ok = "click UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2\nwait 2\n", Arena = Page2 + "2\nwait 2\n",
 		Shop = Arena + "click " + D + "ArenaPane/BottomRight/TweenTransform/Button1\nwait 2\n",
 		Item = "click " + D + "PrestigeShopPane/Center/TweenTransform/Panel1/Item_PrestigeShop(Clone)0\nwait 0.5\n",
-		Fight = "click " + D + "ArenaStancePane/Bottom/TweenTransform/Button1\nwait 5\npress WinBattle\n",
+		Fight = "click " + D + "ArenaStancePane/Bottom/TweenTransform/Button1\nwait 5\npress WinBattle\n", Card = "click " + D + "CombatPane/BottomLeft/TweenTransform/Table/Combat_Card(Clone)0#",
+		Turn = "wait 14\n" + Card + "1\n" + Card + "2\n" + Card + "3\n" + Card + "4\n" + Card + "5\nclick " + D + "CombatPane/Bottom/TweenTransform/PlayButton\nwait 2\n",
 		Auto = "click " + D + "CombatStancePane/Bottom/TweenTransform/AutoButton\n", Drop = "click " + D + "DropItem_";
 
 	static string Run(string commands, out string[] requests)
@@ -70,12 +71,13 @@ public class ArenaTests
 		Assert.DoesNotContain(req, r => r.StartsWith("Section.MonsterGet"));
 	}
 
-	// Bounty match: three opponents, the first one fought (the overlay's WinBattle ends it), the summary with the server's result.
+	// Bounty match: three opponents, the first one fought by hand (four turns of five cards), the summary with the server's result.
 	[Fact]
 	public void ArenaGoldMatchToSummary()
 	{
 		string[] req;
-		string output = Run(Arena + "click " + D + "ArenaPane/Center/TweenTransform/Panel1/Item1\nwait 0.5\n" + Ok + "wait 4\nscreen\n" + Fight + "wait 10\nscreen\n", out req);
+		string output = Run(Arena + "click " + D + "ArenaPane/Center/TweenTransform/Panel1/Item1\nwait 0.5\n" + Ok + "wait 4\nscreen\nclick " + D + "ArenaStancePane/Bottom/TweenTransform/Button1\n"
+			+ string.Concat(Enumerable.Repeat(Turn, 4)) + "wait 14\nscreen\n", out req);
 		Assert.Contains("Pages/Page3/SysFont/Sys = Dave", output);
 		Assert.Contains("ArenaSummaryPane/Left/TweenTransform/Label5 = Reputation +30", output);
 		Assert.Contains("ArenaSummaryPane/Right/Panel/Label1 = Win rate 62%", output);
@@ -83,7 +85,7 @@ public class ArenaTests
 		Assert.Contains(req, r => r.StartsWith("Pvp.GameResult") && r.EndsWith("&gameType=1&oppIds=20003"));
 	}
 
-	// level_race 1 adds the promotion match: all three opponents in a row, then the new rank (level 4 = C).
+	// level_race 1 adds the promotion match: all three opponents in a row (ended by the overlay's WinBattle), then the new rank (level 4 = C).
 	[Fact]
 	public void ArenaPromotionShowsNewRank()
 	{

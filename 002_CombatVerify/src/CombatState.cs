@@ -410,8 +410,9 @@ public class CombatState : GSBase, ICombatStateNetListener
                 break;
             case BatSvPoint.FmtEdit:
             case BatSvPoint.BatStart:
-                // Resuming inside a battle, or starting one after the start request.
-                yield return CardGame.RunCoroutine(LoadScene(true));
+                // Resuming inside a battle; the loading phase is only closed here when the player
+                // still has to edit the formation.
+                yield return CardGame.RunCoroutine(LoadScene(mCurPhase == BatSvPoint.FmtEdit));
                 mReadyForNextBattle = true;
                 CardGame.RunCoroutine(BattleLoop());
                 break;
