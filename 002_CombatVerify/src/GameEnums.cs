@@ -1,7 +1,7 @@
 // Enums and constants that the game code uses and no other file defines.
 public enum BatType
 {
-	PVE_ADVENTURE, PVE_ACTVITY, PVE_CHAPTER, PVE_PLAYER, PVP_GOLD, PVP_ELIMINATION, PVP_LEVEL, SIMULATOR, GUIDE
+	PVE_ADVENTURE, PVE_ACTVITY, PVP_GOLD, PVP_ELIMINATION, PVP_LEVEL, SIMULATOR, GUIDE
 }
 
 // In battle order: CombatState compares them.
@@ -12,7 +12,7 @@ public enum BatSvPoint
 
 public enum BackToUIPanel
 {
-	None, ChapterPane, ActivityPane, AdventurePane, ArenaPane
+	None, ChapterPane, ActivityPane, ArenaPane
 }
 
 // Names are the section keys of the asset list.
