@@ -14,12 +14,7 @@ public class ArenaTests
 
 	static string Run(string commands, out string[] requests)
 	{
-		GameServer server = Play.NewServer();
-		string output = Play.Run(server, Play.NewDataDir(), StartTests.Boot + commands);
-		server.Stop();
-		lock (server.Requests)
-			requests = server.Requests.ToArray();
-		return output;
+		return Play.FromMenu(commands, out requests);
 	}
 
 	// Long Bow (150) bought: reputation 450 -> 300 and the card shown; the same slot again is sold out, checked on the client.

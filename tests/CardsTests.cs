@@ -14,13 +14,8 @@ public class CardsTests
 
 	static string Run(string commands, out string[] requests, string act = null, string answer = null)
 	{
-		GameServer server = Play.NewServer();
-		if (act != null)
-			server.SetAnswer(act, answer);
-		string output = Play.Run(server, Play.NewDataDir(), StartTests.Boot + commands);
-		server.Stop();
-		lock (server.Requests)
-			requests = server.Requests.Where(r => r.StartsWith("Cards.")).ToArray();
+		string output = Play.FromMenu(commands, out requests, null, act, answer);
+		requests = requests.Where(r => r.StartsWith("Cards.")).ToArray();
 		return output;
 	}
 

@@ -9,18 +9,6 @@ public class DeckTests
 		Team1 = D + "DeployPane/Center/TweenTransform/Tf/Panel1/Pages/Page1/", Right = "/BottomRight/TweenTransform/Button1\nwait 1\n",
 		FirstUnit = "click " + D + "UnitCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Unit(Clone)0\nwait 1\n";
 
-	static string Run(string commands, out string[] requests, string dataDir = null, string act = null, string answer = null)
-	{
-		GameServer server = Play.NewServer();
-		if (act != null)
-			server.SetAnswer(act, answer);
-		string output = Play.Run(server, dataDir ?? Play.NewDataDir(), StartTests.Boot + commands);
-		server.Stop();
-		lock (server.Requests)
-			requests = server.Requests.ToArray();
-		return output;
-	}
-
 	// Slot 3 of the full team 1 is refused; Iron Guard is taken out of slot 1 and Storm Mage put in; the sword list offers
 	// Iron Guard swords only; back sends the three formations and the equipment.
 	[Fact]
@@ -28,7 +16,7 @@ public class DeckTests
 	{
 		string[] req;
 		string pick = "click " + D + "CombatSetUnitCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Unit(Clone)0\nwait 1\n";
-		string output = Run(Page3 + "1\nwait 1\nclick " + Team1 + "Items/Slot3\nwait 0.5\nscreen\nclick " + Team1 + "Items2/card.unit\nwait 1\n" + pick
+		string output = Play.FromMenu(Page3 + "1\nwait 1\nclick " + Team1 + "Items/Slot3\nwait 0.5\nscreen\nclick " + Team1 + "Items2/card.unit\nwait 1\n" + pick
 			+ "click " + D + "UnitDetailPane" + Right + "click " + Team1 + "Items/Slot1\nwait 1\n" + pick + "screen\nclick " + D + "UnitDetailPane" + Right
 			+ "screen\nclick " + D + "CombatSetPane/BottomLeft/TweenTransform/Button1\nwait 2\n", out req);
 		Assert.Contains("Temp/BubbleText(Clone)0/Label = The team is full.", output);
@@ -44,7 +32,7 @@ public class DeckTests
 	{
 		string[] req;
 		string row = D + "EquipedUnitListPane/Center/TweenTransform/Panel1/Item_EquipedUnit(Clone)0/", cards = D + "CombatSetEquipCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Equip(Clone)0";
-		string output = Run(Page3 + "1\nwait 1\nclick " + D + "CombatSetPane/Left/TweenTransform/Panel1/Tab2\nwait 1\nclick " + row + "Weapon\nwait 1\nscreen\nclick " + cards
+		string output = Play.FromMenu(Page3 + "1\nwait 1\nclick " + D + "CombatSetPane/Left/TweenTransform/Panel1/Tab2\nwait 1\nclick " + row + "Weapon\nwait 1\nscreen\nclick " + cards
 			+ "#2\nwait 1\nclick " + D + "EquipSelectPane2/BottomRight2/TweenTransform/Button1\nwait 1\nscreen\nclick " + D + "EquipedUnitListPane" + Right.Replace("1\nwait 1", "2\nwait 2")
 			+ "screen\nclick " + D + "CombatSetPane/Left/TweenTransform/Panel1/Tab1\nwait 1\nclick " + D + "DeployPane/BottomRight/TweenTransform/Button1\nwait 0.3\nscreen\n", out req);
 		Assert.Equal(new[] { "Short Sword", "Short Sword" }, output.Split('\n').Where(l => l.StartsWith("label " + cards + "/Name = ")).Select(l => l.Substring(l.IndexOf(" = ") + 3)));
@@ -61,7 +49,7 @@ public class DeckTests
 	public void CardDetailsFromTables()
 	{
 		string[] req;
-		string output = Run(Page3 + "4\nwait 1\n" + FirstUnit + "screen\nclick " + D + "UnitDetailPane/BottomLeft/TweenTransform/Button1\nwait 1\nclick " + D
+		string output = Play.FromMenu(Page3 + "4\nwait 1\n" + FirstUnit + "screen\nclick " + D + "UnitDetailPane/BottomLeft/TweenTransform/Button1\nwait 1\nclick " + D
 			+ "CardStorePane2/Left/TweenTransform/Panel1/Tab2\nwait 1\nclick " + D + "EquipCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Equip(Clone)0\nwait 1\nscreen\n", out req);
 		foreach (string s in new[] { "Card/Label1 = Storm Mage", "Label2 = HP  728\nPower  324", "Label1 = Default:Fireball", "Label2 = Magic hit on a row, 70% power.",
 			"Label1 = Passive:Keen Eye", "Tf1/Name = Fire Staff LV.2", "Tf2/Attribute = +132 Power", "Desc = Fire Staff for mages." })
@@ -74,8 +62,8 @@ public class DeckTests
 	{
 		string[] req;
 		string data = Play.NewDataDir(), open = Page3 + "4\nwait 1\n" + FirstUnit + "screen\n";
-		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Lock", Run(open + "click " + D + "UnitDetailPane" + Right, out req, data));
-		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Unlock", Run(open, out req, data));
+		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Lock", Play.FromMenu(open + "click " + D + "UnitDetailPane" + Right, out req, data));
+		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Unlock", Play.FromMenu(open, out req, data));
 	}
 
 	// Over the storage limit (here 30) a section is refused with the code's ExceedMessageBox; its Extend buys 5 slots.
@@ -84,7 +72,7 @@ public class DeckTests
 	{
 		string[] req;
 		string info = File.ReadAllText(Path.Combine(Play.Root, "stubs/GameServer/data/acts/User.InfoGet.json")).Replace("\"maxCardNum\":60", "\"maxCardNum\":30");
-		string output = Run("click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page2/Button21\nwait 3\nclick " + D + "CataloguePane/Center/TweenTransform/Book/Right/1\nwait 3\nclick "
+		string output = Play.FromMenu("click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page2/Button21\nwait 3\nclick " + D + "CataloguePane/Center/TweenTransform/Book/Right/1\nwait 3\nclick "
 			+ D + "SectionPane/Center/TweenTransform/Book/Right/1\nwait 1\nscreen\nclick UI Root (2D)/Panel/Center/Temp/ExceedMessageBox(Clone)/Go1/Button3\nwait 1\nscreen\nclick "
 			+ "UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2\nwait 1\nscreen\n", out req, null, "User.InfoGet", info);
 		Assert.Contains("ExceedMessageBox(Clone)/Go1/Label1 = Cards 37/30", output);

@@ -50,6 +50,19 @@ public static class Play
 		}
 	}
 
+	// From the main menu (the start's boot commands first), on a fresh server, with one act answered by the test if given.
+	public static string FromMenu(string commands, out string[] requests, string dataDir = null, string act = null, string answer = null)
+	{
+		GameServer server = NewServer();
+		if (act != null)
+			server.SetAnswer(act, answer);
+		string output = Run(server, dataDir ?? NewDataDir(), StartTests.Boot + commands);
+		server.Stop();
+		lock (server.Requests)
+			requests = server.Requests.ToArray();
+		return output;
+	}
+
 	// In-process use of the game code: the engine reset on the shipped Assets.
 	public static void InitEngine()
 	{

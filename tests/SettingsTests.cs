@@ -8,24 +8,12 @@ public class SettingsTests
 	const string D = StartTests.Dyn, Config = "click " + D + "UserInfoPane/TopRight/TweenTransform/Button1\nwait 2\n", Tab = "click " + D + "ConfigPane/Left/TweenTransform/Panel1/Tab",
 		Bgm = "drag " + D + "SetPane/Center/TweenTransform/Button1/SlideButton/Thumb = ";
 
-	static string Run(string commands, out string[] requests, string dataDir = null, string act = null, string answer = null)
-	{
-		GameServer server = Play.NewServer();
-		if (act != null)
-			server.SetAnswer(act, answer);
-		string output = Play.Run(server, dataDir ?? Play.NewDataDir(), StartTests.Boot + commands);
-		server.Stop();
-		lock (server.Requests)
-			requests = server.Requests.ToArray();
-		return output;
-	}
-
 	// The SDK stand-in answers the bind with its account and the share with success; the server pays 100 gold.
 	[Fact]
 	public void SnsBindAndReward()
 	{
 		string[] req;
-		string output = Run("click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page4/Button45\nwait 2\nclick " + D + "SocialNetworkPane/Left/TweenTransform/Panel1/Item2\nwait 1\n"
+		string output = Play.FromMenu("click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page4/Button45\nwait 2\nclick " + D + "SocialNetworkPane/Left/TweenTransform/Panel1/Item2\nwait 1\n"
 			+ "click " + D + "BindPane/Center/TweenTransform/Panel1/Item_Bind(Clone)0/Button1\nwait 2\nscreen\nclick " + D + "SocialNetworkPane/Left/TweenTransform/Panel1/Item1\nwait 1\n"
 			+ "click " + D + "WeiboPane/Center/TweenTransform/Panel1/Item_Weibo(Clone)0\nwait 2\nscreen\n", out req);
 		Assert.Contains("Item_Bind(Clone)0/Button1/Label = Unbind", output);
@@ -40,9 +28,9 @@ public class SettingsTests
 	{
 		string[] req;
 		string data = Play.NewDataDir(), prefs = Path.Combine(data, "PlayerPrefs.txt");
-		Run(Config + Tab + "2\nwait 1\n" + Bgm + "-100,0\n", out req, data);
+		Play.FromMenu(Config + Tab + "2\nwait 1\n" + Bgm + "-100,0\n", out req, data);
 		Assert.Contains("SoundOnBGM\ti\t0", File.ReadAllText(prefs));
-		Run(Config + Tab + "2\nwait 1\n" + Bgm + "100,0\n", out req, data);
+		Play.FromMenu(Config + Tab + "2\nwait 1\n" + Bgm + "100,0\n", out req, data);
 		Assert.Contains("SoundOnBGM\ti\t1", File.ReadAllText(prefs));
 	}
 
@@ -50,7 +38,7 @@ public class SettingsTests
 	public void RenameSentAndShown()
 	{
 		string[] req;
-		string output = Run(Config + "type " + D + "PersonalInfoPane/Center/TweenTransform/Button2/SysFont = Hero\nclick " + D + "ConfigPane/BottomLeft/TweenTransform/Button1\nwait 2\n" + Config + "screen\n",
+		string output = Play.FromMenu(Config + "type " + D + "PersonalInfoPane/Center/TweenTransform/Button2/SysFont = Hero\nclick " + D + "ConfigPane/BottomLeft/TweenTransform/Button1\nwait 2\n" + Config + "screen\n",
 			out req, null, "User.InfoUpdate", "{\"ret\":0,\"msg\":\"\",\"data\":{\"name\":\"Hero\",\"icon\":1,\"gender\":0}}");
 		Assert.Contains("User.InfoUpdate &name=Hero&icon=1&gender=0", req);
 		Assert.Contains("Button2/SysFont/Sys = Hero", output);
@@ -61,7 +49,7 @@ public class SettingsTests
 	public void PortraitListOfPlayerOwningUnitsIsNotEmpty()
 	{
 		string[] req;
-		string output = Run(Config + "click " + D + "PersonalInfoPane/Center/TweenTransform/Button1/Button\nwait 1\nscreen\nclick " + D + "ChangeUserPortraitPane/Center/TweenTransform/Panel1/HavedPortrait(Clone)0\nwait 1\n"
+		string output = Play.FromMenu(Config + "click " + D + "PersonalInfoPane/Center/TweenTransform/Button1/Button\nwait 1\nscreen\nclick " + D + "ChangeUserPortraitPane/Center/TweenTransform/Panel1/HavedPortrait(Clone)0\nwait 1\n"
 			+ "click " + D + "ConfigPane/BottomLeft/TweenTransform/Button1\nwait 2\n", out req);
 		Assert.Contains("ChangeUserPortraitPane/Center/TweenTransform/Panel1/HavedPortrait(Clone)0/", output);
 		Assert.Contains(req, r => System.Text.RegularExpressions.Regex.IsMatch(r, @"^User\.InfoUpdate &name=Tester&icon=1\d{4}&gender=0$"));
@@ -73,7 +61,7 @@ public class SettingsTests
 	{
 		string[] req;
 		string send = "click " + D + "BugReportPane/BottomRight/TweenTransform/Button1\nwait 0.3\nscreen\n";
-		string output = Run(Config + Tab + "4\nwait 1\n" + send + "type " + D + "BugReportPane/Center/TweenTransform/Input = Gold does not add up.\n" + send, out req);
+		string output = Play.FromMenu(Config + Tab + "4\nwait 1\n" + send + "type " + D + "BugReportPane/Center/TweenTransform/Input = Gold does not add up.\n" + send, out req);
 		Assert.Contains("BubbleText(Clone)0/Label = Describe the problem first.", output);
 		Assert.Contains("BubbleText(Clone)0/Label = Report sent, thank you.", output);
 		Assert.Contains(req, r => r.StartsWith("User.BugReport content=Gold does not add up.&gameId=20001"));
@@ -83,7 +71,7 @@ public class SettingsTests
 	public void LogoutAndLogInAgain()
 	{
 		string[] req;
-		string output = Run(Config + "click " + D + "PersonalInfoPane/Center/TweenTransform/Button3\nwait 3\nscreen\n" + StartTests.Enter + "screen\n", out req);
+		string output = Play.FromMenu(Config + "click " + D + "PersonalInfoPane/Center/TweenTransform/Button3\nwait 3\nscreen\n" + StartTests.Enter + "screen\n", out req);
 		Assert.Contains("SelectServerPane/Center/TweenTransform/CurrentServerButton/Label = Test Server", output);
 		Assert.Equal(2, req.Count(r => r == "User.InfoGet"));
 		Assert.Contains("LoginRewardPane/Center/TweenTransform/Content/Panel1/Pages/Page1/1/D = ", output);

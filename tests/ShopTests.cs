@@ -14,14 +14,7 @@ public class ShopTests
 
 	static string Run(string commands, out string[] requests, string act = null, string answer = null)
 	{
-		GameServer server = Play.NewServer();
-		if (act != null)
-			server.SetAnswer(act, answer);
-		string output = Play.Run(server, Play.NewDataDir(), StartTests.Boot + commands);
-		server.Stop();
-		lock (server.Requests)
-			requests = server.Requests.ToArray();
-		return output;
+		return Play.FromMenu(commands, out requests, null, act, answer);
 	}
 
 	static string Clicks(string name, int n)
