@@ -36,6 +36,19 @@ public class StartTests
 		Assert.Contains("User.GetUpdateMsg", acts);
 	}
 
+	// A pane made with new (the deck, from the menu) shows; its back button hides it and its return callback shows the menu again:
+	// of the two screens, the first holds the deck and not the menu, the second the menu and not the deck.
+	[Fact]
+	public void PaneBackButtonReturnsToTheMenu()
+	{
+		string[] req;
+		string deck = Dyn + "CombatSetPane/Left/TweenTransform/Panel1/Tab1/Label = Formation", menu = "Page2/Button21/Text = Adventure";
+		string output = Play.FromMenu("click " + Dyn + "MainPane/Center/TweenTransform/Panel1/Pages/Page3/Button31\nwait 1\nscreen\n"
+			+ "click " + Dyn + "CombatSetPane/BottomLeft/TweenTransform/Button1\nwait 2\nscreen\n", out req);
+		Assert.Contains(deck, output);
+		Assert.True(output.LastIndexOf(deck) < output.IndexOf(menu));
+	}
+
 	[Fact]
 	public void DatabaseFromTheShippedBundle()
 	{
