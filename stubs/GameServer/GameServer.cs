@@ -14,6 +14,8 @@ public class GameServer
 	public int Port;
 	public string Url;
 	public readonly List<string> Requests = new List<string>();
+	// where the answers that the player's own requests set (the guide step) are kept from run to run; null: in memory only
+	public string StateDir;
 	readonly string dataDir, assetsDir;
 	readonly byte[] key;
 	readonly HashSet<string> encrypted;
@@ -101,10 +103,19 @@ public class GameServer
 			string json;
 			lock (answers) {
 				// a region url's path names a second player: data/<path>/acts over data/acts; the guide step it sets is kept
-				if (act == "User.SetGuideStep")
-					answers[Path.Combine(user, "User.GetGuideStep")] = "{\"ret\":0,\"msg\":\"\",\"data\":" + q.Substring(q.IndexOf("guideStep=") + 10) + "}";
+				if (act == "User.SetGuideStep") {
+					string step = "{\"ret\":0,\"msg\":\"\",\"data\":" + q.Substring(q.IndexOf("guideStep=") + 10) + "}";
+					answers[Path.Combine(user, "User.GetGuideStep")] = step;
+					if (StateDir != null) {
+						Directory.CreateDirectory(Path.Combine(StateDir, user));
+						File.WriteAllText(Path.Combine(StateDir, user, "User.GetGuideStep.json"), step);
+					}
+				}
 				answers.TryGetValue(Path.Combine(user, act), out json);
 			}
+			string kept = StateDir == null ? null : Path.Combine(StateDir, user, act + ".json");
+			if (json == null && kept != null && File.Exists(kept))
+				json = File.ReadAllText(kept);
 			string file = Path.Combine(dataDir, user, "acts", act + ".json");
 			if (!File.Exists(file))
 				file = Path.Combine(dataDir, "acts", act + ".json");

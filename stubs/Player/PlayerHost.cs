@@ -31,6 +31,7 @@ public class PlayerHost
 			// one port from run to run when it is free: bat.sv belongs to the server's address
 			foreach (int port in new[] { DefaultPort, 0 }) {
 				Server = new GameServer(Path.Combine(root, "stubs", "GameServer", "data"), port);
+				Server.StateDir = Path.Combine(persistentPath, "server");
 				try {
 					Server.Start();
 					break;
