@@ -8,12 +8,7 @@ using UnityEngine;
 public static class Play
 {
 	public static string Root {
-		get {
-			string dir = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(dir, "Game.sln")))
-				dir = Path.GetDirectoryName(dir);
-			return dir;
-		}
+		get { return PlayerHost.FindRoot(); }
 	}
 
 	public static GameServer NewServer()

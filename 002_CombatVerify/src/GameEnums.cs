@@ -94,7 +94,7 @@ public enum CARD_AND_EQUIP_ID_DEFINE
 	STRENGTH_MATERIAL = 40, SUMMON_MATERIAL = 41
 }
 
-// mc_sns_message ids; 6 and 7 are the invitation templates, so these take 8..13.
+// mc_sns_message ids 1..6; 6 is also InvitationPane's share template.
 public enum WeiboMsgType
 {
 	招募获得金卡 = 1, 战斗全部消灭, 战斗首次打败BOSS, 战斗首次击杀Epic级, 战斗获得Epic碎片, 战斗获得Epic武器或装备

@@ -90,7 +90,7 @@ namespace com.unity3d.player
 
 		public void SendSmsMessage(string text) { UnityPlayer.Record(nameof(SendSmsMessage), text); }
 
-		// The platform's own bind and share screens finishing (the game reaches them through no call here): a test calls these.
+		// The platform's own bind and share screens finishing (GartaFen calls them).
 		public void BindKLUserAccount()
 		{
 			UnityPlayer.Record(nameof(BindKLUserAccount));

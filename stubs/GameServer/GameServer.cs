@@ -152,11 +152,10 @@ public class GameServer
 		ctx.Response.OutputStream.Write(body, 0, body.Length);
 	}
 
-	string Log(string line)
+	void Log(string line)
 	{
 		lock (Requests)
 			Requests.Add(line);
-		return line;
 	}
 
 	static string Rot47(string s)

@@ -94,7 +94,6 @@ public class UIEventListener : MonoBehaviour
 
 public class UIButtonColor : MonoBehaviour
 {
-	public GameObject tweenTarget;
 }
 
 public class UIButton : UIButtonColor
@@ -103,22 +102,15 @@ public class UIButton : UIButtonColor
 
 public class UIButtonScale : MonoBehaviour
 {
-	public Transform tweenTarget;
 }
 
 public class UIButtonOffset : MonoBehaviour
 {
-	public Transform tweenTarget;
 }
 
 public class UICheckbox : MonoBehaviour
 {
-	public delegate void OnStateChange(bool state);
-
 	public bool startsChecked = true;
-	public Transform radioButtonRoot;
-	public bool optionCanBeNone;
-	public OnStateChange onStateChange;
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";
 	bool mChecked = true;
@@ -127,7 +119,7 @@ public class UICheckbox : MonoBehaviour
 	public bool isChecked
 	{
 		get { return mStarted ? mChecked : startsChecked; }
-		set { if (!mStarted) startsChecked = value; else if (value || radioButtonRoot == null || optionCanBeNone) Set(value); }
+		set { if (!mStarted) startsChecked = value; else Set(value); }
 	}
 
 	void Start()
@@ -145,15 +137,7 @@ public class UICheckbox : MonoBehaviour
 	void Set(bool state)
 	{
 		if (mChecked == state) return;
-		if (state && radioButtonRoot != null)
-		{
-			foreach (UICheckbox cb in radioButtonRoot.GetComponentsInChildren<UICheckbox>())
-			{
-				if (cb != this && cb.radioButtonRoot == radioButtonRoot) cb.Set(false);
-			}
-		}
 		mChecked = state;
-		if (onStateChange != null) onStateChange(state);
 		if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, state, SendMessageOptions.DontRequireReceiver);
 	}
 }
@@ -171,9 +155,6 @@ public class UIInput : MonoBehaviour
 
 public class UISlider : IgnoreTimeScale
 {
-	public delegate void OnValueChange(float val);
-
-	public OnValueChange onValueChange;
 	[SerializeField] float mValue = 1f;
 	public Transform thumb;
 	public Vector2 fullSize = new Vector2(100f, 20f);
@@ -189,10 +170,7 @@ public class UISlider : IgnoreTimeScale
 		get { return mValue; }
 		set
 		{
-			float v = Mathf.Clamp01(value);
-			if (v == mValue) return;
-			mValue = v;
-			if (onValueChange != null) onValueChange(v);
+			mValue = Mathf.Clamp01(value);
 		}
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for NGUI 2's layout parts (UIGrid, UITable, UIDraggablePanel, UIDragPanelContents, UIAnchor, UIStretch, UIRoot): grids and tables really place their children.
+// Stand-in for NGUI 2's layout parts (UIGrid, UITable, UIDraggablePanel, UIAnchor, UIStretch, UIRoot): grids and tables really place their children.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -111,17 +111,13 @@ public class UITable : MonoBehaviour
 
 public class UIDraggablePanel : MonoBehaviour
 {
-	public Vector3 scale = Vector3.one;
-
-	public UIPanel panel { get { return GetComponent<UIPanel>(); } }
-
 	// Content bounds in the panel's own space.
 	public Bounds bounds { get { return NGUIMath.CalculateRelativeWidgetBounds(transform); } }
 
 	public void MoveRelative(Vector3 relative)
 	{
 		transform.localPosition += relative;
-		UIPanel p = panel;
+		UIPanel p = GetComponent<UIPanel>();
 		if (p == null) return;
 		Vector4 cr = p.clipRange;
 		cr.x -= relative.x;
@@ -134,45 +130,11 @@ public class UIDraggablePanel : MonoBehaviour
 		SpringPanel sp = GetComponent<SpringPanel>();
 		if (sp != null) sp.enabled = false;
 	}
-
-	public void Press(bool pressed)
-	{
-		if (pressed) DisableSpring();
-	}
-
-	public void Drag(Vector2 delta)
-	{
-		MoveRelative(Vector3.Scale(new Vector3(delta.x, delta.y, 0f), scale));
-	}
-}
-
-public class UIDragPanelContents : MonoBehaviour
-{
-	public UIDraggablePanel draggablePanel;
-
-	UIDraggablePanel Panel()
-	{
-		if (draggablePanel == null) draggablePanel = NGUITools.FindInParents<UIDraggablePanel>(gameObject);
-		return draggablePanel;
-	}
-
-	void OnPress(bool pressed)
-	{
-		if (Panel() != null) draggablePanel.Press(pressed);
-	}
-
-	void OnDrag(Vector2 delta)
-	{
-		if (Panel() != null) draggablePanel.Drag(delta);
-	}
 }
 
 public class UIAnchor : MonoBehaviour
 {
 	public enum Side { BottomLeft, Left, TopLeft, Top, TopRight, Right, BottomRight, Bottom, Center }
-
-	public Camera uiCamera;
-	public Side side = Side.Center;
 }
 
 public class UIStretch : MonoBehaviour
@@ -182,6 +144,4 @@ public class UIStretch : MonoBehaviour
 
 public class UIRoot : MonoBehaviour
 {
-	public bool automatic = true;
-	public int manualHeight = 720;
 }

@@ -32,7 +32,6 @@ public class Localization : MonoBehaviour
 	static Localization mInstance;
 
 	public string startingLanguage = "English";
-	public TextAsset[] languages;
 	string mLanguage;
 	Dictionary<string, string> mDictionary = new Dictionary<string, string>();
 
@@ -50,25 +49,15 @@ public class Localization : MonoBehaviour
 		}
 	}
 
-	// Setting it loads the table: the TextAsset of that name in `languages`, else Resources/<name>.
-	public string currentLanguage
+	public string currentLanguage { get { Load(); return mLanguage; } }
+
+	// On first use loads the table Resources/<startingLanguage>.
+	void Load()
 	{
-		get
-		{
-			if (string.IsNullOrEmpty(mLanguage)) currentLanguage = startingLanguage;
-			return mLanguage;
-		}
-		set
-		{
-			mLanguage = value;
-			TextAsset asset = null;
-			if (languages != null)
-			{
-				foreach (TextAsset a in languages) if (a != null && a.name == value) asset = a;
-			}
-			if (asset == null) asset = Resources.Load(value, typeof(TextAsset)) as TextAsset;
-			mDictionary = asset != null ? new ByteReader(asset).ReadDictionary() : new Dictionary<string, string>();
-		}
+		if (!string.IsNullOrEmpty(mLanguage)) return;
+		mLanguage = startingLanguage;
+		TextAsset asset = Resources.Load(mLanguage, typeof(TextAsset)) as TextAsset;
+		mDictionary = asset != null ? new ByteReader(asset).ReadDictionary() : new Dictionary<string, string>();
 	}
 
 	void Awake()
@@ -78,7 +67,7 @@ public class Localization : MonoBehaviour
 
 	public string Get(string key)
 	{
-		if (string.IsNullOrEmpty(mLanguage)) currentLanguage = startingLanguage;
+		Load();
 		string val;
 		return mDictionary.TryGetValue(key, out val) ? val : key;
 	}

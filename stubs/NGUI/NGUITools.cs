@@ -5,13 +5,7 @@ public static class NGUITools
 {
 	public static void SetActive(GameObject go, bool state)
 	{
-		if (go == null) return;
-		// Unity 3.5 nesting as NGUI 2 keeps it: turning an object off or on turns its whole subtree off or on
-		// (a pane's card pages, formation portraits and tabs come back when the pane shows)
-		Transform t = go.transform;
-		if (!state) for (int i = 0; i < t.childCount; i++) SetActive(t.GetChild(i).gameObject, false);
-		go.SetActive(state);
-		if (state) for (int i = 0; i < t.childCount; i++) SetActive(t.GetChild(i).gameObject, true);
+		if (go != null) go.SetActiveRecursively(state);
 	}
 
 	public static bool GetActive(GameObject go)

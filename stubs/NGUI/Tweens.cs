@@ -21,17 +21,13 @@ public class IgnoreTimeScale : MonoBehaviour
 
 public abstract class UITweener : IgnoreTimeScale
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut }
-	public enum Style { Once, Loop, PingPong }
+	public enum Method { Linear, EaseIn, EaseOut, BounceIn }
 	public delegate void OnFinished(UITweener tween);
 
 	public Method method = Method.Linear;
-	public Style style = Style.Once;
-	public bool ignoreTimeScale = true;
 	public float delay;
 	public float duration = 1f;
 	public bool steeperCurves;
-	public int tweenGroup;
 	public OnFinished onFinished;
 
 	bool mStarted;
@@ -41,7 +37,7 @@ public abstract class UITweener : IgnoreTimeScale
 
 	void Update()
 	{
-		float d = ignoreTimeScale ? UpdateRealTimeDelta() : Time.deltaTime;
+		float d = UpdateRealTimeDelta();
 		if (!mStarted)
 		{
 			mStarted = true;
@@ -53,16 +49,7 @@ public abstract class UITweener : IgnoreTimeScale
 			return;
 		}
 		mFactor += (duration > 0f ? d / duration : 1f) * mDir;
-		if (style == Style.Loop)
-		{
-			mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
-		{
-			mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
-			mDir = -mDir;
-		}
-		if (style == Style.Once && (mDir > 0f ? mFactor >= 1f : mFactor <= 0f))
+		if (mDir > 0f ? mFactor >= 1f : mFactor <= 0f)
 		{
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
@@ -73,15 +60,6 @@ public abstract class UITweener : IgnoreTimeScale
 		{
 			Sample(mFactor, false);
 		}
-	}
-
-	static float BounceOut(float v)
-	{
-		if (v < 1f / 2.75f) return 7.5625f * v * v;
-		if (v < 2f / 2.75f) { v -= 1.5f / 2.75f; return 7.5625f * v * v + 0.75f; }
-		if (v < 2.5f / 2.75f) { v -= 2.25f / 2.75f; return 7.5625f * v * v + 0.9375f; }
-		v -= 2.625f / 2.75f;
-		return 7.5625f * v * v + 0.984375f;
 	}
 
 	public void Sample(float factor, bool isFinished)
@@ -97,14 +75,8 @@ public abstract class UITweener : IgnoreTimeScale
 				v = Mathf.Sin(0.5f * Mathf.PI * v);
 				if (steeperCurves) v = 1f - (1f - v) * (1f - v);
 				break;
-			case Method.EaseInOut:
-				v = v - Mathf.Sin(2f * Mathf.PI * v) / (2f * Mathf.PI);
-				break;
 			case Method.BounceIn:
-				v = 1f - BounceOut(1f - v);
-				break;
-			case Method.BounceOut:
-				v = BounceOut(v);
+				v = GoKitLiteEasing.Bounce.EaseIn(v, 1f);
 				break;
 		}
 		OnUpdate(v, isFinished);
@@ -118,18 +90,6 @@ public abstract class UITweener : IgnoreTimeScale
 		enabled = true;
 	}
 
-	public void Toggle()
-	{
-		Play(mFactor <= 0f);
-	}
-
-	public void Reset()
-	{
-		mStarted = false;
-		mFactor = mDir < 0f ? 1f : 0f;
-		Sample(mFactor, false);
-	}
-
 	static public T Begin<T>(GameObject go, float duration) where T : UITweener
 	{
 		T comp = go.GetComponent<T>();
@@ -138,7 +98,6 @@ public abstract class UITweener : IgnoreTimeScale
 		comp.mFactor = 0f;
 		comp.mDir = 1f;
 		comp.duration = duration;
-		comp.style = Style.Once;
 		comp.onFinished = null;
 		comp.enabled = true;
 		return comp;
@@ -159,9 +118,8 @@ public class TweenPosition : UITweener
 {
 	public Vector3 from;
 	public Vector3 to;
-	Transform mTrans;
 
-	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
+	public Transform cachedTransform { get { return transform; } }
 	public Vector3 position { get { return cachedTransform.localPosition; } set { cachedTransform.localPosition = value; } }
 
 	protected override void OnUpdate(float factor, bool isFinished) { position = from * (1f - factor) + to * factor; }
@@ -281,23 +239,23 @@ public class SpringPosition : IgnoreTimeScale
 
 	public Vector3 target = Vector3.zero;
 	public float strength = 10f;
-	public bool ignoreTimeScale;
 	public OnFinished onFinished;
 	float mThreshold;
 
+	// One spring step of t toward target over d seconds; false once it has arrived.
+	internal static bool Step(Transform t, Vector3 target, float strength, float d, ref float threshold)
+	{
+		Vector3 pos = t.localPosition;
+		if (threshold == 0f) threshold = Mathf.Max((target - pos).magnitude * 0.001f, 0.0001f);
+		pos = Vector3.Lerp(pos, target, 1f - Mathf.Exp(-strength * d));
+		bool moving = (target - pos).magnitude > threshold;
+		t.localPosition = moving ? pos : target;
+		return moving;
+	}
+
 	void Update()
 	{
-		float d = ignoreTimeScale ? UpdateRealTimeDelta() : Time.deltaTime;
-		Transform t = transform;
-		Vector3 pos = t.localPosition;
-		if (mThreshold == 0f) mThreshold = Mathf.Max((target - pos).magnitude * 0.001f, 0.0001f);
-		pos = Vector3.Lerp(pos, target, 1f - Mathf.Exp(-strength * d));
-		if ((target - pos).magnitude <= mThreshold)
-		{
-			pos = target;
-			enabled = false;
-		}
-		t.localPosition = pos;
+		enabled = Step(transform, target, strength, Time.deltaTime, ref mThreshold);
 		if (!enabled && onFinished != null) onFinished();
 	}
 
@@ -326,17 +284,10 @@ public class SpringPanel : IgnoreTimeScale
 
 	void Update()
 	{
-		float d = UpdateRealTimeDelta();
 		Transform t = transform;
 		Vector3 before = t.localPosition;
-		if (mThreshold == 0f) mThreshold = Mathf.Max((target - before).magnitude * 0.001f, 0.0001f);
-		Vector3 after = Vector3.Lerp(before, target, 1f - Mathf.Exp(-strength * d));
-		if ((target - after).magnitude <= mThreshold)
-		{
-			after = target;
-			enabled = false;
-		}
-		t.localPosition = after;
+		enabled = SpringPosition.Step(t, target, strength, UpdateRealTimeDelta(), ref mThreshold);
+		Vector3 after = t.localPosition;
 		UIPanel panel = GetComponent<UIPanel>();
 		if (panel != null)
 		{

@@ -1,5 +1,4 @@
 // Stand-in for NGUI 2's widgets (UIWidget, UILabel, UISprite family, UIAtlas, UIPanel, UIDrawCall): values kept, sizes computed for layout, nothing drawn.
-using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -11,13 +10,12 @@ public abstract class UIWidget : MonoBehaviour
 	[SerializeField] Pivot mPivot = Pivot.Center;
 	[SerializeField] int mDepth;
 	[SerializeField] Material mMat;
-	Transform mTrans;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public float alpha { get { return mColor.a; } set { mColor.a = value; } }
 	public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
-	public Transform cachedTransform { get { if (mTrans == null) mTrans = transform; return mTrans; } }
+	public Transform cachedTransform { get { return transform; } }
 	public virtual Material material { get { return mMat; } set { mMat = value; } }
 	public virtual Vector2 relativeSize { get { return Vector2.one; } }
 
@@ -78,22 +76,6 @@ public class UISlicedSprite : UISprite
 
 public class UIAtlas : MonoBehaviour
 {
-	[System.Serializable]
-	public class Sprite
-	{
-		public string name;
-	}
-
-	public List<Sprite> spriteList = new List<Sprite>();
-
-	public Sprite GetSprite(string name)
-	{
-		foreach (Sprite s in spriteList) if (s.name == name) return s;
-		Sprite sp = new Sprite();
-		sp.name = name;
-		spriteList.Add(sp);
-		return sp;
-	}
 }
 
 public class UIDrawCall : MonoBehaviour
@@ -107,17 +89,12 @@ public class UIPanel : MonoBehaviour
 	[SerializeField] UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
 	[SerializeField] Vector4 mClipRange = Vector4.zero;
 	[SerializeField] float mAlpha = 1f;
-	List<UIWidget> mWidgets = new List<UIWidget>();
 
 	public UIDrawCall.Clipping clipping { get { return mClipping; } set { mClipping = value; } }
 	public Vector4 clipRange { get { return mClipRange; } set { mClipRange = value; } }
 	public float alpha { get { return mAlpha; } set { mAlpha = value; } }
-	public List<UIWidget> widgets { get { return mWidgets; } }
 
-	public void AddWidget(UIWidget w)
-	{
-		if (w != null && !mWidgets.Contains(w)) mWidgets.Add(w);
-	}
+	public void AddWidget(UIWidget w) { }
 
 	public void Refresh() { }
 }

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using UnityEngine;
 
 public class PlayerHost
@@ -13,7 +12,6 @@ public class PlayerHost
 	public const int DefaultPort = 5180;
 	public GameServer Server;
 	public string ServerUrl;
-	public readonly StringBuilder Output = new StringBuilder();
 
 	// scene: game, simulator or tools; serverUrl: another server than the stand-in; persistentPath: PlayerPrefs, bat.sv, logs
 	// user: a second player, the server stand-in's data/<user>/acts over data/acts (the region url gets the path /<user>)
@@ -46,7 +44,7 @@ public class PlayerHost
 		LoadScene("Scenes/" + char.ToUpper(scene[0]) + scene.Substring(1));
 	}
 
-	static string FindRoot()
+	public static string FindRoot()
 	{
 		foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
 			for (string dir = start; dir != null; dir = Path.GetDirectoryName(dir))
@@ -76,7 +74,6 @@ public class PlayerHost
 
 	void Print(string line)
 	{
-		Output.AppendLine(line);
 		Console.WriteLine(line);
 	}
 

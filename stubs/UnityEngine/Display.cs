@@ -7,8 +7,7 @@ namespace UnityEngine
 {
 	public class Renderer : Component
 	{
-		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-		Material sharedMaterial { get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; } set { sharedMaterials = new Material[] { value }; } }
+		public Material material { get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; } set { sharedMaterials = new Material[] { value }; } }
 		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 		public Material[] sharedMaterials = new Material[0];
 	}
@@ -104,22 +103,12 @@ namespace UnityEngine
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public bool enabled { get; set; }
-		public WrapMode wrapMode { get; set; }
-		internal bool Playing
-		{
-			get
-			{
-				if (!enabled) return false;
-				if (wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || wrapMode == WrapMode.ClampForever) return true;
-				return (Time.time - m_start) * Math.Abs(speed) < length;
-			}
-		}
+		internal bool Playing { get { return enabled && (Time.time - m_start) * Math.Abs(speed) < length; } }
 	}
 	public sealed class Animation : Behaviour, IEnumerable
 	{
 		public AnimationClip clip;
 		public AnimationClip[] m_Animations = new AnimationClip[0];
-		public WrapMode wrapMode;
 		[NonSerialized] List<AnimationState> m_states;
 
 		List<AnimationState> States
@@ -138,7 +127,7 @@ namespace UnityEngine
 		void AddClip(AnimationClip c, string newName)
 		{
 			AnimationState s = this[newName];
-			if (s == null) { s = new AnimationState { name = newName, wrapMode = wrapMode }; States.Add(s); }
+			if (s == null) { s = new AnimationState { name = newName }; States.Add(s); }
 			s.clip = c;
 		}
 		public bool Play() { return clip != null && Play(clip.name); }
@@ -159,7 +148,7 @@ namespace UnityEngine
 			if (s == null) return null;
 			float start = Time.time;
 			if (queue == QueueMode.CompleteOthers)
-				foreach (AnimationState o in States) if (o != s && o.Playing && o.wrapMode != WrapMode.Loop) start = Math.Max(start, o.m_start + o.length / Math.Max(Math.Abs(o.speed), 1e-6f));
+				foreach (AnimationState o in States) if (o != s && o.Playing) start = Math.Max(start, o.m_start + o.length / Math.Max(Math.Abs(o.speed), 1e-6f));
 			s.enabled = true;
 			s.m_start = start;
 			return s;
@@ -189,9 +178,7 @@ namespace UnityEngine
 
 		static IEnumerable<Camera> Enabled()
 		{
-			foreach (GameObject go in EngineHost.s_scene.ToArray())
-				if (!go.m_destroyed && go.activeInHierarchy)
-					foreach (Component c in go.m_components) if (c is Camera && ((Camera)c).enabled && !c.m_destroyed) yield return (Camera)c;
+			foreach (Camera c in FindObjectsOfType(typeof(Camera))) if (c.enabled && !c.m_destroyed) yield return c;
 		}
 		public static Camera main { get { foreach (Camera c in Enabled()) if (c.m_go.tag == "MainCamera") return c; return null; } }
 		public static Camera[] allCameras { get { return new List<Camera>(Enabled()).ToArray(); } }

@@ -38,6 +38,8 @@ namespace UnityEngine
 			lock (s_posted) s_posted.Clear();
 			s_keys.Clear();
 			s_pendingKeys.Clear();
+			s_pressedGui = null;
+			s_typedGui = null;
 			GuiTexts = new List<string>();
 			QuitRequested = false;
 			Time.Reset();
@@ -48,6 +50,7 @@ namespace UnityEngine
 			PlayerPrefs.Load();
 			Resources.s_cache.Clear();
 			Caching.s_cached.Clear();
+			AssetBundle.s_open.Clear();
 		}
 
 		public static void Post(Action a) { lock (s_posted) s_posted.Add(a); }

@@ -102,22 +102,10 @@ namespace UnityEngine
 			foreach (Component c in m_components) if (!c.m_destroyed && c.GetType().Name == type) return c;
 			return null;
 		}
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> r = new List<Component>();
-			foreach (Component c in m_components) if (!c.m_destroyed && type.IsInstanceOfType(c)) r.Add(c);
-			return r.ToArray();
-		}
 		public T[] GetComponents<T>() where T : Component
 		{
 			List<T> r = new List<T>();
 			foreach (Component c in m_components) if (!c.m_destroyed && c is T) r.Add((T)c);
-			return r.ToArray();
-		}
-			public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> r = new List<Component>();
-			Collect(type, includeInactive, r);
 			return r.ToArray();
 		}
 		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }

@@ -179,8 +179,6 @@ namespace UnityEngine
 			return d[name] = r;
 		}
 
-		internal static bool Has(Component c, string name) { return c is MonoBehaviour && Find(c.GetType(), name).Length > 0; }
-
 		internal static bool Send(Component c, string name, object arg)
 		{
 			if (!(c is MonoBehaviour) || c.m_destroyed) return false;

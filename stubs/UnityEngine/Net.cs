@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -93,9 +92,7 @@ namespace UnityEngine
 			get
 			{
 				if (error != null) return null;
-				byte[] b = m_done ? m_bytes : new byte[0];
-				int skip = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0;
-				return Encoding.UTF8.GetString(b, skip, b.Length - skip);
+				return TextAsset.Utf8(m_done ? m_bytes : new byte[0]);
 			}
 		}
 		public AssetBundle assetBundle

@@ -56,7 +56,6 @@ namespace UnityEngine
 			foreach (GameObject go in EngineHost.s_scene.ToArray())
 			{
 				if (go.m_destroyed || !go.activeInHierarchy) continue;
-				if (type == typeof(GameObject)) { r.Add(go); continue; }
 				foreach (Component c in go.m_components) if (type.IsInstanceOfType(c)) r.Add(c);
 			}
 			return r.ToArray();

@@ -186,7 +186,6 @@ namespace UnityEngine
 	public enum Space { World, Self }
 	public enum QueueMode { CompleteOthers, PlayNow = 4 }
 	public enum TextureFormat { RGB24 = 3 }
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
