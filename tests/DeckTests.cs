@@ -56,14 +56,18 @@ public class DeckTests
 			Assert.Contains(s, output);
 	}
 
-	// The lock goes to PlayerPrefs (CardsInfo): after a restart the same card offers Unlock.
+	// The lock goes to PlayerPrefs (CardsInfo, UIInfo.OnExit on quit): after a restart the same card offers Unlock; unlocked,
+	// it offers Lock after the next. Each run leaves through the game's quit dialog (Escape back to the menu, Escape, OK).
 	[Fact]
 	public void LockKeptAcrossRestart()
 	{
 		string[] req;
-		string data = Play.NewDataDir(), open = Page3 + "4\nwait 1\n" + FirstUnit + "screen\n";
-		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Lock", Play.FromMenu(open + "click " + D + "UnitDetailPane" + Right, out req, data));
-		Assert.Contains("UnitDetailPane/BottomRight/TweenTransform/Button1/Label = Unlock", Play.FromMenu(open, out req, data));
+		string data = Play.NewDataDir(), open = Page3 + "4\nwait 1\n" + FirstUnit + "screen\n", toggle = "click " + D + "UnitDetailPane" + Right,
+			quit = "key Escape\nwait 1\nkey Escape\nwait 1\nkey Escape\nwait 1\nclick UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2\nwait 1\n",
+			label = "UnitDetailPane/BottomRight/TweenTransform/Button1/Label = ";
+		Assert.Contains(label + "Lock", Play.FromMenu(open + toggle + quit, out req, data));
+		Assert.Contains(label + "Unlock", Play.FromMenu(open + toggle + quit, out req, data));
+		Assert.Contains(label + "Lock", Play.FromMenu(open + quit, out req, data));
 	}
 
 	// Over the storage limit (here 30) a section is refused with the code's ExceedMessageBox; its Extend buys 5 slots.

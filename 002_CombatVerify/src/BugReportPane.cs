@@ -57,7 +57,7 @@ class BugReportPane : UIPane
         }
         else
         {
-            PlayerController.Instance.RequestBugReport(inputLabelCom.text, gameId, deviceType, systemVersion, gameId, netType);
+            PlayerController.Instance.RequestBugReport(inputLabelCom.text, gameId, deviceType, systemVersion, CardGame.VerCode, netType);
         }
     }
 

@@ -143,6 +143,13 @@ public class CardGame:MonoBehaviour
 		}
 	}
 
+	// Saves the local card sets once they are loaded (CardsInfo.Init makes node), as Unity quits.
+	void OnApplicationQuit ()
+	{
+		if (CardsInfo.node != null)
+			UIInfo.Instance ().OnExit ();
+	}
+
 	public IEnumerator InitResource ()
 	{
 		LoadingPanel.Instance ().NewPhase ();

@@ -325,7 +325,7 @@ public class CardsInfo
 
     /// <summary>
     /// Only adding saves the lock set; RemoveLockedCard and LockCard change memory only and need a
-    /// later SaveLockedCard.
+    /// later SaveLockedCard (UIInfo.OnExit makes it when the game quits).
     /// </summary>
     public static void AddLockedCard(int timeId)
     {

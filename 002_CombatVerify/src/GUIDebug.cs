@@ -30,11 +30,13 @@ public class GUIDebug : MonoBehaviour
     }
 
     /// <summary>
-    /// Empty body: every logging helper routes here, so nothing reaches mLogList and the panel only
-    /// ever shows an empty list.
+    /// Every logging helper routes here; mLogList keeps the last MAX_LOG_NUM lines for the panel.
     /// </summary>
     public static void Log(string txt)
     {
+        mLogList.AddLast(txt);
+        if (mLogList.Count > MAX_LOG_NUM)
+            mLogList.RemoveFirst();
     }
 
     public static void LogWarnning(string txt)

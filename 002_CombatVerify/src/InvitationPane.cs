@@ -13,6 +13,7 @@ public class InvitationPane : UIPane
     {
         UIEventListener.Get(bottomRightTweenTf.FindChild("Button1").gameObject).onClick = SendInvitationMail;
         UIEventListener.Get(bottomRightTweenTf.FindChild("Button2").gameObject).onClick = SendMessage;
+        UIEventListener.Get(bottomRightTweenTf.FindChild("Button3").gameObject).onClick = PostInvitationWeibo;
         NetworkManager.Instance().OnSendInviteSNS = OnSendInviteSNS;
     }
 

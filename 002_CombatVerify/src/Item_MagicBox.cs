@@ -313,6 +313,7 @@ class Item_MagicBox : MonoBehaviour
 					expLabel.text = Localization.instance.Get("_ClickAddCard");
 					expLabel.transform.localScale = new Vector3(35f, 35f, 1f);
 					expLabel.transform.localPosition = new Vector3(45f, 2f, -39f);
+					remainTimeCom.StopCounting();
 					timeUpAniCom.Stop();
 					break;
 				case State.notOpen:

@@ -101,7 +101,12 @@ namespace UnityEngine
 		public static string persistentDataPath { get { return EngineHost.s_persistentDataPath; } }
 		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; } }
 		public static bool isPlaying { get { return true; } }
-		public static void Quit() { EngineHost.QuitRequested = true; }
+		// Unity sends OnApplicationQuit to the scene's behaviours before the player ends.
+		public static void Quit()
+		{
+			if (!EngineHost.QuitRequested) foreach (MonoBehaviour b in EngineHost.s_behaviours.ToArray()) if (b.m_on) Messages.Send(b, "OnApplicationQuit", null);
+			EngineHost.QuitRequested = true;
+		}
 		public static void CaptureScreenshot(string filename) { }
 		public static void RegisterLogCallback(LogCallback handler) { s_logCallback = handler; }
 		// A scene of an open scene bundle: the bundle's layout of that name; its root's children become scene roots.
