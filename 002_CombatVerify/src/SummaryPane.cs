@@ -77,7 +77,7 @@ class SummaryPane : UIPane
                 GameObject newGo = UIPrototypeManager.Instance().GetGameObject(E_PrototypeType.FormulaIcon);
                 newGo.transform.parent = panel1Tf;
                 FormulaIcon roleCom = newGo.GetComponent<FormulaIcon>();
-                roleCom.Init(batDropItems[i].BaseId, batDropItems[i].Level);
+                roleCom.Init(batDropItems[i].BaseId, batDropItems[i].Num);
             }
             else
             {
