@@ -50,6 +50,16 @@ public class BattleTests
 		Assert.Contains(req, r => r.StartsWith("Section.MonsterGet") && r.EndsWith("&sectionId=502"));
 	}
 
+	// On the formation before the fight, the unit of slot 1 dragged onto the empty slot 3; Retreat saves the formation.
+	[Fact]
+	public void UnitMovedOnFormationPane()
+	{
+		string[] req;
+		Run(Enter + "drag " + D + "CombatStancePane/Center/TweenTransform/Items/CardIcon_Stance(Clone)0#1 = 223,-155\nwait 1\nclick " + D
+			+ "CombatStancePane/Bottom/TweenTransform/BackButton\nwait 3\n", out req);
+		Assert.Contains(req, r => r.StartsWith("User.ChangeFormation &formation[0]=10005_1005:2;10001_1001:3;10002_1002:4;10003_1003:5;10004_1004:6&"));
+	}
+
 	[Fact]
 	public void SameSeedsPlayTheSameBattleTwice()
 	{

@@ -44,6 +44,21 @@ public class DeckTests
 		Assert.Contains("User.FormationSetToDef &formationIdx=1", req);
 	}
 
+	// A swipe to team 2, Footman unloaded and Berserker deployed there, team 2 made the default.
+	[Fact]
+	public void SecondTeamEditedAndMadeDefault()
+	{
+		string[] req;
+		string team2 = D + "DeployPane/Center/TweenTransform/Tf/Panel1/Pages/Page2/", pick = "click " + D + "CombatSetUnitCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Unit(Clone)0\nwait 1\n";
+		string output = Play.FromMenu(Page3 + "1\nwait 1\ndrag " + Team1 + "Items/Slot1 = -300,0\nwait 1\nclick " + team2 + "Items2/card.unit\nwait 1\n" + pick + "screen\nclick " + D + "UnitDetailPane" + Right
+			+ "click " + team2 + "Items/Slot1\nwait 1\n" + pick + "screen\nclick " + D + "UnitDetailPane" + Right + "click " + D + "DeployPane/BottomRight/TweenTransform/Button1\nwait 0.3\nscreen\n", out req);
+		Assert.Contains("Card/Label1 = Footman", output);
+		Assert.Contains("Card/Label1 = Berserker", output);
+		Assert.Contains("Temp/BubbleText(Clone)0/Label = Default team set.", output);
+		Assert.Contains("User.FormationSetToDef &formationIdx=2", req);
+		Assert.Contains(req, r => r.StartsWith("User.ChangeFormation ") && r.Contains("&formation[1]=10005_1005:1;10006_1006:2;10027_1008:4;10089_1009:5;10203_1010:6&"));
+	}
+
 	// A card's details come from the tables: the unit's stats and skills, an equipment's attribute and description.
 	[Fact]
 	public void CardDetailsFromTables()

@@ -29,11 +29,15 @@ public class UICamera : MonoBehaviour
 
 	static void Touch(GameObject go)
 	{
-		if (current != null) currentCamera = current.GetComponent<Camera>();
+		// the camera that draws it: the 3D UI's own camera for its objects, else the 2D UI camera
+		UICamera cam = NGUITools.FindInParents<UICamera>(go);
+		if (cam == null) cam = current;
+		if (cam != null) currentCamera = cam.GetComponent<Camera>();
 		currentTouchID = -1;
 		currentTouch = new MouseOrTouch();
 		currentTouch.current = go;
 		if (currentCamera != null) currentTouch.pos = currentCamera.WorldToScreenPoint(go.transform.position);
+		EngineHost.MousePosition = currentTouch.pos;
 		lastHit.point = go.transform.position;
 	}
 
@@ -66,6 +70,7 @@ public class UICamera : MonoBehaviour
 		currentTouch.delta = delta;
 		currentTouch.totalDelta += delta;
 		currentTouch.pos += delta;
+		EngineHost.MousePosition = currentTouch.pos;
 		Notify(go, "OnDrag", delta);
 	}
 }

@@ -113,10 +113,17 @@ public class PlayerHost
 			eq = arg.LastIndexOf(" = ");
 			go = Find(arg.Substring(0, eq));
 			if (go != null) {
-				string[] d = arg.Substring(eq + 3).Split(',');
+				// the finger moves evenly, one OnDrag a frame, over SECONDS (default 0.5)
+				float[] d = Array.ConvertAll(arg.Substring(eq + 3).Split(','), x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture));
+				int frames = Math.Max(1, (int)Math.Round((d.Length > 2 ? d[2] : 0.5f) / EngineHost.FixedStep));
 				UICamera.SimulatePress(go, true);
-				UICamera.SimulateDrag(go, new Vector2(float.Parse(d[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(d[1], System.Globalization.CultureInfo.InvariantCulture)));
-				UICamera.SimulatePress(go, false);
+				for (int i = 0; i < frames && go != null; i++) {
+					EngineHost.RunSeconds(EngineHost.FixedStep);
+					UICamera.SimulateDrag(go, new Vector2(d[0] / frames, d[1] / frames));
+				}
+				EngineHost.RunSeconds(EngineHost.FixedStep);
+				if (go != null)
+					UICamera.SimulatePress(go, false);
 				EngineHost.RunSeconds(0.2f);
 			}
 			break;
@@ -133,24 +140,36 @@ public class PlayerHost
 		case "quit":
 			return false;
 		default:
-			Print("? unknown command: " + cmd + " (click PATH, type PATH = TEXT, press TEXT, field LABEL = TEXT, drag PATH = DX,DY, key NAME, wait SECONDS, screen, quit)");
+			Print("? unknown command: " + cmd + " (click PATH, type PATH = TEXT, press TEXT, field LABEL = TEXT, drag PATH = DX,DY[,SECONDS], key NAME, wait SECONDS, screen, quit)");
 			break;
 		}
 		return !EngineHost.QuitRequested;
 	}
 
-	// PATH#n: the n-th active child of that name (list items from one pool share a name)
+	// Each segment of PATH names the first active child of that name; NAME#n the n-th (list items from one pool share a name).
 	GameObject Find(string path)
 	{
-		int h = path.LastIndexOf('#'), s = path.LastIndexOf('/'), n = h > s ? int.Parse(path.Substring(h + 1)) : 0;
-		GameObject go = n > 0 ? null : GameObject.Find(path), parent = n > 0 ? GameObject.Find(path.Substring(0, s)) : null;
-		if (parent != null)
-			foreach (Transform c in parent.transform)
-				if (c.name == path.Substring(s + 1, h - s - 1) && c.gameObject.activeInHierarchy && n-- == 1)
-					go = c.gameObject;
-		if (go == null)
+		List<Transform> level = new List<Transform>();
+		foreach (GameObject root in EngineHost.SceneRoots())
+			level.Add(root.transform);
+		Transform found = null;
+		foreach (string part in path.Split('/')) {
+			int h = part.LastIndexOf('#'), n = 1;
+			if (h < 0 || !int.TryParse(part.Substring(h + 1), out n)) {
+				h = part.Length;
+				n = 1;
+			}
+			string name = part.Substring(0, h);
+			found = level.Find(t => t.name == name && t.gameObject.activeInHierarchy && --n == 0);
+			if (found == null)
+				break;
+			level = new List<Transform>();
+			foreach (Transform c in found)
+				level.Add(c);
+		}
+		if (found == null)
 			Print("! not found or not active: " + path);
-		return go;
+		return found == null ? null : found.gameObject;
 	}
 
 	public static string PathOf(Transform t)

@@ -25,6 +25,8 @@ namespace UnityEngine
 		public static List<string> GuiTexts = new List<string>();
 		public static bool QuitRequested;
 		public static RuntimePlatform Platform { get { return Application.platform; } set { Application.platform = value; } }
+		// Where the finger is (Unity's mouse follows the first touch).
+		public static Vector3 MousePosition { get { return Input.mousePosition; } set { Input.mousePosition = value; } }
 
 		public static void Init(string dataPath, string persistentDataPath)
 		{
