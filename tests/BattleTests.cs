@@ -120,7 +120,7 @@ public class BattleTests
 
 	static UnitModel Unit()
 	{
-		DBManager.Instance().Initialize(File.ReadAllBytes(Path.Combine(Play.Root, "Assets", "StreamingAssets", "database.unity3d", "db.bytes")));
+		Play.LoadDatabase();
 		return new UnitModel(1004, 10004, 10, new Position(0, 0), true);
 	}
 

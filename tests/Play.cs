@@ -11,6 +11,13 @@ public static class Play
 		get { return PlayerHost.FindRoot(); }
 	}
 
+	// The database is one instance for the whole test run, and test classes run side by side.
+	public static void LoadDatabase()
+	{
+		lock (typeof(DBManager))
+			DBManager.Instance().Initialize(File.ReadAllBytes(Path.Combine(Root, "Assets", "StreamingAssets", "database.unity3d", "db.bytes")));
+	}
+
 	public static GameServer NewServer()
 	{
 		GameServer server = new GameServer(Path.Combine(Root, "stubs", "GameServer", "data"));

@@ -52,7 +52,7 @@ public class StartTests
 	[Fact]
 	public void DatabaseFromTheShippedBundle()
 	{
-		DBManager.Instance().Initialize(File.ReadAllBytes(Path.Combine(Play.Root, "Assets", "StreamingAssets", "database.unity3d", "db.bytes")));
+		Play.LoadDatabase();
 		DB_BaseUnit unit;
 		Assert.True(DBManager.Instance().FindBaseUnitData(10001, out unit));
 		Assert.Equal("Iron Guard", unit.char_name);
