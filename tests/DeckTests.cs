@@ -64,11 +64,15 @@ public class DeckTests
 	public void CardDetailsFromTables()
 	{
 		string[] req;
-		string output = Play.FromMenu(Page3 + "4\nwait 1\n" + FirstUnit + "screen\nclick " + D + "UnitDetailPane/BottomLeft/TweenTransform/Button1\nwait 1\nclick " + D
+		string output = Play.FromMenu(Page3 + "4\nwait 1\ndrag " + D + "UnitCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Unit(Clone)0#2 = 0,300\nwait 1\nscreen\n"
+			+ "drag " + D + "UnitCardLoopPagePane/Center/TweenTransform/LoopPanel/Page2/Card_Unit(Clone)0#2 = 0,-300\nwait 1\n" + FirstUnit + "screen\nclick " + D + "UnitDetailPane/BottomLeft/TweenTransform/Button1\nwait 1\nclick " + D
 			+ "CardStorePane2/Left/TweenTransform/Panel1/Tab2\nwait 1\nclick " + D + "EquipCardLoopPagePane/Center/TweenTransform/LoopPanel/Page1/Card_Equip(Clone)0\nwait 1\nscreen\n", out req);
 		foreach (string s in new[] { "Card/Label1 = Storm Mage", "Label2 = HP  728\nPower  324", "Label1 = Default:Fireball", "Label2 = Magic hit on a row, 70% power.",
 			"Label1 = Passive:Keen Eye", "Tf1/Name = Fire Staff LV.2", "Tf2/Attribute = +132 Power", "Desc = Fire Staff for mages." })
 			Assert.Contains(s, output);
+		// Drags that start on a card turn the page and back (UILoopPageDragContent) and open no details.
+		Assert.DoesNotContain("UnitDetailPane", output.Substring(0, output.IndexOf("gui Show")));
+		Assert.DoesNotContain("! not found", output);
 	}
 
 	// The lock goes to PlayerPrefs (CardsInfo, UIInfo.OnExit on quit): after a restart the same card offers Unlock; unlocked,

@@ -27,13 +27,17 @@ public class ShopTests
 	{
 		string[] req;
 		string output = Run(Pray + "screen\nclick " + D + "PrayPane/Bottom/TweenTransform/Button1\nwait 1\nscreen\n" + Ok
-			+ Clicks("DropItem_UnitCard", 1) + "screen\n" + Clicks("DropItem_UnitCard", 8) + Clicks("DropItem_EquipCard", 2) + "screen\n", out req);
+			+ Clicks("DropItem_UnitCard", 1) + "screen\n" + Clicks("DropItem_UnitCard", 8) + Clicks("DropItem_EquipCard", 2) + "screen\n"
+			+ string.Concat(Enumerable.Repeat("drag UI.3D/Camera/Canvas/Panel/EllipseLayout(Clone) = -20,0\nwait 1\n", 6)) + "screen\n", out req);
 		Assert.Contains("PrayPane/Bottom/TweenTransform/Button1/Price = 300", output);
 		Assert.Contains("Go1/Label2 = Draw for 270 crystals?", output);
 		Assert.Contains(req, r => r.StartsWith("Mall.DrawCard") && r.EndsWith("drawCardsNum=10"));
 		Assert.Contains("DropItem_UnitCard/Card/Hp = 1350", output);
 		Assert.Contains("Item_SKillDesc(Clone)/NameLabel = Default:Fireball", output);
 		Assert.Contains("EllipseLayout(Clone)/Item_EllipseLayout(Clone)0/Name = Dragon Lord", output);
+		// Dragged to the left past its end, the carousel stops with the last card in front.
+		int end = output.LastIndexOf("gui Show");
+		Assert.Contains("Item_EllipseLayout(Clone)0/Name = Long Bow", output.Substring(output.LastIndexOf("gui Show", end - 1), end - output.LastIndexOf("gui Show", end - 1)));
 	}
 
 	// One card goes straight back to the pray pane; a draw the player can't pay is refused before any request.

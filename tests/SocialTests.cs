@@ -35,15 +35,18 @@ public class SocialTests
 		Assert.Contains("Item_Friend(Clone)0/Time = Last login:", output);
 	}
 
+	// Two invited friends, rewards 1 and 2 open: row i is the tier of i+1 friends, so the first two rows claim and the third is not reached.
 	[Fact]
 	public void InviteRewardClaimed()
 	{
 		string[] req;
+		string row = "click " + D + "FriendRewardPane/Center/TweenTransform/Panel1/Item_FriendReward(Clone)0#";
 		string output = Run(Page4 + "3\nwait 2\nclick " + D + "SpreadPane/Left/TweenTransform/Panel1/Item2\nwait 1\nscreen\n"
-			+ "click " + D + "FriendRewardPane/Center/TweenTransform/Panel1/Item_FriendReward(Clone)0/Get/Button1\nwait 2\nscreen\n", out req);
+			+ row + "1/Get/Button1\nwait 2\nscreen\nclick " + D + "DropItem_Simple\nwait 1\n" + row + "2/Get/Button1\nwait 2\nclick " + D + "DropItem_Simple\nwait 1\n"
+			+ row + "3/Get/Button1\nwait 2\n", out req);
 		Assert.Contains("Item_FriendReward(Clone)0/Title = Invite 1 friends", output);
-		Assert.Contains("User.GetInviteRwd &rewardIds=1", req);
 		Assert.Contains("DropItem_Simple/Reward/Num = 10", output);
+		Assert.Equal(new[] { "User.GetInviteRwd &rewardIds=1", "User.GetInviteRwd &rewardIds=2" }, req.Where(r => r.StartsWith("User.GetInviteRwd")));
 	}
 
 	[Fact]
