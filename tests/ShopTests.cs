@@ -36,8 +36,8 @@ public class ShopTests
 		Assert.Contains("Item_SKillDesc(Clone)/NameLabel = Default:Fireball", output);
 		Assert.Contains("EllipseLayout(Clone)/Item_EllipseLayout(Clone)0/Name = Dragon Lord", output);
 		// Dragged to the left past its end, the carousel stops with the last card in front.
-		int end = output.LastIndexOf("gui Show");
-		Assert.Contains("Item_EllipseLayout(Clone)0/Name = Long Bow", output.Substring(output.LastIndexOf("gui Show", end - 1), end - output.LastIndexOf("gui Show", end - 1)));
+		int end = output.LastIndexOf("gui Show"), start = output.LastIndexOf("gui Show", end - 1);
+		Assert.Contains("Item_EllipseLayout(Clone)0/Name = Long Bow", output.Substring(start, end - start));
 	}
 
 	// One card goes straight back to the pray pane; a draw the player can't pay is refused before any request.
