@@ -13,7 +13,7 @@ public class AnimationsControl : MonoBehaviour {
     // Use this for initialization
     void Start () {
         // Falls back to every Animation below this object, including inactive ones.
-        if (anims == null)
+        if (anims == null || anims.Length == 0)
         {
             anims = this.transform.GetComponentsInChildren<Animation>(true);
         }
