@@ -119,7 +119,9 @@ public class ArenaPane : UIPane
 				// so a later reply can find and remove it.
 				GameObject go = UnityEngine.Object.Instantiate(Resources.Load(Item_Arena2.path)) as GameObject;
 				go.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "promote_game";
+				Vector3 localScale = go.transform.localScale;
 				go.transform.parent = itemTf;
+				go.transform.localScale = localScale;
 				go.name = "_Item";
 				UIEventListener.Get(go).onClick = OnPromotionGame;
 			}
@@ -127,7 +129,9 @@ public class ArenaPane : UIPane
 			{ // 降级赛
 				GameObject go = UnityEngine.Object.Instantiate(Resources.Load(Item_Arena2.path)) as GameObject;
 				go.transform.FindChild("Background").GetComponent<UISprite>().spriteName = "relegate_game";
+				Vector3 localScale = go.transform.localScale;
 				go.transform.parent = itemTf;
+				go.transform.localScale = localScale;
 				go.name = "_Item";
 				UIEventListener.Get(go).onClick = OnRelegationGame;
 			}
