@@ -334,7 +334,7 @@ public class AvatarController : MonoBehaviour
                         break;
                     }
                     bool isCritical = affectAttr.ResultType == SKILL_RESULT_TYPE.CRITICAL_DAMAGE;
-                    if (isCritical)
+                    if (isCritical && caster != null)
 					{
 						caster.ShowText(1,UITextAnimationType.CRITICALHIT_CAST);
 					}
@@ -901,6 +901,15 @@ public class AvatarController : MonoBehaviour
             }
         }
         mBufEffectCompList.Clear();
+        System.Array.Clear(mSpBuffCounter, 0, mSpBuffCounter.Length);
+        if (mFreezeAnim)
+        {
+            foreach (AnimationState s in animation)
+            {
+                s.speed = 1f;
+            }
+            mFreezeAnim = false;
+        }
         IsDying = false;
     }
     float ChangeShader(ShaderType st)
