@@ -151,7 +151,7 @@ public class BigCardControl : MonoBehaviour {
 
             if (selectEffectSprite != null) {
                 if (value) {
-                    if (selectedCom != null)
+                    if (selectedCom != null && selectedCom != this)
                         selectedCom.selected = false;
                     selectedCom = this;
                     // Stores timeId, so timeId must be set before a card is selected or the stored
@@ -162,8 +162,10 @@ public class BigCardControl : MonoBehaviour {
                     // size restored here.
                     selectEffectSprite.transform.localScale = new Vector3(218, 289, 1);                    
                 } else {
-                    selectedCom = null;
-                    selectedCardId = -1;
+                    if (selectedCom == this) {
+                        selectedCom = null;
+                        selectedCardId = -1;
+                    }
                     selectEffectSprite.enabled = false;
                     selectEffectSprite.transform.localScale = UIInfo.closeToZero;      
                 }
@@ -287,6 +289,8 @@ public class BigCardControl : MonoBehaviour {
                 usedOrLockedSprite.MakePixelPerfect();
             } else if (!mLocked && !used) {
                 usedOrLockedSprite.transform.localScale = UIInfo.closeToZero;
+            } else if (!mLocked) {
+                used = used;
             } else {
                 //Do nothing
             }
@@ -590,16 +594,15 @@ public class BigCardControl : MonoBehaviour {
 
     /// <summary>
     /// Catalogue entries are shown as fresh cards: level 1, promotion 1, and no used or locked
-    /// marks. timeId is not set here, so used and locked act on whatever timeId the card already
-    /// had.
+    /// marks. timeId is not set here, so the marks are cleared without touching the shared id
+    /// sets.
     /// </summary>
     public void Init(DB_BaseTreasure data) {
         addValue1 = 0;
         addValue2 = 0;
 
         cardType = CardType.TREASURE;
-        used = false;
-        locked = false;
+        ClearUsedAndLocked();
         nameLabel.text = data.name;
         promotionLevel = 1;
         baseId = data.id;
@@ -614,9 +617,8 @@ public class BigCardControl : MonoBehaviour {
         addValue2 = 0;
 
         cardType = CardType.EQUIP;
-        used = false;
-        locked = false;
-        training = false;
+        ClearUsedAndLocked();
+        mTraining = false;
         nameLabel.text = data.name;
         promotionLevel = 1;
         baseId = data.id;
@@ -644,8 +646,7 @@ public class BigCardControl : MonoBehaviour {
         addValue2 = 0;
 
         cardType = CardType.MATERIAL;
-        used = false;
-        locked = false;
+        ClearUsedAndLocked();
         nameLabel.text = data.name;
         promotionLevel = 1;
         baseId = data.id;
@@ -660,9 +661,8 @@ public class BigCardControl : MonoBehaviour {
         enchanceLevel = 0;
 
         cardType = CardType.UNIT;
-        used = false;
-        locked = false;
-        training = false;
+        ClearUsedAndLocked();
+        mTraining = false;
         nameLabel.text = data.char_name;
         promotionLevel = 1;
         baseId = data.char_id;
@@ -670,6 +670,12 @@ public class BigCardControl : MonoBehaviour {
         level = 1;
         hp = (int)data.base_HP;
         power = (int)data.base_power;
+    }
+
+    void ClearUsedAndLocked() {
+        mUsed = false;
+        mLocked = false;
+        usedOrLockedSprite.transform.localScale = UIInfo.closeToZero;
     }
 
     /// <summary>
@@ -708,8 +714,7 @@ public class BigCardControl : MonoBehaviour {
                 addValue2 = 0;
 
                 cardType = IDUtil.GetCardType(data.BaseId);
-                used = false;
-                locked = false;
+                ClearUsedAndLocked();
                 nameLabel.text = data.Name;
                 level = data.Level;
                 promotionLevel = 1;
@@ -725,8 +730,7 @@ public class BigCardControl : MonoBehaviour {
                 addValue2 = 0;
 
                 cardType = IDUtil.GetCardType(data.BaseId);
-                used = false;
-                locked = false;
+                ClearUsedAndLocked();
                 nameLabel.text = data.Name;
                 level = data.Level;
                 promotionLevel = 1;
@@ -740,8 +744,7 @@ public class BigCardControl : MonoBehaviour {
             // Material drops do not set cardType or promotionLevel. The description comes from the
             // catalogue entry and is empty when no entry is found.
             case DropType.MATERIAL_CARD:
-                used = false;
-                locked = false;
+                ClearUsedAndLocked();
                 nameLabel.text = data.Name;
                 UsrCardBase.CardData mcd = UsrCardBase.GetCardData(data.BaseId, data.Level, promotionLevel);
                 baseId = data.BaseId;
@@ -758,8 +761,7 @@ public class BigCardControl : MonoBehaviour {
                 addValue2 = 0;
 
                 cardType = IDUtil.GetCardType(data.BaseId);
-                used = false;
-                locked = false;
+                ClearUsedAndLocked();
                 nameLabel.text = data.Name;
                 level = data.Level;
                 promotionLevel = 1;
