@@ -8,15 +8,16 @@ public class SettingsTests
 	const string D = StartTests.Dyn, Config = "click " + D + "UserInfoPane/TopRight/TweenTransform/Button1\nwait 2\n", Tab = "click " + D + "ConfigPane/Left/TweenTransform/Panel1/Tab",
 		Bgm = "drag " + D + "SetPane/Center/TweenTransform/Button1/SlideButton/Thumb = ";
 
-	// The SDK stand-in answers the bind with its account and the share with success; the server pays 100 gold.
+	// The SDK stand-in answers the bind with its account and the share with success; the server pays 100 gold. Unbinding offers Bind again.
 	[Fact]
 	public void SnsBindAndReward()
 	{
 		string[] req;
 		string output = Play.FromMenu("click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page4/Button45\nwait 2\nclick " + D + "SocialNetworkPane/Left/TweenTransform/Panel1/Item2\nwait 1\n"
 			+ "click " + D + "BindPane/Center/TweenTransform/Panel1/Item_Bind(Clone)0/Button1\nwait 2\nscreen\nclick " + D + "SocialNetworkPane/Left/TweenTransform/Panel1/Item1\nwait 1\n"
-			+ "click " + D + "WeiboPane/Center/TweenTransform/Panel1/Item_Weibo(Clone)0\nwait 2\nscreen\n", out req);
-		Assert.Contains("Item_Bind(Clone)0/Button1/Label = Unbind", output);
+			+ "click " + D + "WeiboPane/Center/TweenTransform/Panel1/Item_Weibo(Clone)0\nwait 2\nscreen\nclick " + D + "SocialNetworkPane/Left/TweenTransform/Panel1/Item2\nwait 1\n"
+			+ "click " + D + "BindPane/Center/TweenTransform/Panel1/Item_Bind(Clone)0/Button1\nwait 2\nscreen\n", out req);
+		Assert.Single(output.Split('\n'), l => l.EndsWith("Item_Bind(Clone)0/Button1/Label = Unbind"));
 		Assert.Contains("User.saveSNSInfo &snsUserName=player1&snsToken=sns-token-1&snsTokenSecret=sns-secret-1", req);
 		Assert.Contains("User.GetSNSAward", req);
 		Assert.Contains("Gold/Label = 52100", output);

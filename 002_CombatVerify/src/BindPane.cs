@@ -42,11 +42,13 @@ public class BindPane : UIPane
         int errorCode = evt.GetUserData<int>(0);
         if (errorCode == 0)
         {
-            // A successful save with platformId 0 is the reply to UnBind, so no list items are
-            // re-enabled.
+            // A successful save with platformId 0 is the reply to UnBind, so every list item
+            // offers Bind again.
             if (platformId == 0)
             {
-                GartaFen.unbind(platformId);
+                Transform tfItems = centerTweenTf.FindChild("Panel1");
+                for (int i = tfItems.childCount; i > 0; i--)
+                    tfItems.GetChild(i - 1).GetComponent<Item_Bind>().EnableBind(Bind);
                 return;
             }
             Transform tfParent = centerTweenTf.FindChild("Panel1");
@@ -113,8 +115,8 @@ public class BindPane : UIPane
             }
         }
 
-        // Items are built while the panel is inactive.
-        NGUITools.SetActive(tfParent.gameObject, false);
+        // Items are built, then the panel is shown.
+        NGUITools.SetActive(tfParent.gameObject, true);
     }
 
     void OnBind(string snsUserName, string snsToken, string snsTokenSecret)
