@@ -21,6 +21,11 @@ internal class BounceBehaviour : EftBehaviourBase
     private float mSpeedV;
 
     /// <summary>
+    /// 初始垂直方向速度
+    /// </summary>
+    private float mSpeedVInit;
+
+    /// <summary>
     /// 垂直方向加速度
     /// </summary>
     private float mSpeedVDelta;
@@ -49,6 +54,7 @@ internal class BounceBehaviour : EftBehaviourBase
         CompTransfrom.position = from;
         mSpeed = spd;
         mSpeedV = spdV;
+        mSpeedVInit = spdV;
 
         // With no targets, the behaviour starts already triggered with zero life. The first update
         // past zero elapsed time then returns Die and never fires a hit.
@@ -99,8 +105,8 @@ internal class BounceBehaviour : EftBehaviourBase
             CompTransfrom.forward = (to - from).normalized;
         }
 
-        // This rebuilds the vertical rate from the current mSpeedV. mSpeedV itself is not reset
-        // between legs.
+        // Each leg starts again from the initial vertical speed, and the vertical rate is rebuilt from it.
+        mSpeedV = mSpeedVInit;
         mSpeedVDelta = -mSpeedV * 2.0f / mLife;
     }
 
