@@ -291,7 +291,7 @@ public class BuffModel
 				if (this.mBuffData.effect_type == BuffModel.BUFF_TAG_CONFUSE)
 				{
 					this.unitBuff.Owner.Confused = false;
-					// These two counters, no_avoid and no_spell_hurt by slot, were raised when
+					// These two counters, irremove and no_avoid by slot, were raised when
 					// confusion began and are lowered here by hand.
 					this.unitBuff.Owner.GetUnitBuff().TempBuffProp.boolBuffMembL[7]--;
 					this.unitBuff.Owner.GetUnitBuff().TempBuffProp.boolBuffMembL[8]--;
@@ -365,7 +365,7 @@ public class BuffModel
 		//复活生命 = 19
 		if (this.GetValBuff(19) != 0)
 		{
-			// Walks backwards so RemoveAt does not skip entries; every copy equal to this buff's
+			// Walks backwards so RemoveAt does not skip entries; one copy equal to this buff's
 			// revive value is removed and logged.
 			for (int i = this.unitBuff.TempBuffProp.ValBuffMembL[19].Count - 1; i >= 0; i--)
 			{
@@ -373,6 +373,7 @@ public class BuffModel
 				{
 					this.unitBuff.TempBuffProp.ValBuffMembL[19].RemoveAt(i);
 					attrChanges.Add(new NewLog.AttributeChanged(6, -this.GetValBuff(19)));
+					break;
 				}
 			}
 		}
