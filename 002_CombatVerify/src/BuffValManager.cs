@@ -76,13 +76,14 @@ public class BuffValManager
             /// <param name="val"></param>
             public void delEffectAddL(int type, int val)
             {
-                // Removing while counting forward skips the element right after a match; with [5,
+                // Only the first matching value is removed; with [5,
                 // 5] only one 5 goes.
                 for (var i = 0; i < EffectAddL[type].Count; i++)
                 {
                     if (val == EffectAddL[type][i])
                     {
                         EffectAddL[type].RemoveAt(i);
+                        break;
                     }
                 }
             }
@@ -93,6 +94,7 @@ public class BuffValManager
                     if (val == EffectAddIngnoreL[type][i])
                     {
                         EffectAddIngnoreL[type].RemoveAt(i);
+                        break;
                     }
                 }
             }
@@ -128,6 +130,7 @@ public class BuffValManager
                     if (ResistL[type][i] == value)
                     {
                         ResistL[type].RemoveAt(i);
+                        break;
                     }
                 }
                 if (ResistL[type].Count == 0)
@@ -155,12 +158,13 @@ public class BuffValManager
             /// <param name="val"></param>
             public void delValBuffMem(int type, int val)
             {
-                // Same forward removal as above: two adjacent equal values can leave one behind.
+                // Same as above: only the first matching value is removed.
                 for (var i = 0; i < ValBuffMembL[type].Count; i++)
                 {
                     if (val == ValBuffMembL[type][i])
                     {
                         ValBuffMembL[type].RemoveAt(i);
+                        break;
                     }
                 }
             }
@@ -191,6 +195,7 @@ public class BuffValManager
                     if (DefSklRepeatL[repeatCnt][i] == ratio)
                     {
                         DefSklRepeatL[repeatCnt].RemoveAt(i);
+                        break;
                     }
                 }
                 if (DefSklRepeatL[repeatCnt].Count == 0)
@@ -271,13 +276,13 @@ public class BuffValManager
                     maxVal = GetMaxValInList(tempBuffMems.ValBuffMembL[type]);
                     break;
             }
-            // An existing max of 0 leaves deltaVal at 0, whatever val is.
+            // An existing max of 0 means no value is in effect, so val applies in full.
             if (maxVal < 0)
             {
                 if (val < maxVal)
                 {
-                    // For negatives this adds rather than subtracts: max -3 and val -5 give -8.
-                    deltaVal = val + maxVal;
+                    // For negatives this is the difference too: max -3 and val -5 give -2.
+                    deltaVal = val - maxVal;
                 }
             }
             else if (maxVal > 0)
@@ -286,6 +291,10 @@ public class BuffValManager
                 {
                     deltaVal = val - maxVal;
                 }
+            }
+            else
+            {
+                deltaVal = val;
             }
             switch (buffType)
             {
@@ -355,7 +364,7 @@ public class BuffValManager
             {
                 if (val < maxVal)
                 {
-                    deltaVal = maxVal + val;
+                    deltaVal = val - maxVal;
                 }
             }
             else if (maxVal > 0)
@@ -364,6 +373,10 @@ public class BuffValManager
                 {
                     deltaVal = val - maxVal;
                 }
+            }
+            else
+            {
+                deltaVal = val;
             }
             return deltaVal;
         }
@@ -390,11 +403,15 @@ public class BuffValManager
     /// <returns></returns>
     public int AddBuffVal(int effectType, BuffType buffType, int type, int val)
     {
-        if (mTypeBuffs.ContainsKey(effectType))
+        if (effectType == 0)
         {
-            return mTypeBuffs[effectType].AddBuffVal(buffType, type, val);
+            return val;
         }
-        return val;
+        if (!mTypeBuffs.ContainsKey(effectType))
+        {
+            mTypeBuffs.Add(effectType, new TypeBuffVal());
+        }
+        return mTypeBuffs[effectType].AddBuffVal(buffType, type, val);
     }
     public int DelBuffVal(int effectType, BuffType buffType, int type, int val)
     {
