@@ -53,10 +53,9 @@ public class CardGameSimulator : MonoBehaviour
 		
 		// 初始化随机数种子
 		UnityEngine.Random.seed = DateTime.Now.Millisecond;
-		// Range(min, min) always returns int.MinValue, so both generators start from the same
-		// fixed seed on every run.
-		RandomMaker.SkillRand.Init (UnityEngine.Random.Range (int.MinValue, int.MinValue));
-		RandomMaker.HandCardRand.Init (UnityEngine.Random.Range (int.MinValue, int.MinValue));
+		// Both generators draw their seeds from the time-seeded Random, so each run differs.
+		RandomMaker.SkillRand.Init (UnityEngine.Random.Range (int.MinValue, int.MaxValue));
+		RandomMaker.HandCardRand.Init (UnityEngine.Random.Range (int.MinValue, int.MaxValue));
 
 		SimulatorState gsSimulator = new SimulatorState ();
 		CombatState gsCombat = new CombatState ();
