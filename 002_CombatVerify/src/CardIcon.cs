@@ -133,7 +133,7 @@ public class CardIcon : MonoBehaviour
             {
                 if (value)
                 {
-                    if (selectedCom != null)
+                    if (selectedCom != null && selectedCom != this)
                     {
                         selectedCom.showSelectEffect = false;
                     }
@@ -142,10 +142,13 @@ public class CardIcon : MonoBehaviour
                     selectEffectSprite.enabled = true;
                 } else
                 {
-                    // Turning off any icon clears the global selection, even if another icon is
-                    // the current holder.
-                    selectedCom = null;
-                    selectedCardId = -1;
+                    // Turning off the current holder clears the global selection; other icons
+                    // leave it untouched.
+                    if (selectedCom == this)
+                    {
+                        selectedCom = null;
+                        selectedCardId = -1;
+                    }
                     selectEffectSprite.enabled = false;
                 }
             }
