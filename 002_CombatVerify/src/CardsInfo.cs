@@ -252,6 +252,7 @@ public class CardsInfo
             if (dbMat == null)
             {
                 Debug.LogError("error");
+                continue;
             }
             switch (type)
             {
