@@ -134,11 +134,16 @@ public class CombatHUDText  {
 	}
 
 	IEnumerator Recycle(float delay) {
+		TextAnim anim = textAnim;
+		UITextAnimationType animType = mPreTextType;
 		yield return new WaitForSeconds(delay);
-		NGUITools.SetActive(textAnim.gameObject, false);
-		// Returns to the pool of the last Init type, but textAnim is still kept, so the next Init
-		// of the same type reuses an object that is already back in the pool.
-		ReturnInstance(mPreTextType, textAnim.gameObject);
+		if(anim != textAnim) yield break;
+		NGUITools.SetActive(anim.gameObject, false);
+		// Returns to the pool of the type it was played with, and textAnim is released so the
+		// next Init fetches a new instance.
+		ReturnInstance(animType, anim.gameObject);
+		textAnim = null;
+		mPreTextType = UITextAnimationType.Total;
 	}
 	
 	/// <summary>
