@@ -289,7 +289,7 @@ public class PhaseLog
 
     public override string ToString()
     {
-        return string.Format( "{0}{1}", GetSkillLogStr(), GetCardHandoutStr() );
+        return string.Format( "{0}{1}", GetSkillLogStr(), CardsHandout != null ? GetCardHandoutStr() : string.Empty );
     }
 }
 
@@ -484,9 +484,8 @@ public class CombatLogManager
         }
 
         int newSize = targetInfo.Length;
-        // Duplicates are merged into their earlier match, but the array is only cut down to
-        // newSize from the end. Merged entries that are not at the end stay in place, so some
-        // entries can be lost while duplicates remain.
+        // Duplicates are merged into their earlier match and removed, shifting later entries
+        // down, and the array is then cut down to newSize from the end.
         for( int i = targetInfo.Length - 1; i >= 0; --i )
         {
             for( int j = i - 1; j >= 0; --j )
@@ -498,6 +497,7 @@ public class CombatLogManager
                     {
                         targetInfo[j].AffectedAttributes.Add( attr );
                     }
+                    Array.Copy( targetInfo, i + 1, targetInfo, i, newSize - i - 1 );
                     --newSize;
                     break;
                 }
@@ -511,9 +511,8 @@ public class CombatLogManager
         curSkillLog.SkillId = skillId;
         curSkillLog.CasterIsPlayer = casterIsPlayer;
         curSkillLog.CasterPos = caster;
-        // The caster cell must hold a unit here. Unlike AddSkillCasterInfo, there is no null
-        // check.
-        if( caster.IsValid() )
+        // The caster ids are read only when its cell holds a unit, as in AddSkillCasterInfo.
+        if( caster.IsValid() && ( casterIsPlayer ? BattleController.Instance.PlayerUnits[caster.row, caster.column] : BattleController.Instance.EnemyUnits[caster.row, caster.column] ) != null )
         {
             curSkillLog.CasterUnitID = casterIsPlayer ?
                 BattleController.Instance.PlayerUnits[caster.row, caster.column].UnitId :
@@ -529,7 +528,7 @@ public class CombatLogManager
     #region Output File
     /// <summary>
     /// Writes "card_unit":index pairs for living player units. Setting Length -= 1 drops the last
-    /// comma, but it throws when no unit is present.
+    /// comma when any unit is present.
     /// </summary>
     public string GetPlrUnitPosStr()
     {
@@ -540,7 +539,8 @@ public class CombatLogManager
                 continue;
             builder.AppendFormat( "\"{0:d}_{1:d}\":{2:d},", unit.BaseCardId, unit.UnitId, PlayerModel.Pos2Idx(unit.Position) );
         }
-        builder.Length -= 1;
+        if( builder.Length > 0 )
+            builder.Length -= 1;
         return builder.ToString();
     }
 
@@ -553,7 +553,8 @@ public class CombatLogManager
                 continue;
             builder.AppendFormat( "\"{0:d}_{1:d}\":{2:d},", unit.BaseCardId, unit.UnitId, unit.ActiveSkill.Morale );
         }
-        builder.Length -= 1;
+        if( builder.Length > 0 )
+            builder.Length -= 1;
         return builder.ToString();
     }
 
