@@ -387,9 +387,23 @@ public class CombatSetPane : UIPane
 		// from usedCardIds before the new clone takes the slot.
 		if(RoleStanceInfo.Instance().EditingPortaits[pos] != null)			//如果此处已经有装载过卡牌
 		{
-			CardsInfo.usedCardIds.Remove(RoleStanceInfo.Instance().EditingPortaits[pos].transform.GetComponent<CardIcon>().timeId);
+			CardIcon oldCard = RoleStanceInfo.Instance().EditingPortaits[pos].transform.GetComponent<CardIcon>();
+			CardsInfo.usedCardIds.Remove(oldCard.timeId);
 			GameObject.Destroy(RoleStanceInfo.Instance().EditingPortaits[pos]);
 			RoleStanceInfo.Instance().EditingPortaits[pos] = null;
+			if(oldCard.timeId != unitId && !RoleStanceInfo.Instance().GetFmtIds().Contains(oldCard.timeId))
+			{
+				UnitModel oldUnit = PlayerController.Instance.GetUnitCard(oldCard.timeId);
+				foreach(EquipSlot slot in new EquipSlot[]{EquipSlot.Weapon, EquipSlot.Armor, EquipSlot.Medal})
+				{
+					EquipCard equip = oldUnit.GetEquipBySlot(slot);
+					if(equip!=null){
+						CardsInfo.UseCard(false,equip.EquipId,equip.BaseEqId);
+						oldUnit.UnloadItem(slot);
+					}
+				}
+				CardsInfo.UseCard(false,oldCard.timeId,oldCard.BaseId);
+			}
 		}
 				
 		
