@@ -91,6 +91,18 @@ public class ArenaTests
 		Assert.Contains(req, r => r.StartsWith("Pvp.GameResult") && r.EndsWith("&gameType=3&oppIds=20003,20004,20006"));
 	}
 
+	// A promotion match left after its first fight is resumed at the next start, at its formation.
+	[Fact]
+	public void ArenaPromotionResumedAfterRestart()
+	{
+		GameServer server = Play.NewServer();
+		string data = Play.NewDataDir();
+		Play.Run(server, data, StartTests.Boot + Arena + "click " + D + "ArenaPane/Center/TweenTransform/Panel1/_Item\nwait 0.5\n" + Ok + "wait 4\n" + Fight + "wait 6\n");
+		string output = Play.Run(server, data, StartTests.Enter + StartTests.RewardBack + "wait 10\nscreen\n");
+		server.Stop();
+		Assert.Contains(D + "ArenaStancePane/", output);
+	}
+
 	// Gold Mine (chapter Gold Rush) fought on Auto: two battles, their drops, the summary.
 	[Fact]
 	public void ActivityBattleEnteredAndRewarded()

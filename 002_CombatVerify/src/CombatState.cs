@@ -114,14 +114,14 @@ public class CombatState : GSBase, ICombatStateNetListener
             case BatType.PVP_GOLD:
             case BatType.PVP_ELIMINATION:
             case BatType.PVP_LEVEL:
-                // Arena saves hold two enemy entries per counted battle, so a list of 3 + 6
-                // entries gives (6) / 2 = 3 battles; a count that does not divide back to the
-                // saved total rejects the save.
-                if (svObj.BatUserInfoList == null || (svObj.BatUserInfoList.Count - 3) / 2 != svObj.TotalBatNum)
+                // Arena saves hold two enemy entries per counted battle, one in level mode, so a
+                // list of 3 + 6 entries gives (6) / 2 = 3 battles; a count that does not divide
+                // back to the saved total rejects the save.
+                if (svObj.BatUserInfoList == null || (svObj.BatUserInfoList.Count - 3) / (svObj.BattleType == BatType.PVP_LEVEL ? 1 : 2) != svObj.TotalBatNum)
                 {
                     return false;
                 }
-                TotalBatNum = (svObj.BatUserInfoList.Count - 3) / 2;
+                TotalBatNum = (svObj.BatUserInfoList.Count - 3) / (svObj.BattleType == BatType.PVP_LEVEL ? 1 : 2);
                 break;
             default:
                 return false;
@@ -538,7 +538,6 @@ public class CombatState : GSBase, ICombatStateNetListener
     /// </summary>
     public void ChangeBatFmt(int fmtIdx, int[] fmt)
     {
-        mBatPlayerInfo = new BatUserInfo(mPlayerController.UserName, mPlayerController.UserLevel, mPlayerController.UserId, mPlayerController.UserIconId, mPlayerController.PvpWinRate);
         if (mIsHelpBattle)
         {
             var unitInfos = new BatUserInfo.UnitInfo[MAX_UNIT_NUM];
@@ -558,6 +557,7 @@ public class CombatState : GSBase, ICombatStateNetListener
         }
         else
         {
+            mBatPlayerInfo = new BatUserInfo(mPlayerController.UserName, mPlayerController.UserLevel, mPlayerController.UserId, mPlayerController.UserIconId, mPlayerController.PvpWinRate);
             var uModels = mPlayerController.GetUnitsByFmtIndex(fmtIdx);
             UnitModel[] bUnits = new UnitModel[MAX_UNIT_NUM] { null, null, null, null, null, null };
             for (int i = 0; i < fmt.Length; ++i)
