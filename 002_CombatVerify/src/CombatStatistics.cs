@@ -71,9 +71,9 @@ public static class CombatStatistics
 			}
 		}
 		
-		// Averages the bonus over living player units; with none alive charCnt is zero and the
-		// float division yields infinity or NaN.
-		TotalCardBonus += deckBonus / charCnt;
+		// Averages the bonus over living player units; with none alive nothing is added.
+		if (charCnt > 0)
+			TotalCardBonus += deckBonus / charCnt;
 	}
 	
 	public static string GetDesc()
