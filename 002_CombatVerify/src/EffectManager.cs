@@ -477,7 +477,7 @@ public class EffectManager : MonoBehaviour
     /// <returns></returns>
     public CompWrapper PlayEffect(int skillId, AvatarController target)
     {
-        if (mXftMap.ContainsKey(skillId))
+        if (target != null && mXftMap.ContainsKey(skillId))
         {
             XftInfo info = mXftMap[skillId];
             switch (info.Behaviour)
