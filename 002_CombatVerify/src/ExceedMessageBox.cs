@@ -41,7 +41,9 @@ class ExceedMessageBox : MonoBehaviour
     {
         // Takes over the global pay result handler while this box exists; Destroy restores the
         // previous one, so Destroy must run before another handler is swapped in.
-        mPrevPayFunction = UIEventManager.Instance().Ret_UserPayFunction;
+        ObserverBase.EventHandleFunction current = UIEventManager.Instance().Ret_UserPayFunction;
+        if (current != (ObserverBase.EventHandleFunction)Ret_UserPayFunction)
+            mPrevPayFunction = current;
         UIEventManager.Instance().Ret_UserPayFunction = Ret_UserPayFunction;
     }
 
@@ -70,8 +72,8 @@ class ExceedMessageBox : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs on every enable, so Hide followed by Show takes the handler over again and overwrites
-    /// the saved previous handler with this box's own.
+    /// Runs on every enable, so Hide followed by Show takes the handler over again while keeping
+    /// the saved previous handler.
     /// </summary>
     private void OnEnable()
     {
