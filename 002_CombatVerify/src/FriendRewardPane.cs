@@ -43,6 +43,7 @@ public class FriendRewardPane : UIPane
             {
                 rewardCom.state = Item_FriendReward.State.HaveGet;
             }
+            curGetAwardComs.Clear();
             User_GetInviteRwd.nest_data RtnData = evt.GetUserData<User_GetInviteRwd.nest_data>(1);
             // The pane hides while the reward animation plays and shows again after it ends.
             DropPlayManager.Instance().ReceiveReward(RtnData, delegate(GameObject go)
@@ -55,6 +56,7 @@ public class FriendRewardPane : UIPane
         }
         else
         {
+            curGetAwardComs.Clear();
             ErrorCode.Instance().ShowErrorDialog(evt.GetUserData<int>(0));
         }
     }
@@ -73,6 +75,12 @@ public class FriendRewardPane : UIPane
 
     void GetRewardAll(GameObject go)
     {
+        foreach (Transform child in mCenterPanelTf)
+        {
+            Item_FriendReward row = child.GetComponent<Item_FriendReward>();
+            if (row != null && row.state == Item_FriendReward.State.CanGet)
+                curGetAwardComs.Add(row);
+        }
         PlayerController.Instance.RequestGetFrdInviteRwd();
     }
 
