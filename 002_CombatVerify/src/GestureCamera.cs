@@ -25,6 +25,7 @@ public class GestureCamera : MonoBehaviour
     private Vector3 mTranDelta = Vector3.zero;
     private Vector2 mCurBoundXY = Vector2.zero;
     private float mLastDistance;
+    private int mLastPinchFrame = -1;
 
     private bool mIsEliteBatView;
 
@@ -185,14 +186,16 @@ public class GestureCamera : MonoBehaviour
                 float distance = Mathf.Abs(screen1Touch.position.x - screen2Touch.position.x) +
                                     Mathf.Abs(screen1Touch.position.y - screen2Touch.position.y);
 
-                if (screen1Touch.phase == TouchPhase.Moved || screen2Touch.phase == TouchPhase.Moved)
+                if (mLastPinchFrame == Time.frameCount - 1 &&
+                    (screen1Touch.phase == TouchPhase.Moved || screen2Touch.phase == TouchPhase.Moved))
                 {
-                    // A wider pinch gives a positive z, moving the camera forward. mLastDistance
-                    // is stale on the first two-finger frame, which can cause a single jump.
+                    // A wider pinch gives a positive z, moving the camera forward. The first
+                    // two-finger frame only records the distance.
                     mTranDelta.Set(0, 0, 2 * MoveSpeed * (distance - mLastDistance));
                 }
 
                 mLastDistance = distance;
+                mLastPinchFrame = Time.frameCount;
             }
         }
     }
