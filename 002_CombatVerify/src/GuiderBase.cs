@@ -55,7 +55,7 @@ public class GuiderBase{
 		GuideControlBase gc = null;
 		foreach(GuideStepBase step in guideStepList)
 		{
-			if(step.paneName == paneGo.name)
+			if(step.paneName == paneGo.name && step.phase == phase)
 			{
 				GuideControlBase[] coms = paneGo.GetComponentsInChildren<GuideControlBase>();
 				foreach(GuideControlBase com in coms)
@@ -72,16 +72,21 @@ public class GuiderBase{
 					    {
                             GuideTwinControl twinControl = com as GuideTwinControl;
                             gc = twinControl.GetActiveGuideControl();
-						    // gc may be null if neither twin is on screen.
+						    // With neither twin on screen, the found one takes the step and hands it over
+						    // once its partner comes on screen.
+						    if (gc == null)
+						    {
+						        gc = twinControl;
+						    }
 						    gc.Init(this, step.content, step.isEnd);
 						    if (twinControl.isFirst)
 						    {
 						        twinControl.nextGuideControl.preGuideControl = twinControl;
-						        InitGuideControl(twinControl.nextGuideControl, paneGo.name);
+						        InitGuideControl(gc == twinControl ? twinControl.nextGuideControl : (GuideControlBase)twinControl, paneGo.name);
 						    }
 						    else
 						    {
-						        InitGuideControl(twinControl.preGuideControl, paneGo.name);
+						        InitGuideControl(gc == twinControl ? twinControl.preGuideControl : (GuideControlBase)twinControl, paneGo.name);
 						    }
 						    break;
 						}
@@ -183,14 +188,14 @@ public class GuiderBase{
     /// </summary>
     protected void InitGuideControl(GuideControlBase com, string paneName)
     {
-        // For multi controls, the phase is matched against the control's own pair rather than the
-        // step's phase.
+        // For multi controls, the step's phase must equal the guide's phase, and the control's own
+        // pairs must hold it.
         if (com is MultiGuideControl)
         {
             MultiGuideControl com1 = com as MultiGuideControl;
             foreach (GuideStepBase step in guideStepList)
             {
-                if (step.paneName == paneName && step.guideControlName == com1.name)
+                if (step.paneName == paneName && step.phase == phase && step.guideControlName == com1.name)
                 {
                     for (int i = 0; i < com1.keySteps.Length; i++)
                     {
