@@ -588,7 +588,7 @@ public class HandCardController : SubjectBase
 		{
 			for (int i = 0; i < 5; i++)
 			{
-				this.PickCard(isPlayer, i, true);
+				this.PickCard(isPlayer, isPlayer ? i : i + 5, true);
 			}
 		}
 		else
