@@ -54,6 +54,7 @@ class HelpPane : UIPane
         // With no entries, nothing is selected and the centre page is not refreshed.
         if (friendArray.Length == 0)
         {
+            mSelectedFriendID = 0;
             return;
         }
 
