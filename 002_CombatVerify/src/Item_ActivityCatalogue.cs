@@ -53,13 +53,13 @@ class Item_ActivityCatalogue : MonoBehaviour {
 		if (System.DateTime.Now > startTime) {
 			open = true;
 			bgSprite.spriteName = "bg_catalogue4";
-			// Alpha is 0 in both colors.
-			descLabel.color = new Color32(37, 72, 124, 0);
+			// Alpha is 255 in both colors.
+			descLabel.color = new Color32(37, 72, 124, 255);
 			descLabel.text = string.Format (Localization.instance.Get ("_EndTime"), UIUtil.CalTimeDiff (endTime));
 		} else {
 			open = false;
 			bgSprite.spriteName = "bg_catalogue3";
-			descLabel.color = new Color32(209, 53, 52, 0);
+			descLabel.color = new Color32(209, 53, 52, 255);
 			descLabel.text = string.Format (Localization.instance.Get ("_StartTime"), UIUtil.CalTimeDiff (startTime));
 		}
 	}
