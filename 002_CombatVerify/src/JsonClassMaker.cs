@@ -312,11 +312,11 @@ public class JsonClassMaker : MonoBehaviour
 		if (mCurReqId == NetRequestID.Index_loginForTest)
 		{
 			JsonData jd = JsonMapper.ToObject(mJsonTxt);
-			// The data field is mapped before ret is checked, so an error answer whose data does
-			// not fit Ret_LoginMessage throws here before the error is logged.
-			Ret_LoginMessage msg = NetworkManager.MapJson<Ret_LoginMessage>(jd["data"].ToJson());
+			// The data field is mapped only after ret is checked, so an error answer is logged
+			// whatever shape its data has.
 			if ((int)jd["ret"] == 0)
 			{
+				Ret_LoginMessage msg = NetworkManager.MapJson<Ret_LoginMessage>(jd["data"].ToJson());
 				// Login state is kept in PlayerController only when ret is 0. The current request
 				// is then moved off the login id so later answers take the generation path instead
 				// of the login path.
@@ -327,7 +327,7 @@ public class JsonClassMaker : MonoBehaviour
 			}
 			else
 			{
-				AddLog(string.Format("RetCode {0}, Msg {1}", jd["data"], jd["msg"]), true);
+				AddLog(string.Format("RetCode {0}, Msg {1}", jd["ret"], jd["msg"]), true);
 			}
 			// mEnableInput stays false after a failed login. The OpenURL and SaveClass buttons
 			// remain hidden, but the login buttons are still usable.
