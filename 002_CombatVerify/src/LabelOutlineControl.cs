@@ -36,18 +36,22 @@ public class LabelOutlineControl : MonoBehaviour {
             enabled = false;
             labelOutline1 = (Instantiate(label.gameObject) as GameObject).GetComponent<UILabel>();
             labelOutline1.transform.parent = label.transform.parent;
+            labelOutline1.transform.localScale = label.transform.localScale;
             labelOutline1.depth--;
 
             labelOutline2 = (Instantiate(label.gameObject) as GameObject).GetComponent<UILabel>();
             labelOutline2.transform.parent = label.transform.parent;
+            labelOutline2.transform.localScale = label.transform.localScale;
             labelOutline2.depth--;
 
             labelOutline3 = (Instantiate(label.gameObject) as GameObject).GetComponent<UILabel>();
             labelOutline3.transform.parent = label.transform.parent;
+            labelOutline3.transform.localScale = label.transform.localScale;
             labelOutline3.depth--;
 
             labelOutline4 = (Instantiate(label.gameObject) as GameObject).GetComponent<UILabel>();
             labelOutline4.transform.parent = label.transform.parent;
+            labelOutline4.transform.localScale = label.transform.localScale;
             labelOutline4.depth--;
 
             localPosition = label.transform.localPosition;
@@ -72,6 +76,7 @@ public class LabelOutlineControl : MonoBehaviour {
             {
                 Init();
             }
+            label.text = value;
             labelOutline1.text = UIUtil.RemoveColorInfo(value);
             labelOutline2.text = UIUtil.RemoveColorInfo(value);
             labelOutline3.text = UIUtil.RemoveColorInfo(value);
