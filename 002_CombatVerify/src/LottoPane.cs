@@ -143,6 +143,11 @@ public class LottoPane : UIPane
         }
         else
         {
+            Loading.Instance().Hide();
+            if (takeAwayCardNum == 4)
+            {
+                UIEventListener.Get(bottomTweenTf.FindChild("Button1").gameObject).onClick = OnBtnDrawCard;
+            }
             ErrorCode.Instance().ShowErrorDialog(evt.GetUserData<int>(0));
         }
     }
@@ -156,6 +161,12 @@ public class LottoPane : UIPane
 
     void OnBtnDrawCard(GameObject go)
     {
+        // Without cards from a successful draw start, the re-armed button requests the start again.
+        if (mCards == null)
+        {
+            Show();
+            return;
+        }
         // Any removal costs crystals, so the player must confirm first; with none removed the draw
         // starts at once.
         if (takeAwayCardNum > 0)
