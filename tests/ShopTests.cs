@@ -59,13 +59,16 @@ public class ShopTests
 		string[] req;
 		string output = Run(Box + Slot + "3\nwait 2\nclick " + D + "MagicUnitPane/Center/TweenTransform/LoopPanel/Page1/Card_Unit(Clone)0\nwait 1\nscreen\n"
 			+ "click " + D + "MagicBoxSelectPane/BottomRight2/TweenTransform/Button1\nwait 2\nscreen\n"
-			+ "click " + D + "MagicBoxPane/BottomRight2/TweenTransform/Button2\nwait 1\n" + Ok + Slot + "3\nwait 0.5\nscreen\n", out req);
+			+ "click " + D + "MagicBoxPane/BottomRight2/TweenTransform/Button2\nwait 1\n" + Ok + Slot + "3\nwait 0.5\nscreen\n"
+			+ Slot + "1\nwait 1\nclick " + D + "MagicBoxPane/BottomRight2/TweenTransform/Button1\nwait 1\n" + Ok, out req);
 		Assert.Contains("MagicBoxSelectPane/BottomLeft/TweenTransform/Label1 = Time 01:30:00, EXP +260", output);
 		Assert.Contains("Slot3/Time/Label = 01:29:5", output);
 		Assert.Contains(req, r => r.StartsWith("Cards.startCulCard") && r.Contains("10001_1013"));
 		Assert.Contains(req, r => r.StartsWith("Cards.payforCulCD"));
 		Assert.Contains("Label(Clone) = EXP +260, now Lv.", output);
 		Assert.Contains("Crystal/Label = 346", output);
+		// Slot 1 was already training when the pane opened.
+		Assert.Contains(req, r => r.StartsWith("Cards.CancelCulCard") && r.Contains("10088_1014"));
 	}
 
 	// The countdown runs on game time; slots are bought while the crystals last (slot 6 costs 400).

@@ -62,7 +62,7 @@ class MagicBoxPane : UIPane
     }
 
     /// <summary>
-    /// Setting this to a slot in the empty state also makes it the highlighted slot, which slides
+    /// Setting this to a slot in the training state also makes it the highlighted slot, which slides
     /// the bottom-right buttons in.
     /// </summary>
     private Item_MagicBox curSelectItem
@@ -74,7 +74,7 @@ class MagicBoxPane : UIPane
         set
         {
             mCurSelectItem = value;
-            if(mCurSelectItem.state == Item_MagicBox.State.empty)
+            if(mCurSelectItem.state == Item_MagicBox.State.training)
             {
                 curSelectTrainingCard = mCurSelectItem;   
             }
