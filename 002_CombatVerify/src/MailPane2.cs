@@ -607,6 +607,7 @@ class MailPane2 : UIPane
     public override void HideAndClean()
     {
         ClearMailGoes();
+        hasRequested = false;
         mBottomRightTweenTf2.GetComponent<TweenPosition>().Play(false);
         //clean now
         base.HideAndClean();
