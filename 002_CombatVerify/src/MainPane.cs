@@ -518,18 +518,21 @@ public class MainPane : UIPane {
 	public void ShowCardStorePane() {
 		CardStorePane2 cardStorePane = new CardStorePane2();
 		cardStorePane.SetReturnAndCleanCallback(Show);
+		activePane = cardStorePane;
 		cardStorePane.Show();
 	}
 
 	public void ShowUpgradePane() {
 		UpgradePane2 upgradePane = new UpgradePane2();
 		upgradePane.SetReturnAndCleanCallback(Show);
+		activePane = upgradePane;
 		upgradePane.Show();
 	}
 
 	public void ShowSectionPaneFromCompose(int sectionId) {
 		// Hides and cleans the current pane before jumping into an adventure section.
 		activePane.HideAndClean();
+		activePane = chapterPane;
 		chapterPane.ShowSectionPane( sectionId );
 	}
 
