@@ -61,6 +61,8 @@ class NewCardPane : UIPane
         // be dragged from it.
         GameObject skillItem = Object.Instantiate(Resources.Load("GUI2.0/Prefabs/ShoppingSystem/Item_SKillDesc")) as GameObject;
         skillItem.transform.parent = skillTableTf;
+        skillItem.transform.localScale = Vector3.one;
+        skillItem.layer = skillTableTf.gameObject.layer;
         UIUtil.SetLabel(skillItem.transform.FindChild("NameLabel"), name);
         UIUtil.SetLabel(skillItem.transform.FindChild("DescLabel"), description);
         NGUIToolsExt.AddWidgetCollider(skillItem);
