@@ -84,6 +84,7 @@ namespace NewLog
         public static Dictionary<int, string> BuffName = new Dictionary<int, string>()
         {
             {0,"加血"},{1,"加士气"},{2,"power值"},{Resist,"抵抗"},
+            {EffectAdd,"技能效果加成"},{EffectAddIng,"技能效果加成无视"},
             {3,"defence防御"},{34,"标记"},{4,"出牌奖励"},{5,"护盾"},
             {6,"重生"},{7,"恢复能力"},{8,"反弹"},
             {9,"吸血"},{avoidDie,"免死"},{moraleEachRound,"每回合加士气"},
