@@ -79,6 +79,7 @@ namespace NewLog
         public void endRemoveBuffLog()
         {
             removeBuffLogList.Add(curRemoveBuffLog);
+            curRemoveBuffLog = null;
         }
         public RemoveBuffLog curRemoveBuffLog;
         #endregion
