@@ -177,7 +177,7 @@ public class PageCurlPanel: MonoBehaviour {
                 else
                 {
                     // A total drag of at most DragThreshold (1 unit) counts as a click, and
-                    // nothing is turned or reset here.
+                    // nothing is turned; the curl is hidden and both pages shown again.
                     if (Mathf.Abs(dragOffset.x) > DragThreshold)
                     {
                         if (right)
@@ -210,6 +210,12 @@ public class PageCurlPanel: MonoBehaviour {
                                 leftPage.SetAlpha(1);
                             }
                         }
+                    }
+                    else
+                    {
+                        NGUITools.SetActive(pagePrefab, false);
+                        rightPage.SetAlpha(1);
+                        leftPage.SetAlpha(1);
                     }
                 }
                 // The accumulated drag is reset on every release.
