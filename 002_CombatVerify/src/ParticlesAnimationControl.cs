@@ -42,9 +42,9 @@ class ParticlesAnimationControl : MonoBehaviour
     {
         if (NGUITools.GetActive(gameObject))
         {
-            // Stopping any running boost or play first keeps a stale restore from firing early.
-            StopAllCoroutines();
-            StartCoroutine(CoSpeedUpPlay(time));
+            // Stopping any running boost first keeps a stale restore from firing early.
+            StopCoroutine("CoSpeedUpPlay");
+            StartCoroutine("CoSpeedUpPlay", time);
         }
     }
 
@@ -69,8 +69,8 @@ class ParticlesAnimationControl : MonoBehaviour
     public void Play()
     {
         NGUITools.SetActive(gameObject, true);
-        StopAllCoroutines();
-        StartCoroutine(CoPlay());
+        StopCoroutine("CoPlay");
+        StartCoroutine("CoPlay");
     }
 
     IEnumerator CoPlay()

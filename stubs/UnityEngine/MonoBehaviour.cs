@@ -52,6 +52,12 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			System.Reflection.MethodInfo m = GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+			return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new object[] { value }));
+		}
 		public void StopCoroutine(string methodName)
 		{
 			string key = "<" + methodName + ">";
