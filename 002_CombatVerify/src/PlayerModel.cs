@@ -289,7 +289,7 @@ public class PlayerModel
     CardUpgradeInfo getTreasureCardUpInfo(int mainCardId, int[] useCardIds)
     {
         // This throws if mainCardId is not an owned treasure. Any used id that is neither a
-        // material nor a treasure also throws at the indexer, not at the null check.
+        // material nor a treasure is skipped at the null check.
         TreasureCard mainCard = mTreasureCards[mainCardId];
         int neededExpToNextLevel = mainCard.getExpByLevel(mainCard.Level + 1) - mainCard.CurExp;
         int targetExp = 0;
@@ -306,7 +306,7 @@ public class PlayerModel
             }
             else
             {
-                TreasureCard usedCard = mTreasureCards[cardId];
+                TreasureCard usedCard = mTreasureCards.ContainsKey(cardId) ? mTreasureCards[cardId] : null;
                 if (usedCard != null)
                 {
                     targetExp += (int)Math.Round((double)usedCard.CurExp * (mainCard.TresType == usedCard.TresType ? 1 : 1), 0, MidpointRounding.AwayFromZero);
