@@ -46,9 +46,7 @@ internal class PrestigeShopPane : UIPane
     {
         Loading.Instance().Hide();
 
-        // The pane is shown before the check so that go_pane.active holds true; a reply that
-        // arrives after the pane was closed is then still applied.
-        base.Show();
+        // A reply that arrives after the pane was closed is not applied.
         if (go_pane.active)
         {
             int errId = evt.GetUserData<int>(0);
@@ -218,6 +216,7 @@ internal class PrestigeShopPane : UIPane
     }
 
     private int mFreshRemainTime;
+    private DateTime mFreshRemainSetTime = DateTime.Now;
     /// <summary>
     /// Negative values clamp to zero. When the leftover seconds are under 15 they are dropped: 125
     /// becomes 120, but 135 stays. At zero the countdown is not started.
@@ -233,6 +232,7 @@ internal class PrestigeShopPane : UIPane
             if (delta < 15)
                 value -= delta;
             mFreshRemainTime = value;
+            mFreshRemainSetTime = DateTime.Now;
             if (mFreshRemainTime > 0)
             {
                 remainTimeCom.from = mFreshRemainTime;
@@ -252,10 +252,12 @@ internal class PrestigeShopPane : UIPane
 
     public override void Show()
     {
-        // The list is fetched again only on first open or after the arena level changes; otherwise
-        // the cached stock is shown.
-        if (!initialized || mPvpLev != PlayerController.Instance.PvpLevel)
+        // The list is fetched again on first open, after the arena level changes, or when the
+        // refresh time passed while the pane was closed; otherwise the cached stock is shown.
+        if (!initialized || mPvpLev != PlayerController.Instance.PvpLevel
+            || (FreshRemainTime > 0 && (DateTime.Now - mFreshRemainSetTime).TotalSeconds >= FreshRemainTime))
         {
+            base.Show();
             ReqPrestigeShopList();
 
             mPvpLev = PlayerController.Instance.PvpLevel;
