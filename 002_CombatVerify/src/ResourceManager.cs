@@ -117,6 +117,7 @@ public class ResourceManager
 				// check all cached
 				// buildin database check
 				if (mDatabaseAsset != null && mDatabaseAsset.AssetState == AssetAvailability.BuildIn 
+				    && ai.ID == mDatabaseAsset.ID && ai.AssetName == mDatabaseAsset.AssetName
 				    && mDatabaseAsset.VersionNum >= ai.VersionNum)
 				{
 					infoList.Add (ai);
@@ -342,13 +343,13 @@ public class ResourceManager
 	public IEnumerator InitDatatbase ()
 	{
 		// This expects mDatabaseAsset to be set, so a list with a database entry must have been
-		// parsed first. In the NeedDownload state no download happens here, and WWWAssetBundle is
-		// whatever the previous request left.
+		// parsed first. In any state other than BuildIn, the bundle is loaded from the cache or
+		// downloaded into it.
 		if (mDatabaseAsset.AssetState == AssetAvailability.BuildIn)
 		{
 			yield return NetworkManager.Instance ().DownloadAsset (mDatabaseAsset.GetBuildinURL ());
 		}
-		else if (mDatabaseAsset.AssetState == AssetAvailability.Cached)
+		else
 		{
 			yield return NetworkManager.Instance ().DownloadCachedAsset (mDatabaseAsset.GetExtURL (), mDatabaseAsset.VersionNum);
 		}
@@ -598,8 +599,8 @@ public class ResourceManager
 
 
 	/// <summary>
-	/// The ID must exist in the avatar library. Build-in assets keep no bundle to unload here, so
-	/// only LoadedObject is dropped and unused assets are freed. For cached assets, the flag is
+	/// The ID must exist in the avatar library. For build-in assets, an open bundle is unloaded,
+	/// and with the flag set LoadedObject is dropped and unused assets are freed. For cached assets, the flag is
 	/// passed to AssetBundle.Unload, which also destroys objects loaded from the bundle.
 	/// </summary>
 	public IEnumerator UnloadAvatarAsset (int baseId, bool unloadLoadedObj)
@@ -608,6 +609,11 @@ public class ResourceManager
 
 		if (info.AssetState == AssetAvailability.BuildIn)
 		{
+			if (info.CachedBundle != null)
+			{
+				info.CachedBundle.Unload (unloadLoadedObj);
+				info.CachedBundle = null;
+			}
 			if (unloadLoadedObj)
 			{
 				info.LoadedObject = null;
