@@ -148,7 +148,7 @@ public class SectionPane : UIPane
 
 		if (state == State.GoTo) {
 			// Reset mCurFaceIndex according to sectionId 
-			mCurFaceIndex = Mathf.CeilToInt((sectionId % 100 + 3 )/6);
+			mCurFaceIndex = Mathf.CeilToInt((sectionId % 100 - 3) / 6f);
 			
 			mPageCurlPanel.currentFaceIndex = mCurFaceIndex;
 			ShowBook(mCurFaceIndex);
