@@ -291,9 +291,12 @@ public class SellCardPane : UIPane
             SellCardGroup group = mTableTf.GetChild(i).GetComponent<SellCardGroup>();
             if (group.cardCount == 0)
             {
-                // Destroy only takes effect at the end of the frame, so the loop index stays valid
-                // and the empty group is skipped over, not left in the layout.
-                Destroy(mTableTf.GetChild(i).gameObject);
+                // Detaching before Destroy removes the empty group from the layout at once; the
+                // index is stepped back so the next child is not skipped.
+                Transform emptyTf = mTableTf.GetChild(i);
+                emptyTf.parent = null;
+                Destroy(emptyTf.gameObject);
+                i--;
                 continue;
             }
             group.ForceReposition();
