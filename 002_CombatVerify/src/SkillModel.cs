@@ -500,7 +500,7 @@ public class SkillModel
                     if(col<0 || col>2){
                         continue;
                     }
-                    if(row != firstPos.row && col != firstPos.column){
+                    if(row != firstPos.row || col != firstPos.column){
                         Position posEffect = new Position((byte)row, (byte)col);
                         rangePositionList.Add(posEffect);
                     }
@@ -1234,7 +1234,7 @@ public class SkillModel
                     
                     List<AttributeChanged> curAttriChanged;
                     rtnList.AddRange(buff.removeBuff(true, out curAttriChanged));
-                    owner.GetUnitBuff().buffValManager.DelBuff(buff.GetBuffData().effect_type);
+                    target.GetUnitBuff().buffValManager.DelBuff(buff.GetBuffData().effect_type);
 
                     NewLogManager.Instance.CurSkillLog.curRemoveBuffLog.AttriChanged = curAttriChanged.ToArray();
                     NewLogManager.Instance.CurSkillLog.endRemoveBuffLog();                    
@@ -1272,7 +1272,7 @@ public class SkillModel
 
                 if(owner.ActiveSkill != null)
                 {
-                    NewLogManager.Instance.CurSkillLog.CurTargetLog.BounceMorale = owner.ActiveSkill.addMorale(tmp.attrLoss, ADD_MORALE_WHEN_LOST_HP);
+                    NewLogManager.Instance.CurSkillLog.CurTargetLog.BounceMorale = owner.ActiveSkill.addMorale(tmp.defLoss, ADD_MORALE_WHEN_LOST_HP);
                 }
             }
         }
@@ -1857,8 +1857,8 @@ public class SkillModel
                 return -1;
             }
                 
-            // Transform only opens target log entries. An unattackable target is closed and
-            // skipped.
+            // Transform only writes target log entries. Each target log is closed, and an
+            // unattackable target is skipped.
             List<Position> transFormTargetPosList = getTargetPoses(selfBoard, enemyBoard, false);
             
             foreach(Position transTargetPos in transFormTargetPosList)
@@ -1874,8 +1874,10 @@ public class SkillModel
                         NewLogManager.Instance.CurSkillLog.EndTargetLog();
                     continue;
                 }
+                    NewLogManager.Instance.CurSkillLog.EndTargetLog();
             }
             
+                NewLogManager.Instance.EndCurLog();
             break;
 
         default:
