@@ -247,6 +247,10 @@ class SoundManager : MonoBehaviour
     void LoadAudioClip(string path, SoundGroup sg)
     {
         AudioClip clip = Resources.Load(path, typeof(AudioClip)) as AudioClip;
+        if (clip == null)
+        {
+            return;
+        }
         // The key is the file name after the last slash, so equal names in different folders
         // clash.
         string clipName = path.Substring(path.LastIndexOf('/') + 1);
