@@ -100,7 +100,7 @@ public class UILoopPagePanel : MonoBehaviour
                 } else {
                     dragDirection = offset.y > 0f;
                 }
-                dragDelta += offset;
+                dragDelta += Vector3.Scale(delta, scale);
                 if (movable) {
                     foreach (var item in mLoopPageContents) {
                         // Only views showing a page within [minPageIndex, maxPageIndex] follow the
@@ -184,6 +184,10 @@ public class UILoopPagePanel : MonoBehaviour
                     }
                     if (pressUpCallback != null) {
                         pressUpCallback (gameObject, dragDirection);
+                    }
+                } else if (movable) {
+                    foreach (var item in mLoopPageContents) {
+                        item.SpringToPosition ();
                     }
                 }
             }
