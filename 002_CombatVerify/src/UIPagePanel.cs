@@ -210,7 +210,7 @@ public class UIPagePanel : MonoBehaviour {
 
 
                 // Adjust the position of the scrollview
-                dragDelta += offset;
+                dragDelta += (Vector3)delta;
                 MoveAbsolute(offset);
             }
         }
