@@ -229,7 +229,7 @@ public class UnitBuff
                     LogManager.Instance.CurBuffEffectlog.BuffHp += addHpMax;
                     this.Owner.Hp = this.Owner.MaxHp;
                 }
-                else if (perHp < addHpMax)
+                else if (perHp <= addHpMax)
                 {
                     list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position, SKILL_RESULT_TYPE.BUFF_HP,
                         perHp));
@@ -253,7 +253,7 @@ public class UnitBuff
                     if (this.Owner.ActiveSkill != null)
                     {
                         NewLogManager.Instance.CurBuffRefreshLog.MoraleAdd =
-                            this.Owner.ActiveSkill.addMorale(perHp, 0);
+                            this.Owner.ActiveSkill.addMorale(_out.defLoss, 0);
                     }
                 }
                 else if (tempBuff.GetBuffData().effect_type == 21)
@@ -787,6 +787,9 @@ public class UnitBuff
                 }
             }
 
+            buffmodel.SetValBuff(17, power);
+            power = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.ValBuff,
+                17, power);
             this.Owner.Power += power;
             // Owner Power is floored at 0, but the buff still records and reports the unfloored
             // amount.
@@ -795,9 +798,6 @@ public class UnitBuff
                 this.Owner.Power = 0;
             }
 
-            buffmodel.SetValBuff(17, power);
-            power = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.ValBuff,
-                17, power);
             list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position,
                 SKILL_RESULT_TYPE.BUFF_ADD_POWER, power));
             attrChanges.Add(new AttributeChanged(2, power));
@@ -1020,6 +1020,7 @@ public class UnitBuff
         // is wake_by_hurt, then helo, exile, mark, then the appender's side.
         if (buffRound != 0 || buffCastSkillCnt != 0)
         {
+            buffmodel.IsEnemyAppend = isEnemyAppend;
             if (csvBuff.wake_by_hurt > 0)
             {
                 buffmodel.IsEnemyAppend = isEnemyAppend;
@@ -1140,7 +1141,7 @@ public class UnitBuff
                         LogManager.Instance.CurBuffAppendLog.TargetHp = addHpMax;
                     }
                 }
-                else if (hpResultVal < addHpMax)
+                else if (hpResultVal <= addHpMax)
                 {
                     list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position, SKILL_RESULT_TYPE.HP,
                         hpResultVal));
