@@ -135,6 +135,9 @@ public class BattleTests
 		unit.calHpLoss(30, SkillModel.ATTACK_TYPE_PHYSICAL, new UnitModel.DefenceIngnore(), false, false, out loss, out log);
 		Assert.Equal(hp, unit.Hp);
 		Assert.Equal(70, unit.GetUnitBuff().GetValBuff(BUFF_MEMBERS.shield));
+		// A mixed attack's spell half meets only what its physical half left of the shield.
+		unit.calHpLoss(100, SkillModel.ATTACK_TYPE_MIX, new UnitModel.DefenceIngnore(), false, false, out loss, out log);
+		Assert.Equal(0, unit.GetUnitBuff().GetValBuff(BUFF_MEMBERS.shield));
 	}
 
 	[Fact]

@@ -992,9 +992,9 @@ public class UnitModel : UsrCardBase
         udata = newUdata;
 
         DB_BaseUnitTypeAttribute newEExdata = null;
-        if (!DBManager.Instance().FindExtraAttrByType(CardType, SubType, out mExAttrData))
+        if (!DBManager.Instance().FindExtraAttrByType(newUdata.char_type, newUdata.sub_type, out newEExdata))
         {
-            UnityEngine.Debug.LogWarning(string.Format("cardType: {0}, subType:{1} extra attribute not found", cardType, subType));
+            UnityEngine.Debug.LogWarning(string.Format("cardType: {0}, subType:{1} extra attribute not found", newUdata.char_type, newUdata.sub_type));
         }
         DB_BaseUnitTypeAttribute preEdata = mExAttrData;
         mExAttrData = newEExdata;
@@ -1333,10 +1333,10 @@ public class UnitModel : UsrCardBase
                         {
                             GetUnitBuff().AddValBuff(BUFF_MEMBERS.shield, -attackPhy);
                             shieldLost += attackPhy;
-                            attackPhy = 0;
-                            // attackPhy has already been set to zero at this point, so shield
-                            // keeps its full value for the spell half below.
+                            // The shield is reduced by the physical half before the spell half
+                            // below is checked.
                             shield -= attackPhy;
+                            attackPhy = 0;
                         }
 
                         if (GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.noSpellHurt))
@@ -1536,7 +1536,7 @@ public class UnitModel : UsrCardBase
     public List<SkillTargetInfo> lossLifeWithoutBounce(int attackPower, int skillAttackType, out HPLossInfo hpLossInfo, out LogInfo logInfo)
     {
         List<SkillTargetInfo> skillTargetInfos = new List<SkillTargetInfo>();
-        skillTargetInfos.AddRange(calHpLoss(attackPower, skillAttackType, new DefenceIngnore(), true, false, out hpLossInfo, out logInfo));
+        skillTargetInfos.AddRange(calHpLoss(attackPower, skillAttackType, new DefenceIngnore(), false, false, out hpLossInfo, out logInfo));
         return skillTargetInfos;
     }
 
