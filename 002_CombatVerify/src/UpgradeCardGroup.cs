@@ -62,7 +62,7 @@ public class UpgradeCardGroup : MonoBehaviour {
 	public int cardCount { get { return gridTf.childCount; } }
 
 	void InitButtonTextSwitcherActions () {
-		// Index 0 selects every card in the grid and recomputes the totals. Index 1 deselects all
+		// Index 0 selects every enabled card in the grid and recomputes the totals. Index 1 deselects all
 		// and zeroes them.
 		buttonTextSwitcher.actions = new UIEventListener.VoidDelegate[] {
 			delegate(GameObject go) {
@@ -70,6 +70,7 @@ public class UpgradeCardGroup : MonoBehaviour {
 				for (int i = 0; i < gridTf.childCount; i++) {
 					GameObject card = gridTf.GetChild (i).gameObject;
 					CardIcon icon = card.GetComponent<CardIcon> ();
+					if (icon.Used || icon.Locked) continue;
 					icon.Selected = true;
 					selectedCards.Add (card);
 				}
