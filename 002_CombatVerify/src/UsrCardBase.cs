@@ -58,12 +58,12 @@ public abstract class UsrCardBase
         {
             case CardType.UNIT:
                 DB_BaseUnit unitBase;
-                // A failed lookup only logs a warning and carries on, so unitBase and exAttr are
-                // whatever the out call left in them.
+                // A failed unit lookup logs a warning and returns empty data; a failed extra
+                // attribute lookup carries on with whatever the out call left in exAttr.
                 if (!DBManager.Instance().FindBaseUnitData(baseCardId, out unitBase))
                 {
                     Debug.LogWarning("base card id not found " + baseCardId);
-                    
+                    return data;
                 }
 
                 DB_BaseUnitTypeAttribute exAttr;
@@ -82,6 +82,12 @@ public abstract class UsrCardBase
                 EquipCard equip = new EquipCard(0, baseCardId, level);
                 data.hp = equip.Hp;
                 data.power = equip.Power;
+                DB_BaseEquip baseEquipData;
+                if (DBManager.Instance().FindBaseEquipData(baseCardId, out baseEquipData))
+                {
+                    data.hp = EquipCard.calBaseHp(baseEquipData, level, promotionLev);
+                    data.power = EquipCard.calBasePow(baseEquipData, level, promotionLev);
+                }
                 data.exp = equip.CurExp;
                 data.maxExp = equip.MaxExp;
                 break;
@@ -95,6 +101,9 @@ public abstract class UsrCardBase
             case CardType.TREASURE:
                 TreasureCard tres = new TreasureCard(0, baseCardId, level);
                 data.power = tres.Power;
+                DB_BaseTreasure baseTreaData;
+                if (DBManager.Instance().FindBaseTreasureData(baseCardId, out baseTreaData))
+                    data.power = TreasureCard.calBasePow(baseTreaData, level, promotionLev);
                 data.exp = tres.CurExp;
                 data.maxExp = tres.MaxExp;
                 break;
@@ -128,7 +137,7 @@ public abstract class UsrCardBase
                 if (!DBManager.Instance().FindBaseUnitData(baseCardId, out unitBase))
                 {
                     GUIDebug.LogWarnning("base card id not found " + baseCardId);
-                    
+                    return;
                 }
 
                 DB_BaseUnitTypeAttribute exAttr;
