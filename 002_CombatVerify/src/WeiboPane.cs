@@ -62,7 +62,7 @@ public class WeiboPane : UIPane
             item.Callback = PostWeibo;
         }
 
-        NGUITools.SetActive(tf.gameObject, false);
+        NGUITools.SetActive(tf.gameObject, true);
     }
 
     public void Show()
