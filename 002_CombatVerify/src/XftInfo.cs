@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 /// <summary>
 /// One effect setting per skill. Its text form is 10 comma-separated fields in the order given by
@@ -74,13 +75,13 @@ public class XftInfo
     }
 
     /// <summary>
-    /// Field order must match FromString and GetMemberNameStr. No field may contain a comma. Speed
-    /// 45.5 printed under a comma-decimal culture gives 11 fields, and FromString then returns
-    /// null.
+    /// Field order must match FromString and GetMemberNameStr. No field may contain a comma. Numbers
+    /// are written with the invariant culture, so decimals always use a dot whatever the machine
+    /// culture.
     /// </summary>
     public override string ToString()
     {
-        return string.Format("{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
+        return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5},{6},{7},{8},{9}",
             SkillID, XftName, HitXftName, XftSound, HitXftSound, Behaviour, Speed, ParamVal, ShakeVal, MoveAvatar);
     }
 
@@ -100,7 +101,7 @@ public class XftInfo
         return new XftInfo(
             int.Parse(vals[0]), vals[1], vals[2], vals[3], vals[4],
             (EftBehaviour)Enum.Parse(typeof(EftBehaviour), vals[5]), 
-            float.Parse(vals[6]), float.Parse(vals[7]), 
+            float.Parse(vals[6], CultureInfo.InvariantCulture), float.Parse(vals[7], CultureInfo.InvariantCulture), 
             int.Parse(vals[8]), bool.Parse(vals[9]));
     }
 
