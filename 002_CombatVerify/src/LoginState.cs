@@ -76,50 +76,50 @@ public class LoginState : GSBase, ILoginStateNetListener
     public void BeginGuideBattle()
     {
         #region 新手
-        BatUserInfo enemyinfo = new BatUserInfo();
+        BatUserInfo playerInfo = new BatUserInfo();
 
         //boss
-        enemyinfo.BatUnits = new BatUserInfo.UnitInfo[6];
-        enemyinfo.BatUnits[1] = new BatUserInfo.UnitInfo(10084, 1, 7100, 0, 5400, 0, UnitType.Normal);
+        playerInfo.BatUnits = new BatUserInfo.UnitInfo[6];
+        playerInfo.BatUnits[1] = new BatUserInfo.UnitInfo(10084, 1, 7100, 0, 5400, 0, UnitType.Normal);
 
         //群体
-        enemyinfo.BatUnits[3] = new BatUserInfo.UnitInfo(10080, 1, 3450, 0, 3570, 0, UnitType.Normal);
+        playerInfo.BatUnits[3] = new BatUserInfo.UnitInfo(10080, 1, 3450, 0, 3570, 0, UnitType.Normal);
 
-        enemyinfo.BatUnits[4] = new BatUserInfo.UnitInfo(10093, 1, 5370, 0, 5170, 0, UnitType.Normal);
+        playerInfo.BatUnits[4] = new BatUserInfo.UnitInfo(10093, 1, 5370, 0, 5170, 0, UnitType.Normal);
 
-        enemyinfo.BatUnits[5] = new BatUserInfo.UnitInfo(10088, 1, 5150, 0, 5390, 0, UnitType.Normal);
+        playerInfo.BatUnits[5] = new BatUserInfo.UnitInfo(10088, 1, 5150, 0, 5390, 0, UnitType.Normal);
 
         //我方
-        BatUserInfo selfsuiyi1 = new BatUserInfo();
+        BatUserInfo enemyInfo1 = new BatUserInfo();
 
         //前排
-        selfsuiyi1.BatUnits = new BatUserInfo.UnitInfo[6];
-        selfsuiyi1.BatUnits[1] = new BatUserInfo.UnitInfo(10027, 1, 2000, 0, 1600, 0, UnitType.Normal);
+        enemyInfo1.BatUnits = new BatUserInfo.UnitInfo[6];
+        enemyInfo1.BatUnits[1] = new BatUserInfo.UnitInfo(10027, 1, 2000, 0, 1600, 0, UnitType.Normal);
 
-        selfsuiyi1.BatUnits[2] = new BatUserInfo.UnitInfo(10007, 1, 2000, 0, 1000, 0, UnitType.Normal);
+        enemyInfo1.BatUnits[2] = new BatUserInfo.UnitInfo(10007, 1, 2000, 0, 1000, 0, UnitType.Normal);
 
         //后排
-        selfsuiyi1.BatUnits[4] = new BatUserInfo.UnitInfo(10089, 1, 2000, 0, 2400, 0, UnitType.Normal);
+        enemyInfo1.BatUnits[4] = new BatUserInfo.UnitInfo(10089, 1, 2000, 0, 2400, 0, UnitType.Normal);
 
-        selfsuiyi1.BatUnits[5] = new BatUserInfo.UnitInfo(10203, 1, 2000, 0, 1200, 0, UnitType.Normal);
+        enemyInfo1.BatUnits[5] = new BatUserInfo.UnitInfo(10203, 1, 2000, 0, 1200, 0, UnitType.Normal);
 
 
-        BatUserInfo enemyinfo1 = new BatUserInfo();
+        BatUserInfo enemyInfo2 = new BatUserInfo();
 
-        enemyinfo1.BatUnits = new BatUserInfo.UnitInfo[6];
+        enemyInfo2.BatUnits = new BatUserInfo.UnitInfo[6];
         // A 99999 boss fills the second wave.
-        enemyinfo1.BatUnits[1] = new BatUserInfo.UnitInfo(10106, 1, 99999, 0, 99999, 0, UnitType.Boss);
+        enemyInfo2.BatUnits[1] = new BatUserInfo.UnitInfo(10106, 1, 99999, 0, 99999, 0, UnitType.Boss);
 
 
-        // The player's own scripted team is passed in the enemy wave array together with the boss.
-        BatUserInfo[] enemy = new BatUserInfo[2];
+        // Two enemy waves: a team of four, then the boss.
+        BatUserInfo[] enemyInfo = new BatUserInfo[2];
 
-        enemy[0] = selfsuiyi1;
-        enemy[1] = enemyinfo1;
+        enemyInfo[0] = enemyInfo1;
+        enemyInfo[1] = enemyInfo2;
 
 
 
-        CombatState.Instance.SetGuideCombatEnemy(enemyinfo, enemy);
+        CombatState.Instance.SetGuideCombatEnemy(playerInfo, enemyInfo);
 
         CombatState.CombatType = BatType.GUIDE;
         SwitchToState(GameState.GS_COMBAT);
