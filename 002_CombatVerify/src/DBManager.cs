@@ -723,28 +723,28 @@ public class DBManager
         // 合成
         foreach (DB_ComposeFormula temp in queryResult.mc_compose_formula)
         {
-            ComposeInfo _otu = new ComposeInfo();
-            _otu.id = temp.id;
-            _otu.goalId = temp.goal_id;
-            _otu.desc = temp.desc;
-            _otu.price = temp.price;
-            _otu.unlock = temp.unlock;
+            ComposeInfo composeInfo = new ComposeInfo();
+            composeInfo.id = temp.id;
+            composeInfo.goalId = temp.goal_id;
+            composeInfo.desc = temp.desc;
+            composeInfo.price = temp.price;
+            composeInfo.unlock = temp.unlock;
             // formula: 1070008_0_1_1008_1;1003006_8_1;1003005_1;1003004_1
             string formula = temp.formula;
             string[] splitSec = formula.Split(';');
-            _otu.coreMatId = int.Parse(splitSec[0].Split('_')[0]);
-            mComposeCoreMatIds.Add(_otu.coreMatId);
-            mComposeTargetIds.Add(_otu.goalId);
+            composeInfo.coreMatId = int.Parse(splitSec[0].Split('_')[0]);
+            mComposeCoreMatIds.Add(composeInfo.coreMatId);
+            mComposeTargetIds.Add(composeInfo.goalId);
             foreach (string splitThird in splitSec)
             {
                 if (splitThird != string.Empty)
                 {
                     string[] splitFour = splitThird.Split('_');
-                    _otu.elementId.Add(int.Parse(splitFour[0]));
-                    _otu.number.Add(int.Parse(splitFour[1]));
+                    composeInfo.elementId.Add(int.Parse(splitFour[0]));
+                    composeInfo.number.Add(int.Parse(splitFour[1]));
                 }
             }
-            mComposeFormula.Add(temp.goal_id, _otu);
+            mComposeFormula.Add(temp.goal_id, composeInfo);
         }
 
         foreach (mc_sns_list temp in queryResult.mc_sns_list)
@@ -1011,13 +1011,13 @@ public class DBManager
             string[] splitText = enStr.Split(';');
             subProp = new EquipCard.SubPropInfo[splitText.Length];
             
-            int officeFlag,gradType,gradValue;
+            int propId,param,num;
             for (int i = 0; i < splitText.Length; i++)
             {
                 string[] arr = splitText[i].Split('_');
-                if (int.TryParse(arr[0], out officeFlag) && int.TryParse(arr[1], out gradType) && int.TryParse(arr[2], out gradValue))
+                if (int.TryParse(arr[0], out propId) && int.TryParse(arr[1], out param) && int.TryParse(arr[2], out num))
                 {
-                    subProp[i] = new EquipCard.SubPropInfo(officeFlag, gradType, gradValue);
+                    subProp[i] = new EquipCard.SubPropInfo(propId, param, num);
                 }
             }
         }
