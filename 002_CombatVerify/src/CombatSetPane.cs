@@ -338,7 +338,7 @@ public class CombatSetPane : UIPane
 	}
 	
 	//卸下卡牌
-	public void UnloadCard (GameObject xxx) {
+	public void UnloadCard (GameObject go) {
 		if(RoleStanceInfo.Instance().EditingPortaits[posId] == null)
 		{
 			Debug.LogError("error!");
@@ -379,7 +379,7 @@ public class CombatSetPane : UIPane
 	}
 	
 	//装载卡牌
-	public void LoadUnit (GameObject xxx) {
+	public void LoadUnit (GameObject go) {
 		int unitId = unitSelectPane.selectedUnitTimeId;
 		int pos = posId;
 		
