@@ -5,7 +5,7 @@ using Xunit;
 // Adventure to battle to rewards (main menu Button21), driven as a player does; then the combat rules it rests on, in process.
 public class BattleTests
 {
-	const string D = StartTests.Dyn, Tmp = "UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2";
+	const string D = StartTests.Dyn, MessageBoxOk = "UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2";
 	public const string Enter = "click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page2/Button21\nwait 3\nclick " + D + "CataloguePane/Center/TweenTransform/Book/Right/1\nwait 3\nclick " + D + "SectionPane/Center/TweenTransform/Book/Right/1\nwait 6\n";
 	public const string Auto = "click " + D + "CombatStancePane/Bottom/TweenTransform/AutoButton\n";
 	const string Drops1 = "click " + D + "DropItem_Simple\nwait 2\nclick " + D + "DropItem_MatCard\nwait 8\n";
@@ -88,7 +88,7 @@ public class BattleTests
 	public void DefeatThenRevive()
 	{
 		string[] req;
-		string output = Run(Enter + Auto + "wait 40\nscreen\nclick " + D + "DefeatPane/Center/TweenTransform/ReviveButton\nwait 1\nclick " + Tmp + "\nwait 3\nscreen\n", out req, true);
+		string output = Run(Enter + Auto + "wait 40\nscreen\nclick " + D + "DefeatPane/Center/TweenTransform/ReviveButton\nwait 1\nclick " + MessageBoxOk + "\nwait 3\nscreen\n", out req, true);
 		Assert.Contains("DefeatPane/Center/TweenTransform/ReviveButton/Label = Revive", output);
 		Assert.Contains(req, r => r.StartsWith("Mall.ConsumeFunction") && r.EndsWith("&functionId=5&number=1"));
 		Assert.Contains("CombatStancePane/Left/TweenTransform/Title/Label = [FFFF3F]1[-]/2", output.Substring(output.IndexOf("ReviveButton/Label")));
@@ -98,7 +98,7 @@ public class BattleTests
 	public void RetreatAfterTheFirstWinPaysItsDrops()
 	{
 		string[] req;
-		string output = Run(Enter + Win1 + "click " + D + "CombatStancePane/Bottom/TweenTransform/BackButton\nwait 1\nclick " + Tmp + "\nwait 8\nscreen\n", out req);
+		string output = Run(Enter + Win1 + "click " + D + "CombatStancePane/Bottom/TweenTransform/BackButton\nwait 1\nclick " + MessageBoxOk + "\nwait 8\nscreen\n", out req);
 		Assert.Contains("&winBatNum=1&", req.Single(r => r.StartsWith("Section.DropGet")));
 		Assert.True(DropLog(req).Length > 100);
 		Assert.Contains("SummaryPane/Right/TweenTransform/Label2 = Cards +1", output);

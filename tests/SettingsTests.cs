@@ -45,7 +45,7 @@ public class SettingsTests
 		Assert.Contains("Button2/SysFont/Sys = Hero", output);
 	}
 
-	// Issue 5: the portraits are the player's units; the one picked is sent on return.
+	// The portraits are the player's units; the one picked is sent on return.
 	[Fact]
 	public void PortraitListOfPlayerOwningUnitsIsNotEmpty()
 	{
