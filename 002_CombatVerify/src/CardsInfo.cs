@@ -61,10 +61,8 @@ public class CardsInfo
             int id2 = go2.GetComponent<CardIcon>().timeId;
             int bid1 = go1.GetComponent<CardIcon>().BaseId;
             int bid2 = go2.GetComponent<CardIcon>().BaseId;
-            // Type 0 is used here for unit cards, in the same way CardType.EQUIP and TREASURE are
-            // used below.
-            if ((int)IDUtil.GetCardType(bid1) == 0 &&
-                (int)IDUtil.GetCardType(bid2) == 0)
+            if (IDUtil.GetCardType(bid1) == CardType.UNIT &&
+                IDUtil.GetCardType(bid2) == CardType.UNIT)
             {
 
                 var unit1 = PlayerController.Instance.GetUnitCard(id1);
@@ -123,8 +121,8 @@ public class CardsInfo
                 {
                     rtn = -1;
                 }
-                else if ((int)equip1.Type == 0
-                         && (int)equip2.Type == 0)
+                else if (equip1.Type == EquipType.Weapon
+                         && equip2.Type == EquipType.Weapon)
                 {
                     if (equip1.RequireType > equip2.RequireType)
                     {

@@ -12,7 +12,7 @@ public class CataloguePane : UIPane
 	const string path = "GUI2.0/Prefabs/MissionSystem/CataloguePane";
 	
 	public UIEventListener.VoidDelegate showSectionPaneAction;
-	Item_Catalogue[] mCatalogueItems = new Item_Catalogue[6];
+	Item_Catalogue[] mCatalogueItems = new Item_Catalogue[ItemsNum];
 	NavigateDotControl navigateDotControl;
 	PageCurlPanel mPageCurlPanel;
 	/// <summary>
