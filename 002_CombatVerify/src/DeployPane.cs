@@ -85,8 +85,8 @@ public class DeployPane : UIPane {
 	
 	private void SetNameLabelColor(int index)
 	{
-		Color32 colorNormal = new Color32((byte)(255),(byte)(223),(byte)(170),(byte)255);
-		Color32 colorSelected = new Color32((byte)(255),(byte)(223),(byte)(0),(byte)255);
+		Color32 colorNormal = new Color32(255,223,170,255);
+		Color32 colorSelected = new Color32(255,223,0,255);
 		
 		switch(index)
 		{

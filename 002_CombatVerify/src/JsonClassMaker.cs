@@ -270,7 +270,7 @@ public class JsonClassMaker : MonoBehaviour
 		{
 			// In a player build, Application.dataPath points to the player's data folder, so the
 			// file is written next to the game data.
-			path = string.Format("{0}/db.bytes", (string)Application.dataPath);
+			path = string.Format("{0}/db.bytes", Application.dataPath);
 		}
 		else
 		{

@@ -20,7 +20,7 @@ public class NavigateDotControl : MonoBehaviour {
 	public void Init(int num)
 	{
 		mNum = num;
-		int childNum = (int)dotGrid.transform.childCount;
+		int childNum = dotGrid.transform.childCount;
 
 		if (num == 1)
 		{

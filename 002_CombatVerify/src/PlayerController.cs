@@ -2222,9 +2222,9 @@ public class PlayerController : SubjectBase, IPlayerDataNetListener
 	public void ReqPrestigeShopBuy(int itemPos, int repCost)
 	{
 		mArgs.Clear();
-		mArgs.Add((int)itemPos);
+		mArgs.Add(itemPos);
 		mArgs.Add(this.UserId);
-		mArgs.Add((int)repCost);
+		mArgs.Add(repCost);
 		NetworkManager.Instance().SendRequest(NetRequestID.Pvp_BuyFromMall, mArgs);
 	}
 	

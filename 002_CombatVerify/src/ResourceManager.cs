@@ -734,7 +734,7 @@ public class ResourceManager
 	private IEnumerator DownloadAssetsRoutine (List<AssetInfo> infoList, bool canCancel, bool unloadAfterDownload, Action<bool> onDownloadFinished)
 	{			
 		float sucNum = 0;
-		float totalNum = (float)infoList.Count;
+		float totalNum = infoList.Count;
 		bool breakDownloading = false;
 		
 		if (canCancel)

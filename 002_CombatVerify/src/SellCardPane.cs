@@ -80,7 +80,7 @@ public class SellCardPane : UIPane
                 // selected object has been destroyed, so the list is not changed during the loop.
                 for (int j = group.selectedCards.Count; j > 0; j--)
                 {
-                    GameObject obj = (GameObject)group.selectedCards[j - 1];
+                    GameObject obj = group.selectedCards[j - 1];
                     Destroy(obj);
                 }
                 group.ClearSelection();

@@ -17,7 +17,7 @@ public class SerializeUtil
 			// FileMode.Create truncates an existing file, so a failed write can leave it empty or
 			// partial.
 			fStream = File.Open(fullpath, FileMode.Create);
-			XMLSerialize(fStream, obj as object);
+			XMLSerialize(fStream, obj);
 			return true;
 		}
 		catch (System.Exception ) {

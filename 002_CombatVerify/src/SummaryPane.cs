@@ -122,12 +122,12 @@ class SummaryPane : UIPane
         yield return new WaitForSeconds(0.7f);
 
         //Set Summary Data
-        roundNumCom.Begin(0.3f, (float)CombatStatistics.TotalTurn);
-        dieNumCom.Begin(0.3f, (float)CombatStatistics.TotalDieNum);
-        avgDamageCom.Begin(0.3f, (float)CombatStatistics.AvgDamage);
-        avgBonusCom.Begin(0.3f, (float)CombatStatistics.AvgCardBonus);
-        getGoldCom.Begin(0.3f, (float)CombatStatistics.AdvGoldGain);
-        getCardNumCom.Begin(0.3f, (float)mDropItemNum);
+        roundNumCom.Begin(0.3f, CombatStatistics.TotalTurn);
+        dieNumCom.Begin(0.3f, CombatStatistics.TotalDieNum);
+        avgDamageCom.Begin(0.3f, CombatStatistics.AvgDamage);
+        avgBonusCom.Begin(0.3f, CombatStatistics.AvgCardBonus);
+        getGoldCom.Begin(0.3f, CombatStatistics.AdvGoldGain);
+        getCardNumCom.Begin(0.3f, mDropItemNum);
 
         int starEstimate = CombatStatistics.StarEstimate;
 
