@@ -48,12 +48,6 @@ public class ColorMatrixContol : MonoBehaviour {
 		// The matrix must hold at least 20 values; each group of four fills one shader vector.
 		Material material = widget.material;
 		
-        Vector3 r = material.GetVector("_R");
-        Vector3 g = material.GetVector("_G");
-        Vector3 b = material.GetVector("_B");
-        Vector3 a = material.GetVector("_A");
-        Vector3 offset = material.GetVector("_Offset");
-		 
 		material.SetVector("_R", new Vector4(matrix[0], matrix[1], matrix[2], matrix[3]));
 		material.SetVector("_G", new Vector4(matrix[4], matrix[5], matrix[6], matrix[7]));
 		material.SetVector("_B", new Vector4(matrix[8], matrix[9], matrix[10], matrix[11]));

@@ -372,7 +372,6 @@ public class ComposeCardPane2 : UIPane
 	IEnumerator MatFly()
 	{
 		// Only the first needMatNum slots animate; unused slots stay still.
-		int matNum = usedCardBaseID.Count;
 		for(int index=0; index < needMatNum; ++index)
 		{
 			UICoroutineManager.Instance().StartCoroutine(UIEffectManager.Instance.CardFly(useCards[index], mCard, Vector3.zero));

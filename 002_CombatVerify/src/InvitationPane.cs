@@ -71,7 +71,6 @@ public class InvitationPane : UIPane
         }
         isSending = true;
         Loading.Instance().Show();
-        int selfInviteCode = PlayerController.Instance.InviteFriendCode;
         int msgId = 6;
         mc_sns_message data = DBManager.Instance().GetSNSMsgById(msgId);
         string msgStr = string.Format(data.content);

@@ -98,8 +98,6 @@ class Item_EquipedUnit : MonoBehaviour {
     public void Init(int timeId)
     {
         UnitID = timeId;
-        int equipHp = 0;
-        int equipPower = 0;
         var unit = PlayerController.Instance.GetUnitCard(timeId);
         if (unit != null)
         {

@@ -363,8 +363,6 @@ class MailPane2 : UIPane
             case MailType.ALL:
                 foreach (GameObject go in mMailGoList)
                 {
-                    Mail script = go.GetComponent<Mail>();
-                    
                     go.transform.parent = mCenterPanelTf;
                     NGUITools.SetActive(go, true);
                 }

@@ -74,7 +74,7 @@ public static class NGUIToolsExt
 	public static Vector3 GetRelativeMousePosition(Camera camera, Transform t)
 	{
 		Vector2 pos = Input.mousePosition;
-		Vector3 pos3D = (Vector3)camera.ScreenToWorldPoint(pos);
+		Vector3 pos3D = camera.ScreenToWorldPoint(pos);
 		// The result is in the parent's space, the same space as t.localPosition. t must have a
 		// parent.
 		pos3D = t.parent.InverseTransformPoint(pos3D);
@@ -100,8 +100,6 @@ public static class NGUIToolsExt
 	{
 		Vector4 extents = new Vector4 ();
 		Rect pixelRect = camera.pixelRect;
-		float xMid = (pixelRect.xMin + pixelRect.xMax) * 0.5f;
-		float yMid = (pixelRect.yMin + pixelRect.yMax) * 0.5f;
 		Vector3 ltPt = new Vector3(pixelRect.xMin, pixelRect.yMax);
 		Vector3 rbPt = new Vector3(pixelRect.xMax, pixelRect.yMin);
 		ltPt = camera.ScreenToWorldPoint(ltPt);

@@ -66,7 +66,6 @@ public class NewOpenPane : UIPane {
     public void InitUIInfo(int sectionId)
     {
         int sectionNo = 0;//关卡编号
-        int chapterNo = 0;//大章节编号
         DB_ChapterInfo chapterData = null;
         DB_SectionInfo sectionData =null;
         // Shows the section just cleared, not sectionId. Chapter id is section id / 100, so 203

@@ -444,7 +444,7 @@ public class UnitDetailPane : UIPane {
 		go.transform.parent = table;
 		UIUtil.SetLabel (go.transform.FindChild ("Label1"), name);
 		// The returned label height is not used; layout is left to the UITable.
-		int height = UIUtil.SetLabel (go.transform.FindChild ("Label2"), description);
+		UIUtil.SetLabel (go.transform.FindChild ("Label2"), description);
 		NGUIToolsExt.AddWidgetCollider (go, 0);
 	}
 
