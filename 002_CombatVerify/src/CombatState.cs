@@ -1242,13 +1242,13 @@ public class CombatState : GSBase, ICombatStateNetListener
                     {
                         // The battle grid is filled only when the avatar is created; a failed
                         // creation leaves the unit off the grid.
-                        mBattleController.PlayerUnits[(int)u.Position.row, (int)u.Position.column] = u;
+                        mBattleController.PlayerUnits[u.Position.row, u.Position.column] = u;
                         mPlayerAvatar[uModelIdx] = ac;
                         mPlayerAvatar[uModelIdx].Init(u);
                     }
                     else
                     {
-                        mBattleController.EnemyUnits[(int)u.Position.row, (int)u.Position.column] = u;
+                        mBattleController.EnemyUnits[u.Position.row, u.Position.column] = u;
                         mEnemyAvatar[uModelIdx] = ac;
                         mEnemyAvatar[uModelIdx].Init(u);
                     }
@@ -1265,7 +1265,6 @@ public class CombatState : GSBase, ICombatStateNetListener
     {
         var srcAvtList = srcIdx > 0 ? mPlayerAvatar : mEnemyAvatar;
         var destAvtList = dstIdx > 0 ? mPlayerAvatar : mEnemyAvatar;
-        var srcSlotList = srcIdx > 0 ? mPlayerSlots : mEnemySlots;
         var destSlotList = dstIdx > 0 ? mPlayerSlots : mEnemySlots;
         int srcUnitIdx = Mathf.Abs(srcIdx) - 1;
         int dstUnitIdx = Mathf.Abs(dstIdx) - 1;
@@ -2025,7 +2024,7 @@ public class CombatState : GSBase, ICombatStateNetListener
     public Transform GetSlotTransform(bool isPlayer, Position pos)
     {
         int idx = PlayerModel.Pos2Idx(pos);
-        if (idx < 0 || idx >= 6)
+        if (idx < 0 || idx >= MAX_UNIT_NUM)
         {
             return null;
         }
