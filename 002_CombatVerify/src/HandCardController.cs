@@ -109,13 +109,13 @@ public class HandCardController : SubjectBase
 	{
 		HandCardController.BonusType result = HandCardController.BonusType.Invalid;
 		List<Poker> cards = new List<Poker>();
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < HandCardController.CARD_NUM_EACH_PLAYER; i++)
 		{
 			if (this.CardPickState[i])
 			{
 				cards.Add(this.mPlayerData.HandCards[i]);
 			}
-			if (this.CardPickState[5 + i])
+			if (this.CardPickState[HandCardController.CARD_NUM_EACH_PLAYER + i])
 			{
 				cards.Add(this.mEnemyData.HandCards[i]);
 			}
@@ -326,7 +326,7 @@ public class HandCardController : SubjectBase
 				{
 					if (this.CardPickState[l])
 					{
-						Poker poker = (l < 5) ? this.mPlayerData.HandCards[l] : this.mEnemyData.HandCards[l - 5];
+						Poker poker = (l < HandCardController.CARD_NUM_EACH_PLAYER) ? this.mPlayerData.HandCards[l] : this.mEnemyData.HandCards[l - HandCardController.CARD_NUM_EACH_PLAYER];
 						// Matches by reference, so each picked card maps back to its own slot even
 						// when two cards have equal value and type.
 						if (poker == cards[k])
@@ -387,14 +387,14 @@ public class HandCardController : SubjectBase
 				pickedNum++;
 			}
 		}
-		if (pickedNum != 5)
+		if (pickedNum != HandCardController.CARD_NUM_TO_HANDOUT)
 		{
 			return;
 		}
 		// Picked cards from both hands go back to the library; only the acting side's HasHandout
 		// is set.
 		HandCardController.HandCardData handCardData = (!isPlayer) ? this.mEnemyData : this.mPlayerData;
-		int[] handoutIdx = new int[5];
+		int[] handoutIdx = new int[HandCardController.CARD_NUM_TO_HANDOUT];
 		CombatVerify.LogManager.Instance.CreateNewLog(CombatVerify.LogType.HandPlay);
 		if (isPlayer)
 		{
@@ -406,7 +406,7 @@ public class HandCardController : SubjectBase
 		}
 		int j = 0;
 		int handoutCount = 0;
-		while (j < 5)
+		while (j < HandCardController.CARD_NUM_EACH_PLAYER)
 		{
 			if (this.CardPickState[j])
 			{
@@ -418,15 +418,15 @@ public class HandCardController : SubjectBase
 				handoutIdx[handoutCount++] = j;
 				this.CardPickState[j] = false;
 			}
-			if (this.CardPickState[5 + j])
+			if (this.CardPickState[HandCardController.CARD_NUM_EACH_PLAYER + j])
 			{
 				pickedNum++;
 				Poker enemyCard = this.mEnemyData.HandCards[j];
 				this.mCardLib.Add(enemyCard);
 				CombatVerify.LogManager.Instance.CurHCardPlayLog.AddHandData(enemyCard.CardType, enemyCard.CardValue);
 				this.mEnemyData.HandCards[j] = null;
-				handoutIdx[handoutCount++] = 5 + j;
-				this.CardPickState[5 + j] = false;
+				handoutIdx[handoutCount++] = HandCardController.CARD_NUM_EACH_PLAYER + j;
+				this.CardPickState[HandCardController.CARD_NUM_EACH_PLAYER + j] = false;
 			}
 			j++;
 		}
@@ -500,18 +500,18 @@ public class HandCardController : SubjectBase
 		}
 		// The index is not checked against its current state, so picking a card already picked
 		// still recomputes the bonus.
-		if ((pick && pickedNum < 5) || (!pick && pickedNum > 0))
+		if ((pick && pickedNum < HandCardController.CARD_NUM_TO_HANDOUT) || (!pick && pickedNum > 0))
 		{
 			this.CardPickState[cardIdx] = pick;
 			HandCardController.HandCardData handCardData = (!isPlayer) ? this.mEnemyData : this.mPlayerData;
 			handCardData.BonusType = this.ComputeBonus();
-			Poker poker = (cardIdx < 5) ? this.mPlayerData.HandCards[cardIdx] : this.mEnemyData.HandCards[cardIdx - 5];
+			Poker poker = (cardIdx < HandCardController.CARD_NUM_EACH_PLAYER) ? this.mPlayerData.HandCards[cardIdx] : this.mEnemyData.HandCards[cardIdx - HandCardController.CARD_NUM_EACH_PLAYER];
 			if (!isPlayer)
 			{
-				if (cardIdx < 5)
+				if (cardIdx < HandCardController.CARD_NUM_EACH_PLAYER)
 				{
-					int[] typeState = new int[4];
-					for (int j = 0; j < 5; j++)
+					int[] typeState = new int[HandCardDef.MAX_CARD_TYPE];
+					for (int j = 0; j < HandCardController.CARD_NUM_EACH_PLAYER; j++)
 					{
 						if (!this.CardPickState[j])
 						{
@@ -524,8 +524,8 @@ public class HandCardController : SubjectBase
 				}
 				else
 				{
-					int[] typeState2 = new int[4];
-					for (int l = 0; l < 5; l++)
+					int[] typeState2 = new int[HandCardDef.MAX_CARD_TYPE];
+					for (int l = 0; l < HandCardController.CARD_NUM_EACH_PLAYER; l++)
 					{
 						int cardType = this.mEnemyData.HandCards[l].CardType;
 						if (typeState2[cardType] == 0)
@@ -534,7 +534,7 @@ public class HandCardController : SubjectBase
 						}
 						// A type is marked 2 when any card of that type in the side's own hand is
 						// picked; only this side's CardTypeInHandout is updated.
-						if (typeState2[cardType] > 0 && this.CardPickState[l + 5])
+						if (typeState2[cardType] > 0 && this.CardPickState[l + HandCardController.CARD_NUM_EACH_PLAYER])
 						{
 							typeState2[cardType] = 2;
 						}
@@ -543,12 +543,12 @@ public class HandCardController : SubjectBase
 					BattleController.Instance.SetCardBonusHintState(false, poker.CardType, typeState2[poker.CardType] > 0, typeState2[poker.CardType] > 1);
 				}
 			}
-			else if (cardIdx >= 5)
+			else if (cardIdx >= HandCardController.CARD_NUM_EACH_PLAYER)
 			{
-				int[] typeState3 = new int[4];
-				for (int m = 0; m < 5; m++)
+				int[] typeState3 = new int[HandCardDef.MAX_CARD_TYPE];
+				for (int m = 0; m < HandCardController.CARD_NUM_EACH_PLAYER; m++)
 				{
-					if (!this.CardPickState[m + 5])
+					if (!this.CardPickState[m + HandCardController.CARD_NUM_EACH_PLAYER])
 					{
 						typeState3[this.mEnemyData.HandCards[m].CardType] = 1;
 					}
@@ -557,8 +557,8 @@ public class HandCardController : SubjectBase
 			}
 			else
 			{
-				int[] typeState4 = new int[4];
-				for (int n = 0; n < 5; n++)
+				int[] typeState4 = new int[HandCardDef.MAX_CARD_TYPE];
+				for (int n = 0; n < HandCardController.CARD_NUM_EACH_PLAYER; n++)
 				{
 					int cardType2 = this.mPlayerData.HandCards[n].CardType;
 					if (typeState4[cardType2] == 0)
@@ -586,9 +586,9 @@ public class HandCardController : SubjectBase
 		// Without enhancement the side picks its own five cards, even when called for the enemy.
 		if (!enhanceAI)
 		{
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < HandCardController.CARD_NUM_EACH_PLAYER; i++)
 			{
-				this.PickCard(isPlayer, isPlayer ? i : i + 5, true);
+				this.PickCard(isPlayer, isPlayer ? i : i + HandCardController.CARD_NUM_EACH_PLAYER, true);
 			}
 		}
 		else
@@ -604,8 +604,8 @@ public class HandCardController : SubjectBase
 			}
 			UnitModel[,] selfUnits = isPlayer ? BattleController.Instance.PlayerUnits : BattleController.Instance.EnemyUnits;
 			UnitModel[,] enyUnits = (!isPlayer) ? BattleController.Instance.PlayerUnits : BattleController.Instance.EnemyUnits;
-			int[] selfPower = new int[4];
-			int[] enyPower = new int[4];
+			int[] selfPower = new int[HandCardDef.MAX_CARD_TYPE];
+			int[] enyPower = new int[HandCardDef.MAX_CARD_TYPE];
 			for (int k = 0; k < selfUnits.GetLength(0); k++)
 			{
 				for (int l = 0; l < selfUnits.GetLength(1); l++)
@@ -640,13 +640,13 @@ public class HandCardController : SubjectBase
 				int cardIdx = idx;
 				if (!isPlayer)
 				{
-					if (idx >= 5)
+					if (idx >= HandCardController.CARD_NUM_EACH_PLAYER)
 					{
-						cardIdx = idx - 5;
+						cardIdx = idx - HandCardController.CARD_NUM_EACH_PLAYER;
 					}
 					else
 					{
-						cardIdx = idx + 5;
+						cardIdx = idx + HandCardController.CARD_NUM_EACH_PLAYER;
 					}
 				}
 				this.PickCard(isPlayer, cardIdx, true);
@@ -695,7 +695,7 @@ public class HandCardController : SubjectBase
 		int idx = 0;
 		int typeIdx = 0;
 		int batTurnNum = BattleController.Instance.BatTurnNum;
-		while (idx < 5)
+		while (idx < HandCardController.CARD_NUM_EACH_PLAYER)
 		{
 			if (this.mPlayerData.HandCards[idx] == null)
 			{
@@ -706,11 +706,11 @@ public class HandCardController : SubjectBase
 					if (batTurnNum > 0)
 					{
 						// Value stays in 2..14: turn 3, slot 1 gives (3+1)%13+2 = 6.
-						poker = new Poker(typeIdx % 4, (batTurnNum + idx) % 13 + 2);
+						poker = new Poker(typeIdx % HandCardDef.MAX_CARD_TYPE, (batTurnNum + idx) % 13 + 2);
 					}
 					else
 					{
-						poker = new Poker(typeIdx % 4, (idx >= 3) ? idx : 5);
+						poker = new Poker(typeIdx % HandCardDef.MAX_CARD_TYPE, (idx >= 3) ? idx : 5);
 					}
 				}
 				else
@@ -728,7 +728,7 @@ public class HandCardController : SubjectBase
 				{
 					// Random.Range with int bounds excludes the upper bound, so the value is
 					// 2..13.
-					poker = new Poker(typeIdx % 4, UnityEngine.Random.Range(2, 14));
+					poker = new Poker(typeIdx % HandCardDef.MAX_CARD_TYPE, UnityEngine.Random.Range(2, 14));
 				}
 				else
 				{
@@ -832,13 +832,13 @@ public class HandCardController : SubjectBase
 			return HandCardController.BonusValue[(int)this.BonusType];
 		}
 
-		public Poker[] HandCards = new Poker[5];
+		public Poker[] HandCards = new Poker[HandCardController.CARD_NUM_EACH_PLAYER];
 
 		public bool HasHandout;
 
 		public HandCardController.BonusType BonusType = HandCardController.BonusType.None;
 
-		public bool[] CardTypeInHandout = new bool[4];
+		public bool[] CardTypeInHandout = new bool[HandCardDef.MAX_CARD_TYPE];
 	}
 
 	public enum BonusType
@@ -895,17 +895,17 @@ public class HandCardController : SubjectBase
 			}
 			// With fewer than four types having power, each hand is seeded with one own card whose
 			// type has power; with all four, all C(10,5) = 252 hands are tried.
-			if (this.mSelfCanAttTypeNum < 4)
+			if (this.mSelfCanAttTypeNum < HandCardDef.MAX_CARD_TYPE)
 			{
-				for (int j = 0; j < 5; j++)
+				for (int j = 0; j < HandCardController.CARD_NUM_EACH_PLAYER; j++)
 				{
 					if (this.mSelfPowerEachType[this.mHandPoker[j].CardType] > 0)
 					{
 						int[] remainIdx = new int[10];
 						Array.Copy(allIdx, remainIdx, 10);
 						remainIdx[j] = -1;
-						int[] comb = new int[5];
-						for (int k = 0; k < 5; k++)
+						int[] comb = new int[HandCardController.CARD_NUM_TO_HANDOUT];
+						for (int k = 0; k < HandCardController.CARD_NUM_TO_HANDOUT; k++)
 						{
 							comb[k] = -1;
 						}
@@ -916,18 +916,18 @@ public class HandCardController : SubjectBase
 			}
 			else
 			{
-				int[] emptyComb = new int[5];
-				for (int l = 0; l < 5; l++)
+				int[] emptyComb = new int[HandCardController.CARD_NUM_TO_HANDOUT];
+				for (int l = 0; l < HandCardController.CARD_NUM_TO_HANDOUT; l++)
 				{
 					emptyComb[l] = -1;
 				}
-				this.CreateComb(allIdx, 5, emptyComb);
+				this.CreateComb(allIdx, HandCardController.CARD_NUM_TO_HANDOUT, emptyComb);
 			}
 			// Fallback picks indices 0..4, which are all of the acting side's own cards.
 			if (this.mCombins.Count == 0)
 			{
-				int[] defaultComb = new int[5];
-				for (int m = 0; m < 5; m++)
+				int[] defaultComb = new int[HandCardController.CARD_NUM_TO_HANDOUT];
+				for (int m = 0; m < HandCardController.CARD_NUM_TO_HANDOUT; m++)
 				{
 					defaultComb[m] = m;
 				}
@@ -985,9 +985,9 @@ public class HandCardController : SubjectBase
 							break;
 						}
 					}
-					int[] newComb = new int[5];
-					Array.Copy(comb, newComb, 5);
-					for (int l = 0; l < 5; l++)
+					int[] newComb = new int[HandCardController.CARD_NUM_TO_HANDOUT];
+					Array.Copy(comb, newComb, HandCardController.CARD_NUM_TO_HANDOUT);
+					for (int l = 0; l < HandCardController.CARD_NUM_TO_HANDOUT; l++)
 					{
 						if (newComb[l] == -1)
 						{
@@ -1002,17 +1002,17 @@ public class HandCardController : SubjectBase
 
 		private float CalCombVal(int[] comb)
 		{
-			int[] types = new int[5];
-			int[] values = new int[5];
-			int[] counted = new int[4];
+			int[] types = new int[HandCardController.CARD_NUM_TO_HANDOUT];
+			int[] values = new int[HandCardController.CARD_NUM_TO_HANDOUT];
+			int[] counted = new int[HandCardDef.MAX_CARD_TYPE];
 			int power = 0;
-			for (int i = 0; i < 5; i++)
+			for (int i = 0; i < HandCardController.CARD_NUM_TO_HANDOUT; i++)
 			{
 				types[i] = this.mHandPoker[comb[i]].CardType;
 				values[i] = this.mHandPoker[comb[i]].CardValue;
 				// Only cards from indices 0..4 of mHandPoker count toward power, because
 				// PickCardsByAI puts the acting side's cards first.
-				if (comb[i] < 5 && counted[types[i]] == 0 && this.mSelfPowerEachType[types[i]] > 0)
+				if (comb[i] < HandCardController.CARD_NUM_EACH_PLAYER && counted[types[i]] == 0 && this.mSelfPowerEachType[types[i]] > 0)
 				{
 					counted[types[i]] = 1;
 					power += this.mSelfPowerEachType[types[i]];
@@ -1184,18 +1184,18 @@ public class HandCardController : SubjectBase
 		{
 			int[] powerEachType = (!isSelf) ? this.mEnyPowerEachType : this.mSelfPowerEachType;
 			int ownNum = 0;
-			bool[] isOwn = new bool[5];
-			for (int i = 0; i < 5; i++)
+			bool[] isOwn = new bool[HandCardController.CARD_NUM_TO_HANDOUT];
+			for (int i = 0; i < HandCardController.CARD_NUM_TO_HANDOUT; i++)
 			{
 				isOwn[i] = false;
-				if ((isSelf && comb[i] < 5) || (!isSelf && comb[i] >= 5))
+				if ((isSelf && comb[i] < HandCardController.CARD_NUM_EACH_PLAYER) || (!isSelf && comb[i] >= HandCardController.CARD_NUM_EACH_PLAYER))
 				{
 					isOwn[i] = true;
 					ownNum++;
 				}
 			}
-			int[] otherTypes = new int[4];
-			for (int j = 0; j < 5; j++)
+			int[] otherTypes = new int[HandCardDef.MAX_CARD_TYPE];
+			for (int j = 0; j < HandCardController.CARD_NUM_TO_HANDOUT; j++)
 			{
 				if (!isOwn[j])
 				{
@@ -1203,7 +1203,7 @@ public class HandCardController : SubjectBase
 				}
 			}
 			int typeNum = 0;
-			for (int k = 0; k < 4; k++)
+			for (int k = 0; k < HandCardDef.MAX_CARD_TYPE; k++)
 			{
 				if (otherTypes[k] == 1 && powerEachType[k] > 0)
 				{
