@@ -164,7 +164,7 @@ public class AvatarController : MonoBehaviour
         {
             mHP = gameObject.AddComponent<HPGauge>();
         }
-        mHP.InitValues(mData.Hp, mData.GetUnitBuff().GetValBuff(15), mData.MaxHp, 0, mData.CardType);
+        mHP.InitValues(mData.Hp, mData.GetUnitBuff().GetValBuff(BUFF_MEMBERS.shield), mData.MaxHp, 0, mData.CardType);
         if (unit.UType == UnitType.Chieftain||unit.UType==UnitType.Boss)
         {
             if (null == mBossAura)
@@ -458,7 +458,7 @@ public class AvatarController : MonoBehaviour
 	void ChangeHp(int delta,bool isCritical)
 	{
         if (0 == delta) return;
-        int realDelta = mHP.ChangeHp(delta,isCritical);
+        mHP.ChangeHp(delta,isCritical);
 	}
 
 	void ChangeShiled(int delta)

@@ -144,13 +144,13 @@ public class BattleController
     public UnitModel GetPlayerUnits(int index)
     {
         Position pos = PlayerModel.Idx2Pos(index);
-        return mPlayerUnits[(int)pos.row, (int)pos.column];
+        return mPlayerUnits[pos.row, pos.column];
     }
 
     public UnitModel GetEnemyUnits(int index)
     {
         Position pos = PlayerModel.Idx2Pos(index);
-        return mEnemyUnits[(int)pos.row, (int)pos.column];
+        return mEnemyUnits[pos.row, pos.column];
     }
 
     /// <summary>
@@ -178,7 +178,7 @@ public class BattleController
                 unit.Power = unit.BasePower = unit.OriginPower = unitInfo.Power;
                 unit.resetHp();
                 unit.BattleInit();
-                mPlayerUnits[(int)unit.Position.row, (int)unit.Position.column] = unit;
+                mPlayerUnits[unit.Position.row, unit.Position.column] = unit;
                 if (unit.ActiveSkill != null)
                 {
                     unit.ActiveSkill.InitMorale(false);
@@ -197,7 +197,7 @@ public class BattleController
                 unit.Power = unit.BasePower = unit.OriginPower = unitInfo.Power + unitInfo.PowerCorrect;
                 unit.resetHp();
                 unit.BattleInit();
-                mEnemyUnits[(int)unit.Position.row, (int)unit.Position.column] = unit;
+                mEnemyUnits[unit.Position.row, unit.Position.column] = unit;
                 if (unit.ActiveSkill != null)
                 {
                     unit.ActiveSkill.InitMorale(false);
@@ -276,7 +276,7 @@ public class BattleController
                 }
                 unit.resetHp();
                 unit.BattleInit();
-                units[(int)pos.row, (int)pos.column] = unit;
+                units[pos.row, pos.column] = unit;
                 if (unit.ActiveSkill != null)
                 {
                     // keepLastMorale lets a rematch carry morale forward instead of starting it
@@ -343,7 +343,7 @@ public class BattleController
         {
             if (unit != null)
             {
-                mPlayerUnits[(int)unit.Position.row, (int)unit.Position.column] = unit;
+                mPlayerUnits[unit.Position.row, unit.Position.column] = unit;
                 unit.resetHp();
                 unit.BattleInit();
             }
@@ -352,7 +352,7 @@ public class BattleController
         {
             if (enyUnit != null)
             {
-                mEnemyUnits[(int)enyUnit.Position.row, (int)enyUnit.Position.column] = enyUnit;
+                mEnemyUnits[enyUnit.Position.row, enyUnit.Position.column] = enyUnit;
                 enyUnit.resetHp();
                 enyUnit.BattleInit();
             }
@@ -651,7 +651,7 @@ public class BattleController
                     CombatVerify.LogManager.Instance.CurUnitValLog.AddUnitData(unit.BaseCardId,
                                                                                CombatVerify.LogManager.ConvertPos(unit.Position, unit.IsPlayer),
                                                                                unit.MaxHp,
-                                                                               unit.GetUnitBuff().GetValBuff(15), unit.Power);
+                                                                               unit.GetUnitBuff().GetValBuff(BUFF_MEMBERS.shield), unit.Power);
                 }
                 if (mEnemyUnits[ii, jj] != null)
                 {
@@ -659,7 +659,7 @@ public class BattleController
                     CombatVerify.LogManager.Instance.CurUnitValLog.AddUnitData(unit.BaseCardId,
                                                                                CombatVerify.LogManager.ConvertPos(unit.Position, unit.IsPlayer),
                                                                                unit.MaxHp,
-                                                                               unit.GetUnitBuff().GetValBuff(15), unit.Power);
+                                                                               unit.GetUnitBuff().GetValBuff(BUFF_MEMBERS.shield), unit.Power);
 
                     // Only enemy units get a morale increase before the battle starts.
                     unit.roundAddMorale(true);
@@ -728,7 +728,7 @@ public class BattleController
                     CombatVerify.LogManager.Instance.CurUnitValLog.AddUnitData(unit.BaseCardId,
                                                                                CombatVerify.LogManager.ConvertPos(unit.Position, unit.IsPlayer),
                                                                                unit.MaxHp,
-                                                                               unit.GetUnitBuff().GetValBuff(15), unit.Power);
+                                                                               unit.GetUnitBuff().GetValBuff(BUFF_MEMBERS.shield), unit.Power);
                 }
                 if (mEnemyUnits[ii, jj] != null)
                 {
@@ -738,7 +738,7 @@ public class BattleController
                     CombatVerify.LogManager.Instance.CurUnitValLog.AddUnitData(unit.BaseCardId,
                                                                                CombatVerify.LogManager.ConvertPos(unit.Position, unit.IsPlayer),
                                                                                unit.MaxHp,
-                                                                               unit.GetUnitBuff().GetValBuff(15), unit.Power);
+                                                                               unit.GetUnitBuff().GetValBuff(BUFF_MEMBERS.shield), unit.Power);
 
 
                 }

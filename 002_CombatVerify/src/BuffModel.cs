@@ -20,11 +20,11 @@ public class BuffModel
     /// <summary>
     /// 数值buff成员的索引，相同类型进行加减
     /// </summary>
-    private int[] ValBuffMemb = new int[20];
+    private int[] ValBuffMemb = new int[BUFF_MEMBERS.ValBuffLen];
     /// <summary>
     /// true，false成员的索引，相同类型不进行加减
     /// </summary>
-    private bool[] BoolBuffMemb = new bool[14];
+    private bool[] BoolBuffMemb = new bool[BOOL_BUFF_MEM.Len];
 	/// <summary>
 	/// Only 14 slots, matching boolBuffMembL; indexes 0 to 12 are filled from GetBoolBuffData.
 	/// </summary>
@@ -275,14 +275,14 @@ public class BuffModel
 				// one the cell is left empty.
 				if (this.unitBuff.Owner.deadBody != null)
 				{
-					array2[(int)this.unitBuff.Owner.Position.row, (int)this.unitBuff.Owner.Position.column] = this.unitBuff.Owner.deadBody;//之前的位置作为空城计后的墓地备份
+					array2[this.unitBuff.Owner.Position.row, this.unitBuff.Owner.Position.column] = this.unitBuff.Owner.deadBody;//之前的位置作为空城计后的墓地备份
 					this.unitBuff.Owner.deadBody = null;
 				}
 				else
 				{
-					array2[(int)this.unitBuff.Owner.Position.row, (int)this.unitBuff.Owner.Position.column] = null;
+					array2[this.unitBuff.Owner.Position.row, this.unitBuff.Owner.Position.column] = null;
 				}
-				array[(int)propBakPosition.row, (int)propBakPosition.column] = this.unitBuff.Owner;
+				array[propBakPosition.row, propBakPosition.column] = this.unitBuff.Owner;
 				// IsPlayer and Position are updated only after both grids are written, since the
 				// cells above are found through the old values.
 				this.unitBuff.Owner.IsPlayer = !this.unitBuff.Owner.IsPlayer;
@@ -293,8 +293,8 @@ public class BuffModel
 					this.unitBuff.Owner.Confused = false;
 					// These two counters, irremove and no_avoid by slot, were raised when
 					// confusion began and are lowered here by hand.
-					this.unitBuff.Owner.GetUnitBuff().TempBuffProp.boolBuffMembL[7]--;
-					this.unitBuff.Owner.GetUnitBuff().TempBuffProp.boolBuffMembL[8]--;
+					this.unitBuff.Owner.GetUnitBuff().TempBuffProp.boolBuffMembL[BOOL_BUFF_MEM.irremove]--;
+					this.unitBuff.Owner.GetUnitBuff().TempBuffProp.boolBuffMembL[BOOL_BUFF_MEM.no_avoid]--;
 				}
 				else
 				{
@@ -321,7 +321,7 @@ public class BuffModel
 				{
 					// The summon's cell is handed back to the dead body it replaced; without one
 					// the dead summon stays in the grid.
-					array3[(int)this.unitBuff.Owner.Position.row, (int)this.unitBuff.Owner.Position.column] = this.unitBuff.Owner.deadBody;
+					array3[this.unitBuff.Owner.Position.row, this.unitBuff.Owner.Position.column] = this.unitBuff.Owner.deadBody;
 					this.unitBuff.Owner.deadBody = null;
 				}
 				return list;
@@ -337,7 +337,7 @@ public class BuffModel
 			// the remaining strongest is removed, so the unit keeps the larger buff's value.
 			EffectAdd = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.EffectAdd, index, EffectAdd);
 			unitBuff.EffectAdd[index] = unitBuff.EffectAdd[index] - EffectAdd;
-			attrChanges.Add(new NewLog.AttributeChanged(35, index, -EffectAdd));
+			attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.EffectAdd, index, -EffectAdd));
 
 		}
 		if (EffectAddIngnore != 0)
@@ -345,14 +345,14 @@ public class BuffModel
 			int index = (mBuffData.skill_type > 5) ? 5 : mBuffData.skill_type;
 			EffectAddIngnore = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.EffectAddIngn, index, EffectAddIngnore);
 			unitBuff.EffectAddIngnore[index] = unitBuff.EffectAddIngnore[index] - EffectAddIngnore;
-			attrChanges.Add(new NewLog.AttributeChanged(36, index, -EffectAddIngnore));
+			attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.EffectAddIng, index, -EffectAddIngnore));
 
 		}
 		if (ResistRatio != 0)
 		{
 			ResistRatio = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.Resist, ResistType, ResistRatio);
 			unitBuff.removeFromResist(this.mBuffData.resist, ResistRatio);
-			attrChanges.Add(new NewLog.AttributeChanged(37, this.mBuffData.resist, -ResistRatio));
+			attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.Resist, this.mBuffData.resist, -ResistRatio));
 		}
 		// Only positive pairs were added as reduce-repeat entries, so removal checks the same
 		// condition.
@@ -360,45 +360,45 @@ public class BuffModel
 		{
 			DefSklRepeatRatio = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.DefSklRepeat, DefSklRepeatTime, DefSklRepeatRatio);
 			unitBuff.removeFromDefSklRepeat(DefSklRepeatTime, DefSklRepeatRatio);
-			attrChanges.Add(new NewLog.AttributeChanged(38, DefSklRepeatTime, -DefSklRepeatRatio));
+			attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.DefSklRepeat, DefSklRepeatTime, -DefSklRepeatRatio));
 		}
 		//复活生命 = 19
-		if (this.GetValBuff(19) != 0)
+		if (this.GetValBuff(BUFF_MEMBERS.reviveOneself) != 0)
 		{
 			// Walks backwards so RemoveAt does not skip entries; one copy equal to this buff's
 			// revive value is removed and logged.
-			for (int i = this.unitBuff.TempBuffProp.ValBuffMembL[19].Count - 1; i >= 0; i--)
+			for (int i = this.unitBuff.TempBuffProp.ValBuffMembL[BUFF_MEMBERS.reviveOneself].Count - 1; i >= 0; i--)
 			{
-				if (this.unitBuff.TempBuffProp.ValBuffMembL[19][i] == this.GetValBuff(19))
+				if (this.unitBuff.TempBuffProp.ValBuffMembL[BUFF_MEMBERS.reviveOneself][i] == this.GetValBuff(BUFF_MEMBERS.reviveOneself))
 				{
-					this.unitBuff.TempBuffProp.ValBuffMembL[19].RemoveAt(i);
-					attrChanges.Add(new NewLog.AttributeChanged(6, -this.GetValBuff(19)));
+					this.unitBuff.TempBuffProp.ValBuffMembL[BUFF_MEMBERS.reviveOneself].RemoveAt(i);
+					attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.ReviveSelf, -this.GetValBuff(BUFF_MEMBERS.reviveOneself)));
 					break;
 				}
 			}
 		}
-		//操控类 = 16
-		if (GetValBuff(BUFF_TAG_CONTROL) != 0)
+		//出牌奖励 = 16
+		if (GetValBuff(BUFF_MEMBERS.alterAward) != 0)
 		{
-			int val = GetValBuff(BUFF_TAG_CONTROL);
-			val = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.ValBuff, BUFF_TAG_CONTROL, val);
-			unitBuff.AddValBuff(BUFF_TAG_CONTROL, -val);
-			attrChanges.Add(new NewLog.AttributeChanged(4, -val));
+			int val = GetValBuff(BUFF_MEMBERS.alterAward);
+			val = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.ValBuff, BUFF_MEMBERS.alterAward, val);
+			unitBuff.AddValBuff(BUFF_MEMBERS.alterAward, -val);
+			attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.alterAward, -val));
 		}
-		if (GetValBuff(17) != 0)
+		if (GetValBuff(BUFF_MEMBERS.powerAdd) != 0)
 		{
-			int val = GetValBuff(17);
-			val = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.ValBuff, 17, val);
-			unitBuff.AddValBuff(17, -val);
-			attrChanges.Add(new NewLog.AttributeChanged(2, -val));
+			int val = GetValBuff(BUFF_MEMBERS.powerAdd);
+			val = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.ValBuff, BUFF_MEMBERS.powerAdd, val);
+			unitBuff.AddValBuff(BUFF_MEMBERS.powerAdd, -val);
+			attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.Power, -val));
 		}
-		//PhyResist = 18
-		if (GetValBuff(18) != 0)
+		//防御 = 18
+		if (GetValBuff(BUFF_MEMBERS.defence) != 0)
 		{
-			int val = GetValBuff(18);
-			val = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.ValBuff, 18, val);
-			unitBuff.AddValBuff(18, -val);
-			attrChanges.Add(new NewLog.AttributeChanged(3, -val));
+			int val = GetValBuff(BUFF_MEMBERS.defence);
+			val = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.ValBuff, BUFF_MEMBERS.defence, val);
+			unitBuff.AddValBuff(BUFF_MEMBERS.defence, -val);
+			attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.defence, -val));
 		}
 		// Slots 0 to 13 log as ids 7 to 20; slots 16 to 18 are handled above with their own log
 		// ids.
@@ -409,7 +409,7 @@ public class BuffModel
 				int val = this.GetValBuff(i);
 				val = unitBuff.buffValManager.DelBuffVal(mBuffData.effect_type, BuffValManager.BuffType.ValBuff, i, val);
 				this.unitBuff.AddValBuff(i, -val);
-				attrChanges.Add(new NewLog.AttributeChanged(7 + i, -val));
+				attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.noIngnBuff + i, -val));
 			}
 		}
 
@@ -420,7 +420,7 @@ public class BuffModel
 			if (this.GetBoolBuff(i) && this.unitBuff.TempBuffProp.boolBuffMembL[i] > 0)
 			{
 				this.unitBuff.TempBuffProp.boolBuffMembL[i]--;
-				attrChanges.Add(new NewLog.AttributeChanged(22 + i, 0));
+				attrChanges.Add(new NewLog.AttributeChanged(NewLog.AttributeName.boolBuffStart + i, 0));
 			}
 		}
 		return list;

@@ -774,9 +774,9 @@ public class SkillModel
         case TARGET_POS_SAMEROW_HEAD: 
             for(int col = 0; col < 2; col++)
             {
-                if(checkBoard[(int)selfPos.row,col]!=null && checkBoard[(int)selfPos.row,col].CheckCharAlive())
+                if(checkBoard[selfPos.row,col]!=null && checkBoard[selfPos.row,col].CheckCharAlive())
                 {
-                    if(isConfuse && !checkBoard[(int)selfPos.row, col].CheckCharSober())
+                    if(isConfuse && !checkBoard[selfPos.row, col].CheckCharSober())
                     {
                         continue;
                     }
@@ -789,9 +789,9 @@ public class SkillModel
         case TARGET_POS_SAMEROW_TAIL:
             for(int col = 2-1; col >= 0; col--)
             {
-                if(checkBoard[(int)selfPos.row,col]!=null && checkBoard[(int)selfPos.row,col].CheckCharAlive())
+                if(checkBoard[selfPos.row,col]!=null && checkBoard[selfPos.row,col].CheckCharAlive())
                 {
-                    if(isConfuse && !checkBoard[(int)selfPos.row, col].CheckCharSober())
+                    if(isConfuse && !checkBoard[selfPos.row, col].CheckCharSober())
                     {
                         continue;
                     }
@@ -804,7 +804,7 @@ public class SkillModel
         case TARGET_POS_SAMEROW_ALL: 
             for(int col = 0; col < 2; col++)
             {
-                if(checkBoard[(int)selfPos.row,col]!=null && checkBoard[(int)selfPos.row,col].CheckCharAlive())  
+                if(checkBoard[selfPos.row,col]!=null && checkBoard[selfPos.row,col].CheckCharAlive())  
                 {
                     Position newPos; newPos.row = selfPos.row; newPos.column = (byte)col;
                     targetPosList.Add(newPos);
@@ -815,7 +815,7 @@ public class SkillModel
             if(mSkillData.target == TARGET_POS_SAMEROW_HEAD){
                 for(int row = 0; row < 3; row++)
                 {
-                    if(selfBoard[row,(int)selfPos.column]!=null && selfBoard[row,(int)selfPos.column].CheckCharAlive()) 
+                    if(selfBoard[row,selfPos.column]!=null && selfBoard[row,selfPos.column].CheckCharAlive()) 
                     {
                         Position newPos; newPos.row = (byte)row; newPos.column = selfPos.column;
                         targetPosList.Add(newPos);
@@ -1066,7 +1066,7 @@ public class SkillModel
             // Source 15 scales caster power by its largest power buff, expressed as a percentage
             // of base power and clamped by limit 17. For example, Power 1000 with a +200 buff and
             // ratio 100 gives 1.2 * 1000 * 100 / 100 = 1200.
-            int maxPowerAdd = UnitBuff.getMaxPropAddByBuff(caster.GetUnitBuff().TempBuffProp.ValBuffMembL[17]);
+            int maxPowerAdd = UnitBuff.getMaxPropAddByBuff(caster.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.powerAdd]);
             int powerMoreRatio = AttributeDef.checkLimit(17, (int)((float)maxPowerAdd/(float)caster.Power*100.0f));
             value = (100+powerMoreRatio)/100.0f*caster.Power*effect_param_ratio;
             break;
@@ -1140,10 +1140,10 @@ public class SkillModel
             // Unless bool buff 4 is set, exParam is turned into a percentage, raised by value buff
             // 16, clamped by limit 16, and applied as a multiplier. For example, exParam 0.2 with
             // buff 16 at 10 gives 30, so the power is multiplied by 1.3.
-            if(!owner.GetUnitBuff().CheckBoolBuffMem(4))
+            if(!owner.GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.no_award))
             {
-                exParam = exParam * 100.0f + owner.GetUnitBuff().GetValBuff(16) + 
-                    UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[16]);
+                exParam = exParam * 100.0f + owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.alterAward) + 
+                    UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.alterAward]);
                 exParam = AttributeDef.checkLimit(16, (int)exParam);
                 attackPower *= 1.0f + exParam/100.0f;
             }
@@ -1169,8 +1169,8 @@ public class SkillModel
                 // The crit chance is the caster's value buff 8 minus the target's value buff 12,
                 // minus the term read from the caster's ValBuffMembL[12]. It is clamped by limit 8
                 // before the roll.
-                int critVal = owner.GetUnitBuff().GetValBuff(8) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[8])
-                    - target.GetUnitBuff().GetValBuff(12) - UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[12]);
+                int critVal = owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.crit) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.crit])
+                    - target.GetUnitBuff().GetValBuff(BUFF_MEMBERS.critIngnore) - UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.critIngnore]);
                 critVal = AttributeDef.checkLimit(8, critVal);
                 int critRand = RandomMaker.SkillRand.Next(100);
                 
@@ -1203,14 +1203,14 @@ public class SkillModel
             switch(mSkillData.attack_type)
             {
             case ATTACK_TYPE_PHYSICAL:
-                defIngnore.phyResist = owner.GetUnitBuff().GetValBuff(13) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[13]);;
+                defIngnore.phyResist = owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.phyResistIngnore) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.phyResistIngnore]);;
                 break;
             case ATTACK_TYPE_MAGIC:
-                defIngnore.spellResist = owner.GetUnitBuff().GetValBuff(14) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[14]);
+                defIngnore.spellResist = owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.spellResistIngnore) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.spellResistIngnore]);
                 break;
             case ATTACK_TYPE_MIX:
-                defIngnore.phyResist = owner.GetUnitBuff().GetValBuff(13) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[13]);
-                defIngnore.spellResist = owner.GetUnitBuff().GetValBuff(14) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[14]);
+                defIngnore.phyResist = owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.phyResistIngnore) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.phyResistIngnore]);
+                defIngnore.spellResist = owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.spellResistIngnore) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.spellResistIngnore]);
                 break;
             default:
                 break;
@@ -1245,7 +1245,7 @@ public class SkillModel
             
             // Life steal equals the sum of HP and shield lost, times the clamped ratio. For
             // example, 300 HP plus 100 shield at 25 percent heals 100.
-            int selfAddRatio = owner.GetUnitBuff().GetValBuff(2) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[2]);
+            int selfAddRatio = owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.suckBlood) + UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.suckBlood]);
             selfAddRatio += mSkillData.self_ratio;
             selfAddRatio = AttributeDef.checkLimit(2, selfAddRatio);            
             if(selfAddRatio > 0)
@@ -1312,7 +1312,7 @@ public class SkillModel
         isHealSuc = false;
         List<SkillTargetInfo> rtnList = new List<SkillTargetInfo>();
         float remedyEffect = 0;
-        remedyEffect = target.GetUnitBuff().GetValBuff(0) + UnitBuff.getMaxPropAddByBuff(target.GetUnitBuff().TempBuffProp.ValBuffMembL[0]);
+        remedyEffect = target.GetUnitBuff().GetValBuff(BUFF_MEMBERS.recoverAdd) + UnitBuff.getMaxPropAddByBuff(target.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.recoverAdd]);
         remedyEffect = AttributeDef.checkLimit(0, (int)remedyEffect);
         remedyEffect /= 100.0f;
         int resumedHp = (int)(remedyPower * (1.0f + remedyEffect));
@@ -1830,8 +1830,8 @@ public class SkillModel
                 if(mSkillData.special_type == 3)
                 {
                     effectTarget.Confused = true;
-                    effectTarget.GetUnitBuff().TempBuffProp.boolBuffMembL[7]++;
-                    effectTarget.GetUnitBuff().TempBuffProp.boolBuffMembL[8]++;
+                    effectTarget.GetUnitBuff().TempBuffProp.boolBuffMembL[BOOL_BUFF_MEM.irremove]++;
+                    effectTarget.GetUnitBuff().TempBuffProp.boolBuffMembL[BOOL_BUFF_MEM.no_avoid]++;
                 }
                 else
                 {
@@ -2039,14 +2039,14 @@ public class SkillModel
                 // minus the caster's accuracy, plus 50 under caster bool buff 6, clamped by limit
                 // 7.
                 if((mSkillData.no_avoid == 0)
-                    && !unit.GetUnitBuff().CheckBoolBuffMem(8))
+                    && !unit.GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.no_avoid))
                 {
-                    dodgeChance = unit.GetUnitBuff().GetValBuff(7) + 
-                        UnitBuff.getMaxPropAddByBuff(unit.GetUnitBuff().TempBuffProp.ValBuffMembL[7])-
-                        owner.GetUnitBuff().GetValBuff(11) -
-                        UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[11]);
+                    dodgeChance = unit.GetUnitBuff().GetValBuff(BUFF_MEMBERS.avoid) + 
+                        UnitBuff.getMaxPropAddByBuff(unit.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.avoid])-
+                        owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.avoidIngnore) -
+                        UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.avoidIngnore]);
                     
-                    if(owner.GetUnitBuff().CheckBoolBuffMem(6))
+                    if(owner.GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.blind))
                     {
                         dodgeChance += 50;
                     }
@@ -2088,7 +2088,7 @@ public class SkillModel
             else
             {
                 // Allies with bool buff 3 cannot be healed and are left out of mainEffectUnitList.
-                if(unit.GetUnitBuff().CheckBoolBuffMem(3))
+                if(unit.GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.no_remedy))
                 {
                     NewLogManager.Instance.CurSkillLog.EndTargetLog();
                     continue;
@@ -2232,7 +2232,7 @@ public class SkillModel
                     }
                     
                     // Bool buff 1 blocks buffs appended by the opponent.
-                    if(buffedUnit.GetUnitBuff().CheckBoolBuffMem(1) && isEnemyAppend)   //negative, enemy can not have some negative effect
+                    if(buffedUnit.GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.immune) && isEnemyAppend)   //negative, enemy can not have some negative effect
                     {
                         NewLogManager.Instance.CurSkillLog.CurBuffLog.EndBuffTarget();
                         continue;
@@ -2385,7 +2385,7 @@ public class SkillModel
         int moraleAmplify = 0;
         moraleAdd = moraleAdd < 0 ? -moraleAdd : moraleAdd;
         // Bool buff 5 blocks all morale gain, and 0 is returned.
-        if(owner.GetUnitBuff().CheckBoolBuffMem(5))
+        if(owner.GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.no_morale))
         {   //no add morale.
             return moraleAmplify;
         }
@@ -2398,14 +2398,14 @@ public class SkillModel
             //travel by total hp
             moraleAmplify = (int)System.Math.Floor((float)moraleAdd / (float)owner.MaxHp *100);
             //add by buff
-            int amplifyRatio = owner.GetUnitBuff().GetValBuff(5) + 
-                UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[5]);
+            int amplifyRatio = owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.moraleFromHurt) + 
+                UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.moraleFromHurt]);
             if(amplifyRatio != 0){
                 moraleAmplify = (int)System.Math.Floor(((1+amplifyRatio/100.0f)*moraleAmplify));
             }
             
-            int addMorale = owner.GetUnitBuff().GetValBuff(6) + 
-                UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[6]);
+            int addMorale = owner.GetUnitBuff().GetValBuff(BUFF_MEMBERS.moralePointFromHurt) + 
+                UnitBuff.getMaxPropAddByBuff(owner.GetUnitBuff().TempBuffProp.ValBuffMembL[BUFF_MEMBERS.moralePointFromHurt]);
             
             moraleAmplify += addMorale;
         }else{

@@ -39,9 +39,9 @@ public class UnitBuff
 
     public Dictionary<int, int> Resist = new Dictionary<int, int>();
 
-    private int[] ValBuffMemb = new int[20];
+    private int[] ValBuffMemb = new int[BUFF_MEMBERS.ValBuffLen];
 
-    private bool[] BoolBuffMemb = new bool[14];
+    private bool[] BoolBuffMemb = new bool[BOOL_BUFF_MEM.Len];
 
     public List<BuffModel>[] Buffs
     {
@@ -159,7 +159,7 @@ public class UnitBuff
 
     public bool checkIsBeMarked()
     {
-        return this.CheckBoolBuffMem(12);
+        return this.CheckBoolBuffMem(BOOL_BUFF_MEM.mark);
     }
 
 
@@ -238,7 +238,7 @@ public class UnitBuff
                     this.Owner.Hp += perHp;
                 }
             }
-            else if (perHp < 0 && !this.CheckBoolBuffMem(0))
+            else if (perHp < 0 && !this.CheckBoolBuffMem(BOOL_BUFF_MEM.invincible))
             {
                 // effect_type 1 damages through LossLifeWithoutDefence. 21 passes mode 0 and other
                 // types pass mode 1 to lossLifeWithoutBounce, and both of those report shield
@@ -396,10 +396,10 @@ public class UnitBuff
                     {
                         CombatLogManager.Instance()
                             .AddSkillTargetInfo(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position,
-                                SKILL_RESULT_TYPE.LOST_SHIELD, -this.GetValBuff(15)));
-                        shieldLost = -this.GetValBuff(15);
+                                SKILL_RESULT_TYPE.LOST_SHIELD, -this.GetValBuff(BUFF_MEMBERS.shield)));
+                        shieldLost = -this.GetValBuff(BUFF_MEMBERS.shield);
                         LogManager.Instance.CurBuffEffectlog.BuffShield += shieldLost;
-                        this.SetValBuff(15, 0);
+                        this.SetValBuff(BUFF_MEMBERS.shield, 0);
                         this.buffs[8].Clear();
                     }
                 }
@@ -494,10 +494,10 @@ public class UnitBuff
                     {
                         CombatLogManager.Instance()
                             .AddSkillTargetInfo(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position,
-                                SKILL_RESULT_TYPE.LOST_SHIELD, -this.GetValBuff(15)));
-                        shieldLost = -this.GetValBuff(15);
+                                SKILL_RESULT_TYPE.LOST_SHIELD, -this.GetValBuff(BUFF_MEMBERS.shield)));
+                        shieldLost = -this.GetValBuff(BUFF_MEMBERS.shield);
                         LogManager.Instance.CurBuffEffectlog.BuffShield += shieldLost;
-                        this.SetValBuff(15, 0);
+                        this.SetValBuff(BUFF_MEMBERS.shield, 0);
                         this.buffs[8].Clear();
                     }
                 }
@@ -617,10 +617,10 @@ public class UnitBuff
                 {
                     CombatLogManager.Instance()
                         .AddSkillTargetInfo(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position,
-                            SKILL_RESULT_TYPE.LOST_SHIELD, -this.GetValBuff(15)));
-                    shieldLost = -this.GetValBuff(15);
+                            SKILL_RESULT_TYPE.LOST_SHIELD, -this.GetValBuff(BUFF_MEMBERS.shield)));
+                    shieldLost = -this.GetValBuff(BUFF_MEMBERS.shield);
                     LogManager.Instance.CurBuffEffectlog.BuffShield += shieldLost;
-                    this.SetValBuff(15, 0);
+                    this.SetValBuff(BUFF_MEMBERS.shield, 0);
                     this.buffs[8].Clear();
                 }
             }
@@ -697,7 +697,7 @@ public class UnitBuff
                 }
             }
 
-            if (!this.CheckBoolBuffMem(4) && appendSkill.SkillType != 4)
+            if (!this.CheckBoolBuffMem(BOOL_BUFF_MEM.no_award) && appendSkill.SkillType != 4)
             {
                 shieldPointAdd = (int)(shieldPointAdd * (1f + exParam / 100f));
             }
@@ -716,10 +716,10 @@ public class UnitBuff
                 this.buffs[8][0].EffectRound = buffRound;
             }
 
-            this.AddValBuff(15, shieldPointAdd);
+            this.AddValBuff(BUFF_MEMBERS.shield, shieldPointAdd);
             list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position, SKILL_RESULT_TYPE.ADD_SHIELD,
                 shieldPointAdd));
-            attrChanges.Add(new AttributeChanged(5, shieldPointAdd));
+            attrChanges.Add(new AttributeChanged(AttributeName.shield, shieldPointAdd));
             LogManager.Instance.CurBuffAppendLog.TargetShield += shieldPointAdd;
         }
 
@@ -787,9 +787,9 @@ public class UnitBuff
                 }
             }
 
-            buffmodel.SetValBuff(17, power);
+            buffmodel.SetValBuff(BUFF_MEMBERS.powerAdd, power);
             power = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.ValBuff,
-                17, power);
+                BUFF_MEMBERS.powerAdd, power);
             this.Owner.Power += power;
             // Owner Power is floored at 0, but the buff still records and reports the unfloored
             // amount.
@@ -800,7 +800,7 @@ public class UnitBuff
 
             list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position,
                 SKILL_RESULT_TYPE.BUFF_ADD_POWER, power));
-            attrChanges.Add(new AttributeChanged(2, power));
+            attrChanges.Add(new AttributeChanged(AttributeName.Power, power));
             LogManager.Instance.CurBuffAppendLog.TargetPow += power;
         }
 
@@ -817,11 +817,11 @@ public class UnitBuff
 
         if (defense != 0)
         {
-            buffmodel.SetValBuff(18, defense);
+            buffmodel.SetValBuff(BUFF_MEMBERS.defence, defense);
             defense = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.ValBuff,
-                18, defense);
-            this.AddValBuff(18, defense);
-            attrChanges.Add(new AttributeChanged(3, defense));
+                BUFF_MEMBERS.defence, defense);
+            this.AddValBuff(BUFF_MEMBERS.defence, defense);
+            attrChanges.Add(new AttributeChanged(AttributeName.defence, defense));
         }
 
         if (csvBuff.effect_add != 0)
@@ -838,7 +838,7 @@ public class UnitBuff
                 friendEffectAdd = this.buffValManager.AddBuffVal(csvBuff.effect_type,
                     BuffValManager.BuffType.EffectAddIngn, effectType, friendEffectAdd);
                 this.EffectAddIngnore[effectType] += friendEffectAdd;
-                attrChanges.Add(new AttributeChanged(36, effectType,
+                attrChanges.Add(new AttributeChanged(AttributeName.EffectAddIng, effectType,
                     friendEffectAdd));
             }
             else
@@ -851,7 +851,7 @@ public class UnitBuff
                 effectAdd = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.EffectAdd,
                     effectType, effectAdd);
                 this.EffectAdd[effectType] += effectAdd;
-                attrChanges.Add(new AttributeChanged(35, effectType, effectAdd));
+                attrChanges.Add(new AttributeChanged(AttributeName.EffectAdd, effectType, effectAdd));
             }
         }
 
@@ -862,7 +862,7 @@ public class UnitBuff
             resist_ratio = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.Resist, resist,
                 resist_ratio);
             this.addToResist(resist, resist_ratio);
-            attrChanges.Add(new AttributeChanged(37, resist, resist_ratio));
+            attrChanges.Add(new AttributeChanged(AttributeName.Resist, resist, resist_ratio));
         }
 
         if (csvBuff.default_skill_repeat_ratio != 0)
@@ -872,29 +872,29 @@ public class UnitBuff
             repeat = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.DefSklRepeat, ratio,
                 repeat);
             this.addDefSklRepeat(csvBuff.default_skill_repeat_time, csvBuff.default_skill_repeat_ratio);
-            attrChanges.Add(new AttributeChanged(38, ratio,
+            attrChanges.Add(new AttributeChanged(AttributeName.DefSklRepeat, ratio,
                 repeat));
         }
 
         if (csvBuff.revive_oneself != 0)
         {
-            buffmodel.SetValBuff(19, csvBuff.revive_hp_ratio);
+            buffmodel.SetValBuff(BUFF_MEMBERS.reviveOneself, csvBuff.revive_hp_ratio);
             // A permanent revive (no round and no cast limit) keeps only the highest ratio in
             // member 19. A timed one is pushed to the temp list so it can be dropped when the buff
             // ends.
             if (buffRound == 0 && buffCastSkillCnt == 0)
             {
-                if (this.GetValBuff(19) < csvBuff.revive_hp_ratio)
+                if (this.GetValBuff(BUFF_MEMBERS.reviveOneself) < csvBuff.revive_hp_ratio)
                 {
-                    this.SetValBuff(19, csvBuff.revive_hp_ratio);
+                    this.SetValBuff(BUFF_MEMBERS.reviveOneself, csvBuff.revive_hp_ratio);
                 }
             }
             else
             {
-                this.TempBuffProp.ValBuffMembL[19].Add(csvBuff.revive_hp_ratio);
+                this.TempBuffProp.ValBuffMembL[BUFF_MEMBERS.reviveOneself].Add(csvBuff.revive_hp_ratio);
             }
 
-            attrChanges.Add(new AttributeChanged(6, csvBuff.revive_hp_ratio));
+            attrChanges.Add(new AttributeChanged(AttributeName.ReviveSelf, csvBuff.revive_hp_ratio));
             LogManager.Instance.CurBuffAppendLog.TargetRiviveRatio = csvBuff.revive_hp_ratio;
         }
 
@@ -929,9 +929,9 @@ public class UnitBuff
                 }
             }
 
-            buffmodel.SetBoolBuff(12, true);
-            this.TempBuffProp.boolBuffMembL[12]++;
-            attrChanges.Add(new AttributeChanged(34, 1));
+            buffmodel.SetBoolBuff(BOOL_BUFF_MEM.mark, true);
+            this.TempBuffProp.boolBuffMembL[BOOL_BUFF_MEM.mark]++;
+            attrChanges.Add(new AttributeChanged(AttributeName.mark, 1));
         }
 
         if (csvBuff.alter_award != 0)
@@ -942,11 +942,11 @@ public class UnitBuff
             if (csvBuff.alter_award_type == 99 || cardType == this.Owner.CardType)
             {
                 int hasAwardVal = csvBuff.alter_award;
-                buffmodel.SetValBuff(16, hasAwardVal);
+                buffmodel.SetValBuff(BUFF_MEMBERS.alterAward, hasAwardVal);
                 hasAwardVal = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.ValBuff,
-                    16, hasAwardVal);
-                this.AddValBuff(16, hasAwardVal);
-                attrChanges.Add(new AttributeChanged(4, hasAwardVal));
+                    BUFF_MEMBERS.alterAward, hasAwardVal);
+                this.AddValBuff(BUFF_MEMBERS.alterAward, hasAwardVal);
+                attrChanges.Add(new AttributeChanged(AttributeName.alterAward, hasAwardVal));
             }
         }
 
@@ -999,7 +999,7 @@ public class UnitBuff
                 list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position,
                     (SKILL_RESULT_TYPE)(40 + i + 1), bVal));
                 this.AddValBuff(i, bVal);
-                attrChanges.Add(new AttributeChanged(7 + i, bVal));
+                attrChanges.Add(new AttributeChanged(AttributeName.noIngnBuff + i, bVal));
             }
         }
 
@@ -1011,7 +1011,7 @@ public class UnitBuff
             {
                 buffmodel.SetBoolBuff(i, true);
                 this.TempBuffProp.boolBuffMembL[i]++;
-                attrChanges.Add(new AttributeChanged(22 + i, 1));
+                attrChanges.Add(new AttributeChanged(AttributeName.boolBuffStart + i, 1));
             }
         }
 
@@ -1101,7 +1101,7 @@ public class UnitBuff
         }
 
         hpResultVal = hpChangedVal[0] + hpChangedVal[1] + hpChangedVal[2];
-        if (!this.CheckBoolBuffMem(4) && appendSkill.SkillType != 4)
+        if (!this.CheckBoolBuffMem(BOOL_BUFF_MEM.no_award) && appendSkill.SkillType != 4)
         {
             hpResultVal = (int)(hpResultVal * (1f + exParam / 100f));
         }
@@ -1129,7 +1129,7 @@ public class UnitBuff
                         this.Owner.Hp = this.Owner.MaxHp;
                         list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position, SKILL_RESULT_TYPE.HP,
                             hpResultVal));
-                        attrChanges.Add(new AttributeChanged(0, hpResultVal));
+                        attrChanges.Add(new AttributeChanged(AttributeName.Hp, hpResultVal));
                         LogManager.Instance.CurBuffAppendLog.TargetHp = hpResultVal;
                     }
                     else
@@ -1137,7 +1137,7 @@ public class UnitBuff
                         this.Owner.Hp = this.Owner.MaxHp;
                         list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position, SKILL_RESULT_TYPE.HP,
                             addHpMax));
-                        attrChanges.Add(new AttributeChanged(0, addHpMax));
+                        attrChanges.Add(new AttributeChanged(AttributeName.Hp, addHpMax));
                         LogManager.Instance.CurBuffAppendLog.TargetHp = addHpMax;
                     }
                 }
@@ -1145,12 +1145,12 @@ public class UnitBuff
                 {
                     list.Add(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position, SKILL_RESULT_TYPE.HP,
                         hpResultVal));
-                    attrChanges.Add(new AttributeChanged(0, hpResultVal));
+                    attrChanges.Add(new AttributeChanged(AttributeName.Hp, hpResultVal));
                     LogManager.Instance.CurBuffAppendLog.TargetHp = hpResultVal;
                     this.Owner.Hp += hpResultVal;
                 }
             }
-            else if (hpResultVal < 0 && !this.CheckBoolBuffMem(0))
+            else if (hpResultVal < 0 && !this.CheckBoolBuffMem(BOOL_BUFF_MEM.invincible))
             {
                 UnitModel.HPLossInfo _out;
                 if (csvBuff.effect_type == 1)
@@ -1161,16 +1161,16 @@ public class UnitBuff
                 {
                     UnitModel.LogInfo _out2;
                     list.AddRange(this.Owner.lossLifeWithoutBounce(-hpResultVal, 1, out _out, out _out2));
-                    attrChanges.Add(new AttributeChanged(5, -_out2.shieldLost));
+                    attrChanges.Add(new AttributeChanged(AttributeName.shield, -_out2.shieldLost));
                     LogManager.Instance.CurBuffAppendLog.TargetShield += -_out2.shieldLost;
                 }
 
-                attrChanges.Add(new AttributeChanged(0, -_out.defLoss));
+                attrChanges.Add(new AttributeChanged(AttributeName.Hp, -_out.defLoss));
                 LogManager.Instance.CurBuffAppendLog.TargetHp = -_out.defLoss;
 
                 if (this.Owner.ActiveSkill != null)
                 {
-                    attrChanges.Add(new AttributeChanged(1,
+                    attrChanges.Add(new AttributeChanged(AttributeName.Morale,
                         this.Owner.ActiveSkill.addMorale(_out.defLoss, 0)));
                 }
             }
@@ -1206,7 +1206,7 @@ public class UnitBuff
             if (csvBuff.morale > 0)
             {
                 this.Owner.ActiveSkill.addMorale(csvBuff.morale, 1);
-                attrChanges.Add(new AttributeChanged(1, csvBuff.morale));
+                attrChanges.Add(new AttributeChanged(AttributeName.Morale, csvBuff.morale));
             }
         }
 
@@ -1227,8 +1227,8 @@ public class UnitBuff
         // is applied.
         if (appendSkill.SkillType != 4)
         {
-            exParam = exParam * 100f + this.GetValBuff(16) +
-                      getMaxPropAddByBuff(this.TempBuffProp.ValBuffMembL[16]);
+            exParam = exParam * 100f + this.GetValBuff(BUFF_MEMBERS.alterAward) +
+                      getMaxPropAddByBuff(this.TempBuffProp.ValBuffMembL[BUFF_MEMBERS.alterAward]);
             exParam = AttributeDef.checkLimit(16 /* hasawardvalue */, (int)exParam);
         }
 
@@ -1563,16 +1563,16 @@ public class UnitBuff
                 BuffModel shield = this.buffs[8][0];
                 CombatLogManager.Instance()
                     .AddSkillTargetInfo(new SkillTargetInfo(this.Owner.IsPlayer, this.Owner.Position,
-                        SKILL_RESULT_TYPE.LOST_SHIELD, -this.GetValBuff(15)));
-                shieldLost = -this.GetValBuff(15);
-                this.SetValBuff(15, 0);
+                        SKILL_RESULT_TYPE.LOST_SHIELD, -this.GetValBuff(BUFF_MEMBERS.shield)));
+                shieldLost = -this.GetValBuff(BUFF_MEMBERS.shield);
+                this.SetValBuff(BUFF_MEMBERS.shield, 0);
                 this.buffs[8].Clear();
                 NewLog.NewLogManager.Instance.CurSkillLog.newRemoveBuffLog(
                     NewLogManager.Pos2Idx(this.Owner.Position, this.Owner.IsPlayer), this.Owner.BaseCardId,
                     shield.BuffId);
                 NewLog.NewLogManager.Instance.CurSkillLog.curRemoveBuffLog.AttriChanged = new AttributeChanged[]
                 {
-                    new AttributeChanged(5, shieldLost)
+                    new AttributeChanged(AttributeName.shield, shieldLost)
                 };
                 NewLog.NewLogManager.Instance.CurSkillLog.endRemoveBuffLog();
             }
@@ -1611,7 +1611,7 @@ public class UnitBuff
         {
             if (!(current == null))
             {
-                if (current.GetUnitBuff().CheckBoolBuffMem(11))
+                if (current.GetUnitBuff().CheckBoolBuffMem(BOOL_BUFF_MEM.exile))
                 {
                     BuffModel tempBuff = current.GetUnitBuff().Buffs[6][0];
                     List<AttributeChanged> attriChanges;

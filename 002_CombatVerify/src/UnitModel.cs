@@ -1058,18 +1058,6 @@ public class UnitModel : UsrCardBase
         skillTargetInfos.AddRange(unitBuff.cleanHeloBuffToOther(out cleanLog));
         skillTargetInfos.AddRange(unitBuff.removeAllBuff());
 
-        UnitModel[,] myBoard, enemyBoard;
-        if (isPlayer)
-        {
-            myBoard = BattleController.Instance.PlayerUnits;
-            enemyBoard = BattleController.Instance.EnemyUnits;
-        }
-        else
-        {
-            myBoard = BattleController.Instance.EnemyUnits;
-            enemyBoard = BattleController.Instance.PlayerUnits;
-        }
-
         if (Summoned)
         {
             Summoned = false;
@@ -1081,7 +1069,7 @@ public class UnitModel : UsrCardBase
             {
                 List<NewLog.AttributeChanged> recoveryLog;
                 skillTargetInfos.AddRange(buffunit.removeBuff(true, out recoveryLog));
-                GetUnitBuff().buffValManager.DelBuff((int)buffunit.GetBuffData().effect_type);
+                GetUnitBuff().buffValManager.DelBuff(buffunit.GetBuffData().effect_type);
             }
             unitBuff.Buffs[(int)BuffGroup.IS_TRANSFOR_O_SKILL].Clear();
         }
@@ -1111,7 +1099,7 @@ public class UnitModel : UsrCardBase
                     buffunit = unitBuff.Buffs[(int)BuffGroup.ATTRI_UP][i];
                     List<NewLog.AttributeChanged> recoveryLog;
                     skillTargetInfos.AddRange(buffunit.removeBuff(true, out recoveryLog));
-                    GetUnitBuff().buffValManager.DelBuff((int)buffunit.GetBuffData().effect_type);
+                    GetUnitBuff().buffValManager.DelBuff(buffunit.GetBuffData().effect_type);
                     unitBuff.Buffs[(int)BuffGroup.ATTRI_UP].RemoveAt(i);
                 }
             }
@@ -1158,7 +1146,7 @@ public class UnitModel : UsrCardBase
 
             int hpResume;
             CombatLogManager.Instance().AddSkillTargetInfoes(revive(GetUnitBuff().GetValBuff(BUFF_MEMBERS.reviveOneself), out hpResume));
-            NewLog.NewLogManager.Instance.CurSpecialBuffLog.AttriChanged = new NewLog.AttributeChanged[] { new NewLog.AttributeChanged(0, hpResume) };
+            NewLog.NewLogManager.Instance.CurSpecialBuffLog.AttriChanged = new NewLog.AttributeChanged[] { new NewLog.AttributeChanged(NewLog.AttributeName.Hp, hpResume) };
 
             CombatVerify.LogManager.Instance.CreateNewLog(CombatVerify.LogType.ReviveLog);
             CombatVerify.LogManager.Instance.CurReviveLog.Init(CombatVerify.LogManager.ConvertPos(position, IsPlayer), hpResume);
