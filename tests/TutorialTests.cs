@@ -6,10 +6,10 @@ using Xunit;
 public class TutorialTests
 {
 	const string D = StartTests.Dyn, Text = "click UI Root (2D)/Panel/Center/GuideText(Clone)\n", Name = D + "NameDefineDlg(Clone)/Go1/";
-	const string Hand = "click " + D + "CombatPane/Bottom/TweenTransform/PlayButton\nwait 15\n";
+	const string PlayHand = "click " + D + "CombatPane/Bottom/TweenTransform/PlayButton\nwait 15\n";
 	static readonly string Pick = string.Concat(Enumerable.Range(1, 5).Select(i => "click " + D + "CombatPane/BottomLeft/TweenTransform/Table/Combat_Card(Clone)0#" + i + "\n"));
 	const string Enter = "wait 2\nclick " + D + "SelectServerPane/Center/TweenTransform/Button1\nwait 4\n";
-	static readonly string Tutorial = Enter + "screen\n" + Text + "wait 2\n" + Pick + "wait 1\nscreen\n" + Text + Hand + string.Concat(Enumerable.Repeat(Pick + Hand, 5))
+	static readonly string Tutorial = Enter + "screen\n" + Text + "wait 2\n" + Pick + "wait 1\nscreen\n" + Text + PlayHand + string.Concat(Enumerable.Repeat(Pick + PlayHand, 5))
 		+ "type " + Name + "InputName/SysFont = A\nclick " + Name + "Button2\nwait 1\nscreen\n"
 		+ "type " + Name + "InputName/SysFont = Hero\nclick " + Name + "Button2\nwait 4\nkey Escape\nscreen\n";
 
