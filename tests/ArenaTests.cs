@@ -7,6 +7,7 @@ public class ArenaTests
 	const string D = StartTests.Dyn, Page2 = "click " + D + "MainPane/Center/TweenTransform/Panel1/Pages/Page2/Button2",
 		Ok = "click UI Root (2D)/Panel/Center/Temp/MessageBox(Clone)0/Go1/bt2\nwait 2\n", Arena = Page2 + "2\nwait 2\n",
 		Shop = Arena + "click " + D + "ArenaPane/BottomRight/TweenTransform/Button1\nwait 2\n",
+		Promotion = Arena + "click " + D + "ArenaPane/Center/TweenTransform/Panel1/_Item\nwait 0.5\n" + Ok + "wait 4\n",
 		Item = "click " + D + "PrestigeShopPane/Center/TweenTransform/Panel1/Item_PrestigeShop(Clone)0\nwait 0.5\n",
 		Fight = "click " + D + "ArenaStancePane/Bottom/TweenTransform/Button1\nwait 5\npress WinBattle\n", Card = "click " + D + "CombatPane/BottomLeft/TweenTransform/Table/Combat_Card(Clone)0#",
 		Turn = "wait 14\n" + Card + "1\n" + Card + "2\n" + Card + "3\n" + Card + "4\n" + Card + "5\nclick " + D + "CombatPane/Bottom/TweenTransform/PlayButton\nwait 2\n",
@@ -85,8 +86,7 @@ public class ArenaTests
 	public void ArenaPromotionShowsNewRank()
 	{
 		string[] req;
-		string output = Run(Arena + "click " + D + "ArenaPane/Center/TweenTransform/Panel1/_Item\nwait 0.5\n" + Ok + "wait 4\n"
-			+ Fight + "wait 6\n" + Fight + "wait 6\n" + Fight + string.Concat(Enumerable.Repeat("wait 0.5\nscreen\n", 16)), out req);
+		string output = Run(Promotion + Fight + "wait 6\n" + Fight + "wait 6\n" + Fight + string.Concat(Enumerable.Repeat("wait 0.5\nscreen\n", 16)), out req);
 		Assert.Contains("BubbleText(Clone)0/Label = Promoted to rank C!", output);
 		Assert.Contains(req, r => r.StartsWith("Pvp.GameResult") && r.EndsWith("&gameType=3&oppIds=20003,20004,20006"));
 	}
@@ -97,7 +97,7 @@ public class ArenaTests
 	{
 		GameServer server = Play.NewServer();
 		string data = Play.NewDataDir();
-		Play.Run(server, data, StartTests.Boot + Arena + "click " + D + "ArenaPane/Center/TweenTransform/Panel1/_Item\nwait 0.5\n" + Ok + "wait 4\n" + Fight + "wait 6\n");
+		Play.Run(server, data, StartTests.Boot + Promotion + Fight + "wait 6\n");
 		string output = Play.Run(server, data, StartTests.Enter + StartTests.RewardBack + "wait 10\nscreen\n");
 		server.Stop();
 		Assert.Contains(D + "ArenaStancePane/", output);
