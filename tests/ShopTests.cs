@@ -53,6 +53,17 @@ public class ShopTests
 		Assert.Contains("Crystal/Label = 20", output);
 	}
 
+	// The same new unit twice in one draw: only the first opens the new-card pane, and the second goes with one tap to the carousel.
+	[Fact]
+	public void NewUnitDrawnTwiceIsNewOnce()
+	{
+		string[] req;
+		string output = Run(Pray + "click " + D + "PrayPane/Bottom/TweenTransform/Button1\nwait 1\n" + Ok + Clicks("DropItem_UnitCard", 3) + "screen\n", out req,
+			"Mall.DrawCard", "{\"ret\":0,\"msg\":\"\",\"data\":[{\"id\":\"10106_2101\",\"level\":1},{\"id\":\"10106_2102\",\"level\":1}]}");
+		Assert.DoesNotContain(D + "NewCardPane", output);
+		Assert.Contains("EllipseLayout(Clone)/Item_EllipseLayout(Clone)0/Name = Dragon Lord", output);
+	}
+
 	[Fact]
 	public void CultivationStartedPaidAndCollected()
 	{

@@ -33,17 +33,16 @@ class Item_DropCard : MonoBehaviour
 
         if (IDUtil.GetCardType(data.BaseId) == CardType.UNIT)
         {
-            // The add is on the already-owned branch, so a new card never goes into HavedCard
-            // here.
+            // A new card is recorded as owned here, so the same card later in the list is not new.
             if (CardsInfo.HavedCard.Contains(data.BaseId))
             {
                 isNewCard = false;
-                CardsInfo.HavedCard.Add(data.BaseId);
             }
             else
             {
                 isNewCard = true;
                 mData = data;
+                CardsInfo.AddHavedCard(data.BaseId);
             }
         }
     }
