@@ -16,8 +16,7 @@ public class UIEventManager : MonoBehaviour
 	private ObserverBase mObserver = new ObserverBase();
 
     /// <summary>
-    /// Every handler below is invoked without a null check. When an event arrives while its field
-    /// is unassigned, the lambda throws a NullReferenceException.
+    /// An event that arrives while its handler field is unassigned is skipped.
     /// </summary>
     public ObserverBase.EventHandleFunction Ret_BugReport;
     public ObserverBase.EventHandleFunction Ret_SetDefFmtIdx;
@@ -110,61 +109,61 @@ public class UIEventManager : MonoBehaviour
 
 		// Each lambda reads the field at dispatch time, so screens can reassign a handler later
 		// without registering again.
-		mObserver.RegisterEvent(CSEventID.InitChapterProgress, evt =>{OnInitChapterProgress(evt);});
-		mObserver.RegisterEvent(CSEventID.SectionUnlock, evt =>{UnlockNewSection(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserPayFunction, evt =>{Ret_UserPayFunction(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserTakeChapterAwards, evt =>{Ret_UserTakeChapterAwards(evt);});
-		mObserver.RegisterEvent(CSEventID.OnEnterBattleField, evt =>{OnEnterBattleField(evt);});
-		mObserver.RegisterEvent(CSEventID.UpdatePvpInfo, evt =>{Ret_ReqPvpInfo(evt);});
-		mObserver.RegisterEvent(CSEventID.UpdateActivitySectionList, evt =>{this.UpdateActivitySectionList(evt);});
+		mObserver.RegisterEvent(CSEventID.InitChapterProgress, evt =>{if(OnInitChapterProgress != null) OnInitChapterProgress(evt);});
+		mObserver.RegisterEvent(CSEventID.SectionUnlock, evt =>{if(UnlockNewSection != null) UnlockNewSection(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserPayFunction, evt =>{if(Ret_UserPayFunction != null) Ret_UserPayFunction(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserTakeChapterAwards, evt =>{if(Ret_UserTakeChapterAwards != null) Ret_UserTakeChapterAwards(evt);});
+		mObserver.RegisterEvent(CSEventID.OnEnterBattleField, evt =>{if(OnEnterBattleField != null) OnEnterBattleField(evt);});
+		mObserver.RegisterEvent(CSEventID.UpdatePvpInfo, evt =>{if(Ret_ReqPvpInfo != null) Ret_ReqPvpInfo(evt);});
+		mObserver.RegisterEvent(CSEventID.UpdateActivitySectionList, evt =>{if(this.UpdateActivitySectionList != null) this.UpdateActivitySectionList(evt);});
 
-		mObserver.RegisterEvent(CSEventID.Ret_NoticeListGet, evt =>{Ret_NoticeListGet(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserPayDrawCard, evt =>{Ret_UserPayDrawCard(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserMallInfoGet, evt =>{Ret_UserMallInfoGet(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserPayPackage, evt =>{Ret_UserPayPackage(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_ConsumeGiftCode, evt =>{Ret_ConsumeGiftCode(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserMailSendInvite, evt =>{Ret_UserMailSendInvite(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserGetSNSList, evt =>{Ret_UserGetSNSList(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserSaveSNSInfo, evt =>{Ret_UserSaveSNSInfo(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserFriendsGetByUser, evt =>{Ret_UserFriendsGetByUser(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserFriendsDelete, evt =>{Ret_UserFriendsDelete(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserMailSend, evt =>{Ret_UserMailSend(evt);});
-		mObserver.RegisterEvent(CSEventID.GetFriendInviteRwd, evt =>{GetFriendInviteRwd(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserMailGetByUser, evt =>{Ret_UserMailGetByUser(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserMailDelete, evt =>{Ret_UserMailDelete(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserFriendAdd, evt =>{Ret_UserFriendAdd(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserMailReceive, evt =>{Ret_UserMailReceive(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserMailDeleteAll, evt =>{Ret_UserMailDeleteAll(evt);});
-		mObserver.RegisterEvent(CSEventID.RefreshRecommondFriend, evt =>{RefreshRecommondFriend(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserGetSNSMessage, evt =>{Ret_UserGetSNSMessage(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserGetSNSAward, evt =>{Ret_UserGetSNSAward(evt);});
-		mObserver.RegisterEvent(CSEventID.DrawCardStart, evt =>{OnDrawCardStart(evt);});
-		mObserver.RegisterEvent(CSEventID.DrawCardEnd, evt =>{OnDrawCardEnd(evt);});
-		mObserver.RegisterEvent(CSEventID.UpdateFriendHelpList, evt =>{Ret_ReqFriendHelpList(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_NoticeListGet, evt =>{if(Ret_NoticeListGet != null) Ret_NoticeListGet(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserPayDrawCard, evt =>{if(Ret_UserPayDrawCard != null) Ret_UserPayDrawCard(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserMallInfoGet, evt =>{if(Ret_UserMallInfoGet != null) Ret_UserMallInfoGet(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserPayPackage, evt =>{if(Ret_UserPayPackage != null) Ret_UserPayPackage(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ConsumeGiftCode, evt =>{if(Ret_ConsumeGiftCode != null) Ret_ConsumeGiftCode(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserMailSendInvite, evt =>{if(Ret_UserMailSendInvite != null) Ret_UserMailSendInvite(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserGetSNSList, evt =>{if(Ret_UserGetSNSList != null) Ret_UserGetSNSList(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserSaveSNSInfo, evt =>{if(Ret_UserSaveSNSInfo != null) Ret_UserSaveSNSInfo(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserFriendsGetByUser, evt =>{if(Ret_UserFriendsGetByUser != null) Ret_UserFriendsGetByUser(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserFriendsDelete, evt =>{if(Ret_UserFriendsDelete != null) Ret_UserFriendsDelete(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserMailSend, evt =>{if(Ret_UserMailSend != null) Ret_UserMailSend(evt);});
+		mObserver.RegisterEvent(CSEventID.GetFriendInviteRwd, evt =>{if(GetFriendInviteRwd != null) GetFriendInviteRwd(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserMailGetByUser, evt =>{if(Ret_UserMailGetByUser != null) Ret_UserMailGetByUser(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserMailDelete, evt =>{if(Ret_UserMailDelete != null) Ret_UserMailDelete(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserFriendAdd, evt =>{if(Ret_UserFriendAdd != null) Ret_UserFriendAdd(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserMailReceive, evt =>{if(Ret_UserMailReceive != null) Ret_UserMailReceive(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserMailDeleteAll, evt =>{if(Ret_UserMailDeleteAll != null) Ret_UserMailDeleteAll(evt);});
+		mObserver.RegisterEvent(CSEventID.RefreshRecommondFriend, evt =>{if(RefreshRecommondFriend != null) RefreshRecommondFriend(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserGetSNSMessage, evt =>{if(Ret_UserGetSNSMessage != null) Ret_UserGetSNSMessage(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserGetSNSAward, evt =>{if(Ret_UserGetSNSAward != null) Ret_UserGetSNSAward(evt);});
+		mObserver.RegisterEvent(CSEventID.DrawCardStart, evt =>{if(OnDrawCardStart != null) OnDrawCardStart(evt);});
+		mObserver.RegisterEvent(CSEventID.DrawCardEnd, evt =>{if(OnDrawCardEnd != null) OnDrawCardEnd(evt);});
+		mObserver.RegisterEvent(CSEventID.UpdateFriendHelpList, evt =>{if(Ret_ReqFriendHelpList != null) Ret_ReqFriendHelpList(evt);});
         
-		mObserver.RegisterEvent(CSEventID.Ret_UserSellCard, evt =>{Ret_UserSellCard(evt);});	
-		mObserver.RegisterEvent(CSEventID.Ret_UserCardCompose, evt =>{Ret_UserCardCompose(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_PropertyItemList, evt =>{Ret_PropertyItemList(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserSellCard, evt =>{if(Ret_UserSellCard != null) Ret_UserSellCard(evt);});	
+		mObserver.RegisterEvent(CSEventID.Ret_UserCardCompose, evt =>{if(Ret_UserCardCompose != null) Ret_UserCardCompose(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_PropertyItemList, evt =>{if(Ret_PropertyItemList != null) Ret_PropertyItemList(evt);});
 		
-		mObserver.RegisterEvent(CSEventID.Ret_BuyPropertyItem, evt =>{Ret_BuyPropertyItem(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UsePropertyItem, evt =>{Ret_UsePropertyItem(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_UserCardUpgrade, evt =>{Ret_UserCardUpgrade(evt);});
-		mObserver.RegisterEvent(CSEventID.InitUserInfo, evt =>{OnInitUserInfo(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_SetDefFmtIdx, evt =>{Ret_SetDefFmtIdx(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_BugReport, evt =>{Ret_BugReport(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_AutoEquip, evt =>{Ret_AutoEquip(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_AutoEquipTreasure, evt =>{Ret_AutoEquipTreasure(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_BuyPropertyItem, evt =>{if(Ret_BuyPropertyItem != null) Ret_BuyPropertyItem(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UsePropertyItem, evt =>{if(Ret_UsePropertyItem != null) Ret_UsePropertyItem(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_UserCardUpgrade, evt =>{if(Ret_UserCardUpgrade != null) Ret_UserCardUpgrade(evt);});
+		mObserver.RegisterEvent(CSEventID.InitUserInfo, evt =>{if(OnInitUserInfo != null) OnInitUserInfo(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_SetDefFmtIdx, evt =>{if(Ret_SetDefFmtIdx != null) Ret_SetDefFmtIdx(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_BugReport, evt =>{if(Ret_BugReport != null) Ret_BugReport(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_AutoEquip, evt =>{if(Ret_AutoEquip != null) Ret_AutoEquip(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_AutoEquipTreasure, evt =>{if(Ret_AutoEquipTreasure != null) Ret_AutoEquipTreasure(evt);});
 		
-		mObserver.RegisterEvent(CSEventID.Ret_ReqPrestigeShopList, evt =>{Ret_ReqPrestigeShopList(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_ReqPrestigeShopBuy, evt =>{Ret_ReqPrestigeShopBuy(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_ReqPrestigeShopRefresh, evt =>{Ret_ReqPrestigeShopRefresh(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqPrestigeShopList, evt =>{if(Ret_ReqPrestigeShopList != null) Ret_ReqPrestigeShopList(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqPrestigeShopBuy, evt =>{if(Ret_ReqPrestigeShopBuy != null) Ret_ReqPrestigeShopBuy(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqPrestigeShopRefresh, evt =>{if(Ret_ReqPrestigeShopRefresh != null) Ret_ReqPrestigeShopRefresh(evt);});
         
-		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsGetCulCards, evt =>{Ret_ReqCardsGetCulCards(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsStartCulCard, evt =>{Ret_ReqCardsStartCulCard(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsCancelCulCard, evt =>{Ret_ReqCardsCancelCulCard(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_ReqCardspayforCulCD, evt =>{Ret_ReqCardspayforCulCD(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsfinishCulCard, evt =>{Ret_ReqCardsfinishCulCard(evt);});
-		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsaddCulSlot, evt =>{Ret_ReqCardsaddCulSlot(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsGetCulCards, evt =>{if(Ret_ReqCardsGetCulCards != null) Ret_ReqCardsGetCulCards(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsStartCulCard, evt =>{if(Ret_ReqCardsStartCulCard != null) Ret_ReqCardsStartCulCard(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsCancelCulCard, evt =>{if(Ret_ReqCardsCancelCulCard != null) Ret_ReqCardsCancelCulCard(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqCardspayforCulCD, evt =>{if(Ret_ReqCardspayforCulCD != null) Ret_ReqCardspayforCulCD(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsfinishCulCard, evt =>{if(Ret_ReqCardsfinishCulCard != null) Ret_ReqCardsfinishCulCard(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqCardsaddCulSlot, evt =>{if(Ret_ReqCardsaddCulSlot != null) Ret_ReqCardsaddCulSlot(evt);});
 		
 		// The only event handled in place: it caches status flags that screens poll instead of
 		// subscribing. Slot 0 is a type; only type 0 is read. Slots 1–4 give the new-mail count,
@@ -188,7 +187,7 @@ public class UIEventManager : MonoBehaviour
 
 		});
 		
-		mObserver.RegisterEvent(CSEventID.Ret_ReqUserNoticeGet, evt =>{Ret_ReqUserNoticeGet(evt);});
+		mObserver.RegisterEvent(CSEventID.Ret_ReqUserNoticeGet, evt =>{if(Ret_ReqUserNoticeGet != null) Ret_ReqUserNoticeGet(evt);});
 		
 	}
 	
