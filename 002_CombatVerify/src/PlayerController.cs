@@ -1783,7 +1783,7 @@ public class PlayerController : SubjectBase, IPlayerDataNetListener
 		if (retCode == (int)RetCode.SUCCESS) {
 			float oldWinRate = PvpWinRate;
 			int oldLvMatchType = (int)PvpLvMathType;
-			this.InitPvpInfo(info.level, info.token, info.winRate, info.level_race, info.reputation);
+			this.InitPvpInfo(info.level, info.token, info.winRate, info.level_race, this.PvpReputation);
 			// The reply object keeps the previous win rate and match type, so that a later reader
 			// of info can compare old against new.
 			info.winRate = oldWinRate;
