@@ -22,16 +22,15 @@ public class EquipedUnitListPane : UIPane
 	{
 		UIEventManager.Instance().Ret_AutoEquip = delegate(CSEvent evt)
 		{
-			// The list is rebuilt even if the pane was left, but the button and layout are only
+			// The list is rebuilt and the auto-equip button that ReqAutoEquip disabled to block
+			// repeated requests is re-enabled even if the pane was left, but the layout is only
 			// restored while it is visible.
 			Loading.Instance().Hide();
 			InitList();
+			UIEventListener.Get(mAutoEquipBtnTf.gameObject).onClick = ReqAutoEquip;
 			// 如果在自动装备请求过程中，切走了界面。
 			if(gameObject.active)
 			{
-				// Re-enables the auto-equip button that ReqAutoEquip disabled to block repeated
-				// requests.
-				UIEventListener.Get(mAutoEquipBtnTf.gameObject).onClick = ReqAutoEquip;
 				NGUITools.SetActive(centerTweenTf.FindChild("Panel1").gameObject, true);
 				centerTweenTf.FindChild("Panel1").GetComponent<UIGrid>().ForceReposition();
 				centerTweenTf.FindChild("Panel1").GetComponent<RestrictControl>().ReCalRestrictRange();
