@@ -50,9 +50,9 @@ public class Fragment
 
     public void Rotate(float delta)
     {
+        Vector3 c = center;
         for (int i = mIndex * 3; i < mIndex * 3 + 3; i ++)
         {
-            Vector3 c = center;
             float x = c.x + (verticeCache[i].x - c.x) * Mathf.Cos(delta) - (verticeCache[i].y - c.y) * Mathf.Sin(delta);
             float y = c.y + (verticeCache[i].x - c.x) * Mathf.Sin(delta) + (verticeCache[i].y - c.y) * Mathf.Cos(delta);
             // z is always reset to 0, here and in Move.
