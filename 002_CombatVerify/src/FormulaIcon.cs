@@ -47,8 +47,8 @@ public class FormulaIcon : MonoBehaviour
 				case 5:
 				case 6:
 				case 7:
-					starLevelSprite.MakePixelPerfect();
 					starLevelSprite.spriteName = string.Format("star_{0}", value);
+					starLevelSprite.MakePixelPerfect();
 					break;
 				}
 			}

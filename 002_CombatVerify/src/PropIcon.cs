@@ -101,8 +101,8 @@ public class PropIcon : MonoBehaviour
 				case 5:
 				case 6:
 				case 7:
-					this.starLevelSprite.MakePixelPerfect();
 					this.starLevelSprite.spriteName = string.Format("star_{0}", value);
+					this.starLevelSprite.MakePixelPerfect();
 					break;
 				default:
 					return;

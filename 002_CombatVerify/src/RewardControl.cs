@@ -128,10 +128,10 @@ public class RewardControl : MonoBehaviour
                     case 5:
                     case 6:
                     case 7:
-                        // MakePixelPerfect runs before the sprite name changes, so it sizes to the
-                        // sprite that was shown before.
-                        starLevelSprite.MakePixelPerfect();
+                        // MakePixelPerfect runs after the sprite name changes, so it sizes to the
+                        // new stars.
                         starLevelSprite.spriteName = string.Format("star_{0}", value);
+                        starLevelSprite.MakePixelPerfect();
                         break;
 
                 }
