@@ -25,12 +25,13 @@ public class ComposeMatControl : MonoBehaviour
 
     public void InitAsNull()
     {
-        // A near-zero scale hides the slot while keeping it in the layout.
-        iconSprite.transform.localScale = UIInfo.closeToZero;
-        numLabel.transform.localScale = UIInfo.closeToZero;
-
         BaseId = 0;
         NeedNum = 0;
+
+        // A near-zero scale hides the slot while keeping it in the layout. It comes after BaseId,
+        // whose setter gives the icon its full size.
+        iconSprite.transform.localScale = UIInfo.closeToZero;
+        numLabel.transform.localScale = UIInfo.closeToZero;
     }
 
     public int BaseId
