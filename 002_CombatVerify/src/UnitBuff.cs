@@ -869,11 +869,11 @@ public class UnitBuff
         {
             int ratio = buffmodel.DefSklRepeatRatio = csvBuff.default_skill_repeat_ratio;
             int repeat = buffmodel.DefSklRepeatTime = csvBuff.default_skill_repeat_time;
-            repeat = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.DefSklRepeat, ratio,
-                repeat);
-            this.addDefSklRepeat(csvBuff.default_skill_repeat_time, csvBuff.default_skill_repeat_ratio);
-            attrChanges.Add(new AttributeChanged(AttributeName.DefSklRepeat, ratio,
-                repeat));
+            ratio = this.buffValManager.AddBuffVal(csvBuff.effect_type, BuffValManager.BuffType.DefSklRepeat, repeat,
+                ratio);
+            this.addDefSklRepeat(repeat, ratio);
+            attrChanges.Add(new AttributeChanged(AttributeName.DefSklRepeat, repeat,
+                ratio));
         }
 
         if (csvBuff.revive_oneself != 0)
